@@ -1,0 +1,69 @@
+using System.Linq;
+using System.Threading.Tasks;
+using Welletec.Avalonia.Controls;
+using Avalonia.Controls;
+using Avalonia.Interactivity;
+using Welletec.Data.Manipulation;
+using Avalonia.Markup.Xaml;
+using Serilog;
+
+namespace Welletec.Calculations.UI
+{
+    public class MaintenanceDialog : CustomDialog
+    {
+        private readonly ILogger _Logger;
+        private readonly MaintenanceViewModel _ViewModel;
+
+        public MaintenanceDialog()
+        {
+            InitializeComponent();
+            _Logger = Log.ForContext<MaintenanceDialog>();
+            _ViewModel = new MaintenanceViewModel();
+            DataContext = _ViewModel;
+            Loaded += OnLoaded;
+        }
+
+        /// <inheritdoc/>
+        protected override void OnClosing(WindowClosingEventArgs e)
+        {
+            // Closing is refused while any operation is in the Run state.
+            if (_ViewModel.Operations.Any(item => item.State == OperationState.Run))
+            {
+                e.Cancel = true;
+                return;
+            }
+            base.OnClosing(e);
+        }
+
+        private async void OnLoaded(object sender, RoutedEventArgs e)
+        {
+            // Unsubscribed first so that a later Loaded does not initialize the view model a
+            // second time.
+            Loaded -= OnLoaded;
+            await InitializeAsync();
+        }
+
+        #region Создание
+
+        private async Task InitializeAsync()
+        {
+            // If no ExecutionContext resource is found, or it has another type, the view model is
+            // never initialized.
+            if (this.TryFindResource(typeof(ExecutionContext), null, out var obj) &&
+                obj is ExecutionContext context)
+            {
+                await _ViewModel.InitializeAsync(context);
+            }
+        }
+
+        #endregion Создание
+
+        public void InitializeComponent(bool loadXaml = true)
+        {
+            if (loadXaml)
+            {
+                AvaloniaXamlLoader.Load(this);
+            }
+        }
+    }
+}

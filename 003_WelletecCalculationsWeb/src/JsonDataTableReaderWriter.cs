@@ -1,0 +1,314 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+using Welletec.Calculations.Web.DataModels;
+
+namespace Welletec.Calculations.Web;
+
+/// <summary>
+/// JSON format: a single object with "styles", "columns", "rows" and "cells" arrays; "cells" is an
+/// array of rows, each an array of cell objects.
+/// </summary>
+internal class JsonDataTableReaderWriter(JsonObject document) : IDataTableReaderWriter
+{
+	private readonly JsonObject _Document = document;
+
+	public DataTableDto Read()
+	{
+		DataTableDto result = new();
+
+		// A missing or null section leaves the DTO's default collection in place.
+		var node = _Document["styles"]?.AsArray();
+		if (node is not null)
+		{
+			result.Styles = ReadStylesCollection(node);
+		}
+
+		node = _Document["columns"]?.AsArray();
+		if (node is not null)
+		{
+			result.Columns = ReadColumnsCollection(node);
+		}
+
+		node = _Document["rows"]?.AsArray();
+		if (node is not null)
+		{
+			result.Rows = ReadRowsCollection(node);
+		}
+
+		node = _Document["cells"]?.AsArray();
+		if (node is not null)
+		{
+			result.Cells = ReadCellsCollection(node);
+		}
+
+		return result;
+	}
+
+	public void Write(DataTableDto data)
+	{
+		// Write replaces the whole document, so keys not produced here are dropped.
+		_Document.Clear();
+
+		_Document.Add("styles", WriteStylesCollection(data.Styles));
+
+		_Document.Add("columns", WriteColumnsCollection(data.Columns));
+
+		_Document.Add("rows", WriteRowsCollection(data.Rows));
+
+		_Document.Add("cells", WriteCellsCollection(data.Cells));
+	}
+
+	#region --- Чтение ---
+
+	private List<DataTableCellStyleDto> ReadStylesCollection(JsonArray data)
+	{
+		return data.Select(item => ReadStyle(item.AsObject())).ToList();
+	}
+
+	private DataTableCellStyleDto ReadStyle(JsonObject data)
+	{
+		DataTableCellStyleDto result = new();
+
+		// Each property is optional; an absent or null property keeps the DTO default.
+		var node = data["name"]?.AsValue();
+		if (node is not null)
+		{
+			result.Name = node.GetValue<string>();
+		}
+		node = data["background"]?.AsValue();
+		if (node is not null)
+		{
+			result.Background = node.GetValue<string>();
+		}
+
+		node = data["foreground"]?.AsValue();
+		if (node is not null)
+		{
+			result.Foreground = node.GetValue<string>();
+		}
+
+		node = data["fontSize"]?.AsValue();
+		if (node is not null)
+		{
+			result.FontSize = node.GetValue<int>();
+		}
+
+		node = data["fontWeight"]?.AsValue();
+		if (node is not null)
+		{
+			result.FontWeight = node.GetValue<string>();
+		}
+
+		node = data["fontStyle"]?.AsValue();
+		if (node is not null)
+		{
+			result.FontStyle = node.GetValue<string>();
+		}
+
+		return result;
+	}
+
+	private List<DataTableColumnDto> ReadColumnsCollection(JsonArray data)
+	{
+		return data.Select(item => ReadColumn(item.AsObject())).ToList();
+	}
+
+	private DataTableColumnDto ReadColumn(JsonObject data)
+	{
+		DataTableColumnDto result = new();
+
+		// Width is stored under the key "weight"; WriteColumn uses the same key, so both must
+		// change together.
+		var node = data["weight"]?.AsValue();
+		if (node is not null)
+		{
+			result.Width = node.GetValue<int>();
+		}
+
+		return result;
+	}
+
+	private List<DataTableRowDto> ReadRowsCollection(JsonArray data)
+	{
+		return data.Select(item => ReadRow(item.AsObject())).ToList();
+	}
+
+	private DataTableRowDto ReadRow(JsonObject data)
+	{
+		DataTableRowDto result = new();
+
+		return result;
+	}
+
+	private List<List<DataTableCellDto>> ReadCellsCollection(JsonArray data)
+	{
+		List<List<DataTableCellDto>> result = [];
+
+		foreach (var item in data)
+		{
+			List<DataTableCellDto> row = [];
+
+			// A null row entry reads as an empty row, keeping row indices aligned with "rows".
+			foreach (var node in item?.AsArray() ?? [])
+			{
+				row.Add(ReadCell(node.AsObject()));
+			}
+
+			result.Add(row);
+		}
+
+		return result;
+	}
+
+	private DataTableCellDto ReadCell(JsonObject data)
+	{
+		DataTableCellDto result = new();
+
+		var node = data["id"]?.AsValue();
+		if (node is not null)
+		{
+			result.Id = node.GetValue<string>();
+		}
+
+		node = data["style"]?.AsValue();
+		if (node is not null)
+		{
+			result.Style = node.GetValue<string>();
+		}
+
+		node = data["rowSpan"]?.AsValue();
+		if (node is not null)
+		{
+			result.RowSpan = node.GetValue<int>();
+		}
+
+		node = data["columnSpan"]?.AsValue();
+		if (node is not null)
+		{
+			result.ColumnSpan = node.GetValue<int>();
+		}
+
+		node = data["isMerged"]?.AsValue();
+		if (node is not null)
+		{
+			result.IsMerged = node.GetValue<bool>();
+		}
+
+		node = data["value"]?.AsValue();
+		if (node is not null)
+		{
+			result.Value = node.GetValue<string>();
+		}
+
+		return result;
+	}
+
+	#endregion
+
+	#region --- Запись ---
+
+	private JsonArray WriteStylesCollection(List<DataTableCellStyleDto> data)
+	{
+		JsonArray result = [];
+
+		foreach (var item in data)
+		{
+			result.Add(WriteStyle(item));
+		}
+
+		return result;
+	}
+
+	private JsonObject WriteStyle(DataTableCellStyleDto data)
+	{
+		return new()
+		{
+			{ "name", data.Name },
+			{ "background", data.Background },
+			{ "foreground", data.Foreground },
+			{ "fontSize", data.FontSize },
+			{ "fontWeight", data.FontWeight },
+			{ "fontStyle", data.FontStyle },
+		};
+	}
+
+	private JsonArray WriteColumnsCollection(List<DataTableColumnDto> data)
+	{
+		JsonArray result = [];
+
+		foreach (var item in data)
+		{
+			result.Add(WriteColumn(item));
+		}
+
+		return result;
+	}
+
+	private JsonObject WriteColumn(DataTableColumnDto data)
+	{
+		return new()
+		{
+			{ "weight", data.Width },
+		};
+	}
+
+	private JsonArray WriteRowsCollection(List<DataTableRowDto> data)
+	{
+		JsonArray result = [];
+
+		foreach (var item in data)
+		{
+			result.Add(WriteRow(item));
+		}
+
+		return result;
+	}
+
+	/// <summary>
+	/// Rows have no properties yet, so each row is written as an empty object to keep the row
+	/// count.
+	/// </summary>
+	private JsonObject WriteRow(DataTableRowDto data)
+	{
+		return new();
+	}
+
+	private JsonArray WriteCellsCollection(List<List<DataTableCellDto>> data)
+	{
+		JsonArray result = [];
+
+		foreach (var item in data)
+		{
+			JsonArray row = [];
+
+			foreach (var cell in item)
+			{
+				row.Add(WriteCell(cell));
+			}
+
+			result.Add(row);
+		}
+
+		return result;
+	}
+
+	/// <summary>
+	/// Key names must match ReadCell; property order in the object does not affect reading.
+	/// </summary>
+	private JsonObject WriteCell(DataTableCellDto data)
+	{
+		return new()
+		{
+			{ "id", data.Id },
+			{ "style", data.Style },
+			{ "columnSpan", data.ColumnSpan },
+			{ "rowSpan", data.RowSpan },
+			{ "isMerged", data.IsMerged },
+			{ "value", data.Value },
+		};
+	}
+
+	#endregion
+}

@@ -1,0 +1,38 @@
+using System.Threading.RateLimiting;
+using Welletec.Extensions;
+
+namespace Welletec.MatNorm.DataModels;
+
+/// <summary>
+/// Объект,  содержащий информацию о значении параметра вычислений
+/// имеющего логический тип.
+/// </summary>
+public class BooleanParameterValueDto : ParameterValueDto
+{
+    /// <summary>
+    /// Текущее значение параметра вычислений.
+    /// </summary>
+    public bool Value { get; set; }
+
+    /// <summary>
+    /// Возвращает или задает ограничения на значения 
+    /// параметра вычислений
+    /// </summary>
+    public new BooleanParameterValueRestrictionsDto? Restrictions
+    {
+        get => (BooleanParameterValueRestrictionsDto?)base.Restrictions;
+        set => base.Restrictions = value;
+    }
+
+    /// <summary>
+    /// Создает копию текущего экземпляра и возвращает её.
+    /// </summary>
+    /// <returns>Созданный экземпляр класса.</returns>
+    public override BooleanParameterValueDto Clone()
+    {
+        BooleanParameterValueDto clone = this.Clone<BooleanParameterValueDto>();
+        clone.Value = Value;
+        clone.Restrictions = (BooleanParameterValueRestrictionsDto?)Restrictions?.Clone();
+        return clone;
+    }
+}

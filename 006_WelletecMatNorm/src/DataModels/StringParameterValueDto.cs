@@ -1,0 +1,38 @@
+using System.Text.Json.Serialization;
+using Welletec.Extensions;
+
+namespace Welletec.MatNorm.DataModels;
+
+/// <summary>
+/// Объект, содержащий информацию о значении параметра вычислений
+/// имеющего строковый тип.
+/// </summary>
+public class StringParameterValueDto : ParameterValueDto
+{
+    /// <summary>
+    /// Текущее значение параметра вычислений.
+    /// </summary>
+    public string Value { get; set; }
+
+    /// <summary>
+    /// Возвращает или задает ограничения на значения 
+    /// параметра вычислений.
+    /// </summary>
+    public new StringParameterValueRestrictionsDto? Restrictions
+    {
+        get => (StringParameterValueRestrictionsDto?)base.Restrictions;
+        set => base.Restrictions = value;
+    }
+
+    /// <summary>
+    /// Создает копию текущего экземпляра и возвращает её.
+    /// </summary>
+    /// <returns>Созданный экземпляр класса.</returns>
+    public override StringParameterValueDto Clone()
+    {
+        StringParameterValueDto clone = this.Clone<StringParameterValueDto>();
+        clone.Value = Value;
+        clone.Restrictions = (StringParameterValueRestrictionsDto?)Restrictions?.Clone();
+        return clone;
+    }
+}

@@ -1,0 +1,104 @@
+using System;
+using System.CommandLine;
+using System.CommandLine.Parsing;
+using System.IO;
+using System.Text.Json;
+using System.Threading;
+using System.Threading.Tasks;
+using Welletec.Calculations.Web.Server.Configuration;
+using Welletec.Calculations.Web.Server.Repositories;
+using Welletec.Data;
+using Serilog;
+
+namespace Welletec.Calculations.Web.Configurator.Commands;
+
+/// <summary>
+/// Writes the store selected by --location or the server settings into the file given by --file.
+/// </summary>
+class ExportDatabaseCommand : Command
+{
+	private readonly ILogger _Logger;
+	private readonly IProgress<string> _ProgressLogger;
+	private readonly Option<string> _ConfigOption;
+	private readonly Option<string> _LocationOption;
+	private readonly Option<string> _FilePathOption;
+
+	public ExportDatabaseCommand() : base("export-database", Resources.PerformsDatabaseExport)
+	{
+		_Logger = Log.ForContext<ExportDatabaseCommand>();
+		// One progress reporter per command instance, shared by every run of the action.
+		_ProgressLogger = new ProgressLogger(_Logger);
+
+		_ConfigOption = new Option<string>("--config", new string[] { "-c" })
+		{
+			Description = Resources.FullPathToServerConfigFile,
+			Hidden = false,
+			Arity = ArgumentArity.ZeroOrOne,
+			DefaultValueFactory = _ => string.Empty
+		};
+		_LocationOption = new Option<string>("--location", new string[] { "-l" })
+		{
+			Description = Resources.DatabaseLocation,
+			Arity = ArgumentArity.ZeroOrOne,
+			DefaultValueFactory = _ => string.Empty
+		};
+		// ExactlyOne means the option needs a value when it appears; the empty default still
+		// covers its absence.
+		_FilePathOption = new Option<string>("--file", new string[] { "-f" })
+		{
+			Description = Welletec.Resources.PathToFile,
+			Arity = ArgumentArity.ExactlyOne,
+			DefaultValueFactory = _ => string.Empty
+		};
+
+		Add(_ConfigOption);
+		Add(_LocationOption);
+		Add(_FilePathOption);
+
+		SetAction(Execute);
+	}
+
+	private async Task<int> Execute(ParseResult parseResult, CancellationToken cancellationToken)
+	{
+		try
+		{
+			var serverConfigPath = parseResult.GetValue(_ConfigOption);
+			var location = parseResult.GetValue(_LocationOption);
+			var filePath = parseResult.GetValue(_FilePathOption);
+
+			// --location takes precedence; otherwise --config must name a server settings file
+			// that contains a store location.
+			if (string.IsNullOrEmpty(location))
+			{
+				if (string.IsNullOrEmpty(serverConfigPath))
+					throw new InvalidOperationException(Resources.CommandParametersAreNotSet);
+
+				var json = await File.ReadAllTextAsync(serverConfigPath, cancellationToken);
+				var serverConfig = JsonSerializer.Deserialize<ServerConfig>(json)
+					?? throw new InvalidOperationException("Файл с настройками сервера имеет неверный формат.");
+
+				if (string.IsNullOrEmpty(serverConfig.Repository.Location))
+					throw new InvalidOperationException("Расположение хранилища не задано в настройках сервера.");
+
+				location = serverConfig.Repository.Location;
+			}
+			// Checked after the location is resolved, so a missing location is reported first.
+			if (string.IsNullOrEmpty(filePath))
+				throw new InvalidOperationException("Путь до файла не задан.");
+
+			var repositoryLocation = new RepositoryLocation(location);
+			var exportLocation = new RepositoryLocation($"file://{filePath}");
+
+			RepositoriesManager.ExportRepository(repositoryLocation, exportLocation, _ProgressLogger);
+
+			_Logger.Information(Resources.DatabaseHasBeenExported);
+			return 0;
+		}
+		catch (Exception ex)
+		{
+			// Every failure is logged and turned into exit code 1 rather than propagated.
+			_Logger.Error(ex, Resources.FailedToExportDatabse);
+			return 1;
+		}
+	}
+}
