@@ -8,7 +8,7 @@ using Welletec.Calculations.UI;
 
 namespace Welletec.Calculations.Editor;
 
-internal class MainWindow : CustomWindow
+internal partial class MainWindow : CustomWindow
 {
     public MainWindow()
     {
@@ -37,16 +37,5 @@ internal class MainWindow : CustomWindow
     {
         MaintenanceDialog diag = new();
         await diag.ShowDialog<bool>(Application.Current.GetActiveWindow());
-    }
-
-    /// <summary>
-    /// With false, the markup is not loaded and the window stays empty.
-    /// </summary>
-    public void InitializeComponent(bool loadXaml = true)
-    {
-        if (loadXaml)
-        {
-            AvaloniaXamlLoader.Load(this);
-        }
     }
 }

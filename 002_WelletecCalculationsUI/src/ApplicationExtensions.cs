@@ -16,7 +16,7 @@ namespace Welletec.Calculations.UI
         /// Initiates an application shutdown.
         /// </summary>
         /// <param name="app">The instance of the application.</param>
-        public static void Shutdown(this Avalonia.Application app)
+        public static void Shutdown(this global::Avalonia.Application app)
         {
             // A null application is ignored rather than rejected, so shutdown can be requested
             // before the application exists.
@@ -26,10 +26,10 @@ namespace Welletec.Calculations.UI
             // Lifetimes of other kinds are left untouched, so on them this call does nothing.
             switch (app.ApplicationLifetime)
                 {
-                case Avalonia.Controls.ApplicationLifetimes.IClassicDesktopStyleApplicationLifetime desktopLifetime:
+                case global::Avalonia.Controls.ApplicationLifetimes.IClassicDesktopStyleApplicationLifetime desktopLifetime:
                     desktopLifetime.Shutdown();
                     break;
-                case Avalonia.Controls.ApplicationLifetimes.ISingleViewApplicationLifetime singleViewLifetime:
+                case global::Avalonia.Controls.ApplicationLifetimes.ISingleViewApplicationLifetime singleViewLifetime:
                     // A single-view lifetime has no shutdown call here; clearing the main view is
                     // the only step this method takes for it.
                     singleViewLifetime.MainView = null;
@@ -43,7 +43,7 @@ namespace Welletec.Calculations.UI
         /// <param name="app">The instance of the application.</param>
         /// <returns>The execution context of the application.</returns>
         /// <exception cref="Exception">The execution context is not found.</exception>
-        public static ExecutionContext GetExecutionContext(this Avalonia.Application app)
+        public static ExecutionContext GetExecutionContext(this global::Avalonia.Application app)
         {
             if (app is null)
                 throw new ArgumentNullException(nameof(app));
@@ -61,7 +61,7 @@ namespace Welletec.Calculations.UI
         /// </summary>
         /// <param name="app">The instance of the application.</param>
         /// <param name="executionContext">The execution context of the application.</param>
-        public static void SetExecutionContext(this Avalonia.Application app, ExecutionContext executionContext)
+        public static void SetExecutionContext(this global::Avalonia.Application app, ExecutionContext executionContext)
         {
             if (app is null)
                 throw new ArgumentNullException(nameof(app));

@@ -10,14 +10,14 @@ using Welletec.Calculations.Web;
 /// </summary>
 internal class BooleanValueRestrictions : ParameterValueRestrictions
 {
-    private AllowableValuesType _Type = AllowableValuesType.None;
+    private AllowableValuesType _Type = AllowableValuesType.Empty;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="BooleanValueRestrictions"/> class.
     /// </summary>
     public BooleanValueRestrictions()
     {
-        _Type = AllowableValuesType.None;
+        _Type = AllowableValuesType.Empty;
         Data = null;
     }
 
@@ -58,7 +58,7 @@ internal class BooleanValueRestrictions : ParameterValueRestrictions
                 case AllowableValuesType.Single:
                     Data = new ParameterSingleRestriction<bool>(this);
                     break;
-                case AllowableValuesType.Enumerable:
+                case AllowableValuesType.List:
                     Data = new ParameterBoolListRestriction(this);
                     break;
                 default:
@@ -87,7 +87,7 @@ internal class BooleanValueRestrictions : ParameterValueRestrictions
                     Value = singleData.Value.ToString()
                 });
                 break;
-            case AllowableValuesType.Enumerable:
+            case AllowableValuesType.List:
                 var enumerabeData = (ParameterBoolListRestriction)Data!;
                 result.Data.Add(new AllowableValuesItemDto
                 {
@@ -121,7 +121,7 @@ internal class BooleanValueRestrictions : ParameterValueRestrictions
 
                 Data = new ParameterSingleRestriction<bool>(valueData, this);
                 break;
-            case AllowableValuesType.Enumerable:
+            case AllowableValuesType.List:
                 ParameterBoolListRestriction enumerabeData = new(this);
                 // Both items are read only when there are exactly two. Otherwise the list keeps
                 // the defaults from its constructor.

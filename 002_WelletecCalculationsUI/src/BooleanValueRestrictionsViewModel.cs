@@ -11,9 +11,9 @@ namespace Welletec.Calculations.UI
         {
             AvailableTypes = new AllowableValuesType[]
             {
-                AllowableValuesType.AnyValue,
-                AllowableValuesType.OneValue,
-                AllowableValuesType.ListOfValues
+                AllowableValuesType.Empty,
+                AllowableValuesType.Single,
+                AllowableValuesType.List
             };
         }
 
@@ -33,11 +33,11 @@ namespace Welletec.Calculations.UI
             if (_LastDataViewModel != null) _LastDataViewModel.PropertyChanged -= OnDataViewModelPropertyChanged;
             switch (Type)
             {
-                case AllowableValuesType.ListOfValues:
+                case AllowableValuesType.List:
                     _LastDataViewModel = new BoolListRestrictionViewModel(Restrictions.Data as ParameterBoolListRestriction);
                     _LastDataViewModel.PropertyChanged += OnDataViewModelPropertyChanged;
                     return _LastDataViewModel;
-                case AllowableValuesType.OneValue:
+                case AllowableValuesType.Single:
                     _LastDataViewModel = new SingleRestrictionViewModel<bool>(Restrictions.Data as ParameterSingleRestriction<bool>);
                     _LastDataViewModel.PropertyChanged += OnDataViewModelPropertyChanged;
                     return _LastDataViewModel;
@@ -56,7 +56,7 @@ namespace Welletec.Calculations.UI
         private void OnDataViewModelPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             // Only "Item" changes from the child are passed on, as a change of RestrictionsData.
-            if (e.PropertyName == "Item") OnPropertyChanged(nameof(RestrictionsData));
+            if (e.PropertyName == "Item") OnPropertyChanged(nameof(Data));
         }
     }
 }

@@ -13,9 +13,7 @@ using Welletec.Collections;
 
 using Welletec.Calculations.Web;
 using Welletec.Calculations.Web.DataModels;
-using Welletec.Calculations.Web.IntegrationEvents;
 
-using Welletec.Calculations.UI.Extensions;
 
 using Serilog;
 

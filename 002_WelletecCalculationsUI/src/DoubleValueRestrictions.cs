@@ -14,14 +14,14 @@ using Welletec.Measurements;
 /// </summary>
 internal class DoubleValueRestrictions : ParameterValueRestrictions
 {
-    private AllowableValuesType _Type = AllowableValuesType.None;
+    private AllowableValuesType _Type = AllowableValuesType.Empty;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="DoubleValueRestrictions"/> class.
     /// </summary>
     public DoubleValueRestrictions()
     {
-        _Type = AllowableValuesType.None;
+        _Type = AllowableValuesType.Empty;
         MeasurementsUnit = null;
         Data = null;
     }
@@ -72,7 +72,7 @@ internal class DoubleValueRestrictions : ParameterValueRestrictions
                 case AllowableValuesType.Range:
                     Data = new ParameterRangeRestriction<double>(this);
                     break;
-                case AllowableValuesType.Enumerable:
+                case AllowableValuesType.List:
                     Data = new ParameterEnumerableRestriction<double>(this);
                     break;
                 default:
@@ -110,7 +110,7 @@ internal class DoubleValueRestrictions : ParameterValueRestrictions
                     Value = ConvertTo(rangeData.Max).ToString(CultureInfo.InvariantCulture)
                 });
                 break;
-            case AllowableValuesType.Enumerable:
+            case AllowableValuesType.List:
                 var enumerabeData = (ParameterEnumerableRestriction<double>)Data!;
                 result.Data.AddRange(enumerabeData.Select(item => new AllowableValuesItemDto
                 {
@@ -163,7 +163,7 @@ internal class DoubleValueRestrictions : ParameterValueRestrictions
 
                 Data = new ParameterRangeRestriction<double>(rangeData, this);
                 break;
-            case AllowableValuesType.Enumerable:
+            case AllowableValuesType.List:
                 List<double> restrictionData = [];
 
                 foreach (var item in data.Data)

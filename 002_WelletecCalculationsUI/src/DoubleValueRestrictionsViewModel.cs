@@ -8,6 +8,11 @@ namespace Welletec.Calculations.UI
     {
         private ViewModelBase? _LastDataViewModel;
 
+        public DoubleValueRestrictionsViewModel(DoubleValueRestrictions owner) : base(owner)
+        {
+            AvailableTypes = new[] { AllowableValuesType.Empty, AllowableValuesType.Single, AllowableValuesType.Range, AllowableValuesType.List };
+        }
+
         ~DoubleValueRestrictionsViewModel()
         {
             if (_LastDataViewModel is not null)
@@ -33,7 +38,7 @@ namespace Welletec.Calculations.UI
             {
                 AllowableValuesType.Single => (_LastDataViewModel = new SingleRestrictionViewModel<double>(Restrictions.Data as ParameterSingleRestriction<double>)).Do(it => it.PropertyChanged += OnDataViewModelPropertyChanged),
                 AllowableValuesType.Range => (_LastDataViewModel = new RangeRestrictionViewModel<double>(Restrictions.Data as ParameterRangeRestriction<double>)).Do(it => it.PropertyChanged += OnDataViewModelPropertyChanged),
-                AllowableValuesType.Enumerable => (_LastDataViewModel = new EnumerableRestrictionViewModel<double>(Restrictions.Data as ParameterEnumerableRestriction<double>)).Do(it => it.PropertyChanged += OnDataViewModelPropertyChanged),
+                AllowableValuesType.List => (_LastDataViewModel = new EnumerableRestrictionViewModel<double>(Restrictions.Data as ParameterEnumerableRestriction<double>)).Do(it => it.PropertyChanged += OnDataViewModelPropertyChanged),
                 _ => null,
             };
         }
@@ -45,7 +50,7 @@ namespace Welletec.Calculations.UI
         private void OnDataViewModelPropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             if (e.PropertyName == "Min" || e.PropertyName == "Max" || e.PropertyName == "Item")
-                OnPropertyChanged(nameof(RestrictionsData));
+                OnPropertyChanged(nameof(Data));
         }
     }
 }

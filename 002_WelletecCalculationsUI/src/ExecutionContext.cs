@@ -97,7 +97,7 @@ namespace Welletec.Calculations.UI
             // This client is not disposed here; the authentication manager keeps using it for the
             // whole session.
             var authenticationManager = new AuthenticationManager(commonServerHttpClient, null);
-            if(await new AuthenticationDialog(authenticationManager).ShowDialog<bool>(App.Current.GetMainWindow()) == false)
+            if(await new AuthenticationDialog(authenticationManager).ShowDialog<bool>(Application.Current.GetMainWindow()) == false)
             {
                 throw new AuthenticationCancelledException();
             }

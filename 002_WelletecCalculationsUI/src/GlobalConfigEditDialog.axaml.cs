@@ -95,13 +95,13 @@ public partial class GlobalConfigEditDialog : CustomDialog
 
             _RootGrid.Bind(global::Avalonia.Visual.IsVisibleProperty, binding);
 
-            await _GlobalConfigViewModel.InitializeAsync();           
+            await _GlobalConfigViewModel.InitializeAsync(CancellationToken.None);           
         }
         catch (Exception exception)
         {
             _Logger.Error(exception, "Не удалось получить глобальные настройки.");
 
-            await MessageDialog.ShowException(global::Avalonia.Application.Current.GetActiveWindow(), Resources.CalculationsEditor, exception);
+            await MessageDialog.ShowException(global::Avalonia.Application.Current.GetActiveWindow(), UI.Resources.CalculationsEditor, exception);
         }
     }
 
@@ -141,7 +141,7 @@ public partial class GlobalConfigEditDialog : CustomDialog
             // After reporting, an empty list lets the dialog still open with the saved settings.
             _Logger.Error(exception, "Не удалось получить список хранилищ ПОЛИНОМ:MDM.");
 
-            await MessageDialog.ShowException(global::Avalonia.Application.Current.GetActiveWindow(), Resources.CalculationsEditor, exception);
+            await MessageDialog.ShowException(global::Avalonia.Application.Current.GetActiveWindow(), UI.Resources.CalculationsEditor, exception);
         }
 
         return [];

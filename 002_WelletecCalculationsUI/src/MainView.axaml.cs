@@ -27,26 +27,26 @@ public partial class MainView : StatefulView
 
         try
         {
-            _ExecutionContext = await ExecutionContext.CreateAsync();
+            _ExecutionContext = await ExecutionContext.CreateAsync(CancellationToken.None);
 
-            App.Current.SetExecutionContext(_ExecutionContext);
+            Application.Current.SetExecutionContext(_ExecutionContext);
 
             State = StatefulViewState.Normal;
             StateDescription = string.Empty;
         }
         catch (SecondAppInstanceException)
         {
-            App.Current.Shutdown();
+            Application.Current.Shutdown();
         }
         catch (AuthenticationCancelledException)
         {
-            App.Current.Shutdown();
+            Application.Current.Shutdown();
         }
         catch (AccessDeniedException ex)
         {
             // Awaiting the dialog lets the user read the denial before the app closes.
-            await MessageDialog.ShowException(App.Current.GetActiveWindow(), Resources.CalculationsEditor, ex);
-            App.Current.Shutdown();
+            await MessageDialog.ShowException(Application.Current.GetActiveWindow(), UI.Resources.CalculationsEditor, ex);
+            Application.Current.Shutdown();
         }
         catch (Exception ex)
         {

@@ -9,7 +9,7 @@ using Serilog;
 
 namespace Welletec.Calculations.UI
 {
-    public class MaintenanceDialog : CustomDialog
+    public partial class MaintenanceDialog : CustomDialog
     {
         private readonly ILogger _Logger;
         private readonly MaintenanceViewModel _ViewModel;
@@ -27,7 +27,7 @@ namespace Welletec.Calculations.UI
         protected override void OnClosing(WindowClosingEventArgs e)
         {
             // Closing is refused while any operation is in the Run state.
-            if (_ViewModel.Operations.Any(item => item.State == OperationState.Run))
+            if (_ViewModel.Operations.Any(item => item.State == OperationState.InProgress))
             {
                 e.Cancel = true;
                 return;
@@ -57,13 +57,5 @@ namespace Welletec.Calculations.UI
         }
 
         #endregion Создание
-
-        public void InitializeComponent(bool loadXaml = true)
-        {
-            if (loadXaml)
-            {
-                AvaloniaXamlLoader.Load(this);
-            }
-        }
     }
 }

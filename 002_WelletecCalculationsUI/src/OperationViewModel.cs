@@ -35,7 +35,7 @@ internal class OperationViewModel : ViewModelBase
         // UpdateCommands at its end so the button state is re-evaluated.
         StartCommand = CreateCommand(
             async _ => await RunOperation(),
-            _ => _DataSource.State != OperationState.Running
+            _ => _DataSource.State != OperationState.InProgress
         );
     }
 
@@ -53,7 +53,7 @@ internal class OperationViewModel : ViewModelBase
     {
         // Guards against a second start, since a command may run even if its can-execute state is
         // stale.
-        if (_DataSource.State == OperationState.Running)
+        if (_DataSource.State == OperationState.InProgress)
         {
             return;
         }
@@ -61,7 +61,7 @@ internal class OperationViewModel : ViewModelBase
         await _MaintenanceClient.StartOperationAsync(_DataSource.Id);
         // State is set locally right after the start call so the command disables without waiting
         // for the first poll.
-        _DataSource.State = OperationState.Running;
+        _DataSource.State = OperationState.InProgress;
         OnPropertyChanged(nameof(State));
         UpdateCommands();
         StartRefreshLoop();
@@ -95,8 +95,7 @@ internal class OperationViewModel : ViewModelBase
         {
             using var timer = new PeriodicTimer(_RefreshInterval);
 
-            // Ends only through cancellation or a disposed timer; otherwise it keeps polling even
-            // after the operation finishes.
+            // Ends through cancellation, a disposed timer or the operation leaving InProgress.
             while (!cancellationToken.IsCancellationRequested)
             {
                 try
@@ -113,6 +112,7 @@ internal class OperationViewModel : ViewModelBase
                     // Posting marshals the update to the UI thread, because this loop runs on a
                     // pool thread.
                     global::Avalonia.Threading.Dispatcher.UIThread.Post(() => Update(operation));
+                    if (operation.State != OperationState.InProgress) break;
                 }
                 catch (OperationCanceledException) when (cancellationToken.IsCancellationRequested)
                 {

@@ -99,7 +99,7 @@ internal partial class ParameterEditDialog : CustomDialog
 
 		try
 		{
-			await _ParameterViewModel.InitializeAsync();
+			await _ParameterViewModel.InitializeAsync(default);
 		}
 		catch (Exception ex)
 		{

@@ -35,7 +35,7 @@ namespace Welletec.Calculations.UI
             {
                 key = "table";
             }
-            else if (viewModel.Type == Welletec.Calculations.Web.ValueSourceType.Calculation)
+            else if (viewModel.Type == Welletec.Calculations.Web.ValueSourceType.Expression)
             {
                 key = "calculation";
             }

@@ -6,7 +6,7 @@ using Welletec.Calculations.Web;
 using Welletec.Calculations.Web.DataModels;
 using Welletec.Collections;
 using Serilog;
-using StringValueRestrictionsViewModel = Welletec.Calculations.UI.DataValueRestriction.StringValueRestrictionsViewModel;
+using StringValueRestrictionsViewModel = Welletec.Calculations.UI.StringValueRestrictionsViewModel;
 
 namespace Welletec.Calculations.UI;
 
@@ -33,8 +33,8 @@ internal class ParameterViewModel : StatefulViewModelBase
     /// Получает список типов источников значения параметра, которые можно использовать в рамках текущей версии ПО.
     /// </summary>
     public List<ValueSourceType> AllowedValueSourceType { get; } = Enum.GetValues<ValueSourceType>()
-         .Where(vsType => vsType != ValueSourceType.Undefined
-                       && vsType != ValueSourceType.External)
+         .Where(vsType => vsType != ValueSourceType.Calculation
+                       && vsType != ValueSourceType.CalculationsSet)
          .ToList();
 
     public ParameterViewModel(ParameterDto dataSource, List<ParameterDto> existingParameters, ExecutionContext executionContext)
@@ -143,13 +143,13 @@ internal class ParameterViewModel : StatefulViewModelBase
                 case ValueSourceType.User:
                     DataSource.ValueSource = new UserValueSourceDto();
                     break;
-                case ValueSourceType.Tabular:
+                case ValueSourceType.Table:
                     DataSource.ValueSource = new TableValueSourceDto();
                     // A tabular source forces the String value type, matching CanChangeValueType.
                     DataSource.ValueType = ParameterValueType.String;
                     OnPropertyChanged(nameof(ValueType));
                     break;
-                case ValueSourceType.Input:
+                case ValueSourceType.Expression:
                     DataSource.ValueSource = new ExpressionValueSourceDto();
                     break;
             }
@@ -193,7 +193,7 @@ internal class ParameterViewModel : StatefulViewModelBase
     /// У параметров-элементов таблиц всегда <see cref="ParameterValueType.String"/>, потому
     /// что пока мы не можем задать элементам таблиц тип <see cref="ParameterValueType.Double"/>.
     /// </summary>
-    public bool CanChangeValueType => DataSource.ValueSource.Type != ValueSourceType.Tabular;
+    public bool CanChangeValueType => DataSource.ValueSource.Type != ValueSourceType.Table;
 
     public SortedObservableCollection<TableListItemViewModel> Tables { get; }
 
@@ -213,7 +213,7 @@ internal class ParameterViewModel : StatefulViewModelBase
             // active; with no restrictions the stored list is emptied.
             if (ValueSource is UserParameterValueSourceViewModel userVS)
             {
-                if (userVS.Restrictions is DataValueRestriction.DoubleValueRestrictionsViewModel doubleRestrictions
+                if (userVS.Restrictions is DoubleValueRestrictionsViewModel doubleRestrictions
                     && doubleRestrictions.Restrictions != null)
                 {
                     (DataSource.ValueSource as UserValueSourceDto)!.AllowableValues = doubleRestrictions.Restrictions.ToDataModel().Data;
@@ -223,7 +223,7 @@ internal class ParameterViewModel : StatefulViewModelBase
                 {
                     (DataSource.ValueSource as UserValueSourceDto)!.AllowableValues = stringRestrictions.Restrictions.ToDataModel().Data;
                 }
-                else if (userVS.Restrictions is DataValueRestriction.BooleanValueRestrictionsViewModel booleanRestrictions
+                else if (userVS.Restrictions is BooleanValueRestrictionsViewModel booleanRestrictions
                          && booleanRestrictions.Restrictions != null)
                 {
                     (DataSource.ValueSource as UserValueSourceDto)!.AllowableValues = booleanRestrictions.Restrictions.ToDataModel().Data;

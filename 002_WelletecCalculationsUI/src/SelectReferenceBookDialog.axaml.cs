@@ -89,10 +89,10 @@ internal partial class SelectReferenceBookDialog : CustomDialog
       _ReferenceBookListViewModel = new ReferenceBookListViewModel(context);
       DataContext = _ReferenceBookListViewModel;
       // The list border shows only when State is Normal, so it stays hidden while loading.
-      _RootBorder.Bind(IsVisibleProperty, new Binding(nameof(ReferenceBookListViewModel.State)) { Converter = new EnumToBoolConverter(), ConverterParameter = nameof(ReferenceBookListViewModelState.Normal) });
+      _RootBorder.Bind(IsVisibleProperty, new Binding(nameof(ReferenceBookListViewModel.State)) { Converter = new EnumToBoolConverter(), ConverterParameter = nameof(ViewModelState.Normal) });
       try
       {
-         await _ReferenceBookListViewModel.InitializeAsync();
+         await _ReferenceBookListViewModel.InitializeAsync(CancellationToken.None);
       }
       catch(Exception ex)
       {

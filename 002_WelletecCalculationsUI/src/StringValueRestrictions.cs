@@ -28,10 +28,10 @@ internal class StringValueRestrictions : ParameterValueRestrictions
 
             switch (_Type)
             {
-                case AllowableValuesType.SingleValue:
+                case AllowableValuesType.Single:
                     Data = new ParameterSingleRestriction<string>(this);
                     break;
-                case AllowableValuesType.ValueList:
+                case AllowableValuesType.List:
                     Data = new ParameterEnumerableRestriction<string>(this);
                     break;
                 // Types other than single value and value list carry no data.
@@ -52,13 +52,13 @@ internal class StringValueRestrictions : ParameterValueRestrictions
         switch (_Type)
         {
             // Relies on Data matching _Type, which the Type setter and Update maintain together.
-            case AllowableValuesType.SingleValue:
+            case AllowableValuesType.Single:
 
                 var data = (ParameterSingleRestriction<string>)Data!;
                 result.Data.Add(new AllowableValuesItemDto { Value = data.Value, });
                 break;
 
-            case AllowableValuesType.ValueList:
+            case AllowableValuesType.List:
                 var values = (ParameterEnumerableRestriction<string>)Data!;
                 result.Data.AddRange(values.Select(item => new AllowableValuesItemDto { Value = item, }));
                 break;
@@ -71,14 +71,14 @@ internal class StringValueRestrictions : ParameterValueRestrictions
     {
         switch (_Type)
         {
-            case AllowableValuesType.SingleValue:
+            case AllowableValuesType.Single:
                 // A single-value restriction takes the stored value only when exactly one item
                 // exists; zero or several items give an empty string.
                 var initialValue = data.Data.Count == 1 ? data.Data[0].Value : string.Empty;
                 Data = new ParameterSingleRestriction<string>(initialValue, this);
                 break;
 
-            case AllowableValuesType.ValueList:
+            case AllowableValuesType.List:
                 var initialValues = new List<string>();
                 // Values are copied into a new list, so editing the restriction does not change
                 // the incoming data list.

@@ -16,9 +16,9 @@ internal class StringValueRestrictionsViewModel : ValueRestrictionsViewModel<Str
         // Strings offer only no restriction, a single value or a list.
         AvailableTypes = new[]
         {
-            AllowableValuesType.None,
+            AllowableValuesType.Empty,
             AllowableValuesType.Single,                    
-            AllowableValuesType.Enumerable,           
+            AllowableValuesType.List,           
         };       		
     }
 
@@ -48,7 +48,7 @@ internal class StringValueRestrictionsViewModel : ValueRestrictionsViewModel<Str
                 // into the constructor as is.
                 _LastDataViewModel = new SingleRestrictionViewModel<String>(Restrictions.Data as ParameterSingleRestriction<String>);
                 break;
-            case AllowableValuesType.Enumerable:
+            case AllowableValuesType.List:
                 _LastDataViewModel = new EnumerableRestrictionViewModel<String>(Restrictions.Data as ParameterEnumerableRestriction<String>);
                 break;
             default:
@@ -70,7 +70,7 @@ internal class StringValueRestrictionsViewModel : ValueRestrictionsViewModel<Str
         // Only changes to Item are forwarded, as a change to the whole RestrictionsData.
         if(e.PropertyName == "Item")
         {
-            OnPropertyChanged(nameof(RestrictionsData));
+            OnPropertyChanged(nameof(Data));
         }
     }
 }

@@ -108,7 +108,7 @@ internal class TableContentEditorViewModel : StatefulViewModelBase
     public DataTableCell? SelectedCell
     {
         get { return _SelectedCell; }
-        private set
+        set
         {
             // ChangeTable sets this to null while an edit runs, which disables every command until
             // a new cell is selected.

@@ -4,7 +4,6 @@ using Welletec.Avalonia.Dialogs;
 using Welletec.Avalonia.Extensions;
 using Welletec.Calculations.UI.DataModels;
 using Welletec.Calculations.Web;
-using Welletec.Calculations.Web.Commands;
 using Welletec.Calculations.Web.DataModels;
 using Welletec.Measurements;
 using Welletec.Measurements.AUI;

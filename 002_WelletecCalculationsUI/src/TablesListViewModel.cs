@@ -152,7 +152,7 @@ internal class TablesListViewModel : StatefulViewModelBase
         var data = new DataTable();
         dlg.Table = new TableDto
         {
-            Content = DataTableReaderWriter.Write(data)
+            Content = (string)DataTableReaderWriter.Write(data)
         };
 
         if (!await dlg.ShowDialog<bool>(Application.Current.GetActiveWindow()))

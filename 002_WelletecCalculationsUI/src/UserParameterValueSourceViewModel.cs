@@ -28,68 +28,24 @@ class UserParameterValueSourceViewModel : ParameterValueSourceViewModel
             {
                 ParameterValueType.Double, new AllowableValuesType[]
                 {
-                    AllowableValuesType.NoValues,
+                    AllowableValuesType.Empty,
                     AllowableValuesType.Range,
-                    AllowableValuesType.Enumeration
-                }
-            },
-            {
-                ParameterValueType.DoubleArray, new AllowableValuesType[]
-                {
-                    AllowableValuesType.NoValues
-                }
-            },
-            {
-                ParameterValueType.DoubleTable, new AllowableValuesType[]
-                {
-                    AllowableValuesType.NoValues
-                }
-            },
-            {
-                ParameterValueType.Integer, new AllowableValuesType[]
-                {
-                    AllowableValuesType.NoValues,
-                    AllowableValuesType.Range,
-                    AllowableValuesType.Enumeration
+                    AllowableValuesType.List
                 }
             },
             {
                 ParameterValueType.String, new AllowableValuesType[]
                 {
-                    AllowableValuesType.NoValues,
-                    AllowableValuesType.Enumeration
+                    AllowableValuesType.Empty,
+                    AllowableValuesType.List
                 }
             },
             {
                 ParameterValueType.Boolean, new AllowableValuesType[]
                 {
-                    AllowableValuesType.NoValues
+                    AllowableValuesType.Empty
                 }
             },
-            {
-                ParameterValueType.ThermoformPlanGeometry, new AllowableValuesType[]
-                {
-                    AllowableValuesType.NoValues
-                }
-            },
-            {
-                ParameterValueType.ThermoformPlanGeometryArray, new AllowableValuesType[]
-                {
-                    AllowableValuesType.NoValues
-                }
-            },
-            {
-                ParameterValueType.ProfilingPlanGeometry, new AllowableValuesType[]
-                {
-                    AllowableValuesType.NoValues
-                }
-            },
-            {
-                ParameterValueType.ProfilingPlanGeometryArray, new AllowableValuesType[]
-                {
-                    AllowableValuesType.NoValues
-                }
-            }
         };
 
     /// <summary>
@@ -252,9 +208,9 @@ class UserParameterValueSourceViewModel : ParameterValueSourceViewModel
     /// </summary>
     private ViewModelBase? CreateRestrictionsViewModel()
     {
-        // NoValues means there is no restriction editor. The same holds for DTOs of any other
+        // Empty means there is no restriction editor. The same holds for DTOs of any other
         // type.
-        if (AllowableValuesType == AllowableValuesType.NoValues
+        if (AllowableValuesType == AllowableValuesType.Empty
             || (DataSource as UserValueSourceDto) is not { } dataSource) return null;
 
         if (Owner.ValueType == ParameterValueType.Double)
@@ -289,8 +245,7 @@ class UserParameterValueSourceViewModel : ParameterValueSourceViewModel
             return new BooleanValueRestrictionsViewModel(new BooleanValueRestrictions(valueRestriction));
         }
 
-        // Integer and the other value types get no editor, even though the table allows Range and
-        // Enumeration for Integer.
+        // Any other value type gets no editor.
         return null;
     }
     #endregion

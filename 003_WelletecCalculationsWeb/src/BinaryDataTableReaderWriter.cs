@@ -120,7 +120,7 @@ internal class BinaryDataTableReaderWriter(Stream stream) : IDataTableReaderWrit
 		result.Name = br.ReadString();
 		result.Background = br.ReadString();
 		result.Foreground = br.ReadString();
-		result.FontSize = br.ReadInt32();
+		result.FontSize = br.ReadDouble();
 		result.FontWeight = br.ReadString();
 		result.FontStyle = br.ReadString();
 

@@ -157,8 +157,8 @@ namespace Welletec.Calculations.Web
 		public DataTableCellStyleDto ToDto() => new()
 		{
 			Name = this._Name,
-			Background = this._Background != Color.Transparent ? $"#{this._Background.R:X2}{this._Background.G:X2}{this._Background.B:X2}{this._Background.A:X2}" : string.Empty,
-			Foreground = this._Foreground != Color.Black ? $"#{this._Foreground.R:X2}{this._Foreground.G:X2}{this._Foreground.B:X2}{this._Foreground.A:X2}" : string.Empty,
+			Background = this._Background != Color.Transparent ? $"#{this._Background.A:X2}{this._Background.R:X2}{this._Background.G:X2}{this._Background.B:X2}" : string.Empty,
+			Foreground = this._Foreground != Color.Black ? $"#{this._Foreground.A:X2}{this._Foreground.R:X2}{this._Foreground.G:X2}{this._Foreground.B:X2}" : string.Empty,
 			FontSize = this._FontSize,
 			FontWeight = this._FontWeight,
 			FontStyle = this._FontStyle,

@@ -26,6 +26,8 @@ namespace Welletec.Calculations.Web
 
 		#endregion
 
+		private int _Width;
+
 		/// <summary>Номер столбца таблицы c 0.</summary>
 		public int Index => this.Table?.Columns.IndexOf( this ) ?? -1;
 		/// <summary>Таблица, для которой создается столбец.</summary>

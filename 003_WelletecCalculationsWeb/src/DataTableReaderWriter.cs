@@ -73,16 +73,19 @@ namespace Welletec.Calculations.Web
 						return stream.ToArray();
 					}
 				case SerializationFormat.Xml:
-					// XML output is written under a root element named "table".
+				case SerializationFormat.XmlCompact:
+					// XML output is written under a root element named "table"; XmlCompact without indentation.
 					var doc = new XDocument( new XElement( "table" ) );
 					var xrw = new XmlDataTableReaderWriter( doc );
 					xrw.Write( data );
-					return doc.ToString();
+					return doc.ToString( format == SerializationFormat.Xml ? SaveOptions.None : SaveOptions.DisableFormatting );
 				case SerializationFormat.Json:
+				case SerializationFormat.Bson:
+					// Bson is kept as text too (compact JSON), so Read(string) reads it back.
 					var json = new JsonObject();
 					var jrw = new JsonDataTableReaderWriter( json );
 					jrw.Write( data );
-					return json.ToString();
+					return format == SerializationFormat.Json ? json.ToString() : json.ToJsonString();
 				default:
 					throw new ArgumentOutOfRangeException( nameof( format ), format, "Формат не поддерживается." );
 			}

@@ -92,7 +92,7 @@ internal class JsonDataTableReaderWriter(JsonObject document) : IDataTableReader
 		node = data["fontSize"]?.AsValue();
 		if (node is not null)
 		{
-			result.FontSize = node.GetValue<int>();
+			result.FontSize = node.GetValue<double>();
 		}
 
 		node = data["fontWeight"]?.AsValue();

@@ -302,6 +302,15 @@ namespace Welletec.Calculations.Web {
             }
         }
         
+        /// <summary>
+        ///   Looks up a localized string similar to Data has errors..
+        /// </summary>
+        public static string DataHasErrors {
+            get {
+                return GetString("DataHasErrors", string.Empty);
+            }
+        }
+
         private static string GetString(string resourceKey, string defaultValue = null) => ResourceManager.GetString(resourceKey, Culture) ?? defaultValue;
     }
 }

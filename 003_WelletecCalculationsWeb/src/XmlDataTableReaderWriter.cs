@@ -122,7 +122,7 @@ namespace Welletec.Calculations.Web
 
             element = data.Element("fontsize");
             if (element != null)
-                style.FontSize = int.Parse(element.Value, NumberFormatInfo.InvariantInfo);
+                style.FontSize = double.Parse(element.Value, NumberFormatInfo.InvariantInfo);
             element = data.Element("fontweight");
             if (element != null)
                 style.FontWeight = element.Value;

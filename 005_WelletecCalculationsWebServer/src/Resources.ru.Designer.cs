@@ -240,8 +240,13 @@ namespace Welletec.Calculations.Web.Server
         public static string PolynomServerAddressNotFound => GetString("PolynomServerAddressNotFound", string.Empty);
 
         /// <summary>
-        ///   Ищет локализованную строку, похожую на Обновить с результатов справочника.
+        ///   Ищет локализованную строку, похожую на Обновление из справочника: параметров {0}, обновлено {1}, не найдено в справочнике {2}.
         /// </summary>
         public static string UpdateParamatersFromGuideResults => GetString("UpdateParamatersFromGuideResults", string.Empty);
+
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Данные не соответствуют требованиям..
+        /// </summary>
+        public static string DataDoesNotMeetTheRequirements => GetString("DataDoesNotMeetTheRequirements", string.Empty);
     }
 }

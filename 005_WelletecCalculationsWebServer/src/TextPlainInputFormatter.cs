@@ -1,0 +1,30 @@
+using System.Text;
+using Microsoft.AspNetCore.Mvc.Formatters;
+
+namespace Welletec.Calculations.Web.Server;
+
+/// <summary>
+/// Читает тело запроса text/plain как строку или идентификатор <see cref="Guid"/>.
+/// </summary>
+internal class TextPlainInputFormatter : TextInputFormatter
+{
+	public TextPlainInputFormatter()
+	{
+		SupportedMediaTypes.Add("text/plain");
+		SupportedEncodings.Add(Encoding.UTF8);
+		SupportedEncodings.Add(Encoding.Unicode);
+	}
+
+	protected override bool CanReadType(Type type) => type == typeof(string) || type == typeof(Guid);
+
+	public override async Task<InputFormatterResult> ReadRequestBodyAsync(InputFormatterContext context, Encoding encoding)
+	{
+		using var reader = new StreamReader(context.HttpContext.Request.Body, encoding);
+		string text = await reader.ReadToEndAsync();
+
+		if (context.ModelType == typeof(string))
+			return await InputFormatterResult.SuccessAsync(text);
+
+		return Guid.TryParse(text.Trim(), out var id) ? await InputFormatterResult.SuccessAsync(id) : await InputFormatterResult.FailureAsync();
+	}
+}
