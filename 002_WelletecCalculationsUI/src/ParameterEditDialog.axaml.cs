@@ -105,7 +105,7 @@ internal partial class ParameterEditDialog : CustomDialog
 		{
 			// An exception escaping an async void handler has no caller to catch it, so it is
 			// shown here.
-			await MessageDialog.ShowException(this.GetActiveWindow(), Resources.CalculationsEditor, ex);
+			await MessageDialog.ShowException(this.GetActiveWindow(), UI.Resources.CalculationsEditor, ex);
 		}
 	}
 }

@@ -38,7 +38,7 @@ internal class RootController : ControllerBase
 
 		// The data store version is read only while the server is running; otherwise it stays
 		// unset.
-		if (_ServerManager.ServerState == ServerState.Running)
+		if (_ServerManager.ServerState == ServerState.Normal)
 		{
 			try
 			{

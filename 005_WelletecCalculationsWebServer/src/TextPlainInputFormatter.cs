@@ -28,3 +28,20 @@ internal class TextPlainInputFormatter : TextInputFormatter
 		return Guid.TryParse(text.Trim(), out var id) ? await InputFormatterResult.SuccessAsync(id) : await InputFormatterResult.FailureAsync();
 	}
 }
+
+/// <summary>
+/// Пишет ответ text/plain из значения, отличного от строки (например, числа), его текстом.
+/// </summary>
+internal class TextPlainOutputFormatter : TextOutputFormatter
+{
+	public TextPlainOutputFormatter()
+	{
+		SupportedMediaTypes.Add("text/plain");
+		SupportedEncodings.Add(Encoding.UTF8);
+	}
+
+	protected override bool CanWriteType(Type? type) => type != null && type != typeof(string);
+
+	public override Task WriteResponseBodyAsync(OutputFormatterWriteContext context, Encoding selectedEncoding) =>
+		context.HttpContext.Response.WriteAsync(Convert.ToString(context.Object, System.Globalization.CultureInfo.InvariantCulture) ?? string.Empty, selectedEncoding);
+}

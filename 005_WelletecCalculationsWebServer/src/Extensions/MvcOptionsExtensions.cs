@@ -8,12 +8,13 @@ namespace Welletec.Calculations.Web.Server.Extensions;
 internal static class MvcOptionsExtensions
 {
 	/// <summary>
-	/// Adds the text/plain formatter and the Guid binders. The query binder goes before the catch-all Guid binder, as their
+	/// Adds the text/plain formatters and the Guid binders. The query binder goes before the catch-all Guid binder, as their
 	/// comments require; both go after the body binder, so that a [FromBody] Guid is still read from the body.
 	/// </summary>
 	public static MvcOptions AddServerBinding(this MvcOptions options)
 	{
 		options.InputFormatters.Add(new TextPlainInputFormatter());
+		options.OutputFormatters.Add(new TextPlainOutputFormatter());
 
 		int index = options.ModelBinderProviders.IndexOf(options.ModelBinderProviders.OfType<BodyModelBinderProvider>().First()) + 1;
 		options.ModelBinderProviders.Insert(index, new GuidFromQueryModelBinderProvider());

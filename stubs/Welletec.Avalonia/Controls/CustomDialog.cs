@@ -3,6 +3,7 @@
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.Primitives;
+using Avalonia.Data;
 using Avalonia.Interactivity;
 using Avalonia.LogicalTree;
 
@@ -97,7 +98,7 @@ public class CustomDialog : CustomWindow
 			if (!GetValueRequired(control) || !control.IsEffectivelyVisible || !control.IsEffectivelyEnabled || !IsEmpty(control))
 				continue;
 
-			DataValidationErrors.SetError(control, new ValueRequiredException());
+			DataValidationErrors.SetError(control, new DataValidationException(ValueRequiredError.Instance));
 			if (isValid)
 				control.Focus();
 			isValid = false;
@@ -116,10 +117,15 @@ public class CustomDialog : CustomWindow
 	private static void OnRequiredControlPropertyChanged(object? sender, AvaloniaPropertyChangedEventArgs e)
 	{
 		if (sender is Control control && (e.Property == TextBox.TextProperty || e.Property == SelectingItemsControl.SelectedItemProperty) &&
-			!IsEmpty(control) && DataValidationErrors.GetErrors(control)?.OfType<object>().All(error => error is ValueRequiredException) == true)
+			!IsEmpty(control) && DataValidationErrors.GetErrors(control)?.OfType<object>().All(error => error == ValueRequiredError.Instance) == true)
 			DataValidationErrors.ClearErrors(control);
 	}
 
 	/// <summary>Ошибка незаполненного обязательного поля.</summary>
-	private sealed class ValueRequiredException() : Exception(global::Welletec.Resources.ValueRequired);
+	private sealed class ValueRequiredError
+	{
+		public static readonly ValueRequiredError Instance = new();
+
+		public override string ToString() => global::Welletec.Resources.ValueRequired;
+	}
 }

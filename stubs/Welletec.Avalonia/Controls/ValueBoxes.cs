@@ -11,9 +11,11 @@ namespace Welletec.Avalonia.Controls;
 public abstract class ValueBox<T> : TextBox where T : struct
 {
 	public static readonly StyledProperty<T> ValueProperty =
-		AvaloniaProperty.Register<ValueBox<T>, T>(nameof(Value), defaultBindingMode: BindingMode.TwoWay);
+		AvaloniaProperty.Register<ValueBox<T>, T>(nameof(Value), defaultBindingMode: BindingMode.TwoWay, enableDataValidation: true);
 
 	private bool _IsUpdating;
+
+	private bool _HasFormatError;
 
 	protected ValueBox()
 	{
@@ -45,25 +47,40 @@ public abstract class ValueBox<T> : TextBox where T : struct
 			if (change.Property == ValueProperty)
 			{
 				if (!TryParse(Text ?? string.Empty, CultureInfo.CurrentCulture, out var current) || !current.Equals(Value))
+				{
 					Text = Format(Value);
-				DataValidationErrors.ClearErrors(this);
+					ShowFormatError(false);
+				}
 			}
 			else if (change.Property == TextProperty)
 			{
 				var text = (Text ?? string.Empty).Trim();
-				if (TryParse(text, CultureInfo.CurrentCulture, out var value) || TryParse(text, CultureInfo.InvariantCulture, out value))
-				{
-					DataValidationErrors.ClearErrors(this);
+				var isValid = TryParse(text, CultureInfo.CurrentCulture, out var value) || TryParse(text, CultureInfo.InvariantCulture, out value);
+				ShowFormatError(!isValid);
+				if (isValid)
 					Value = value;
-				}
-				else
-					DataValidationErrors.SetError(this, new FormatException(global::Welletec.Resources.ValueHasIncorrectFormat));
 			}
 		}
 		finally
 		{
 			_IsUpdating = false;
 		}
+	}
+
+	protected override void UpdateDataValidation(AvaloniaProperty property, BindingValueType state, Exception? error)
+	{
+		base.UpdateDataValidation(property, state, error);
+		if (property == ValueProperty && !_HasFormatError)
+			DataValidationErrors.SetError(this, error);
+	}
+
+	private void ShowFormatError(bool hasError)
+	{
+		if (hasError)
+			DataValidationErrors.SetError(this, new DataValidationException(global::Welletec.Resources.ValueHasIncorrectFormat));
+		else if (_HasFormatError)
+			DataValidationErrors.ClearErrors(this);
+		_HasFormatError = hasError;
 	}
 }
 

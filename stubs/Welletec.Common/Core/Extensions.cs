@@ -63,6 +63,20 @@ public static class EnumerableExtensions
 		if( index + 1 < items.Count ) return items[index + 1];
 		return index > 0 ? items[index - 1] : default;
 	}
+
+	/// <summary>Элемент списка, следующий за указанным; иначе значение по умолчанию.</summary>
+	public static T? NextOrDefault<T>( this IList<T> items, T item )
+	{
+		var index = items.IndexOf( item );
+		return index >= 0 && index + 1 < items.Count ? items[index + 1] : default;
+	}
+
+	/// <summary>Элемент списка, предшествующий указанному; иначе значение по умолчанию.</summary>
+	public static T? PreviousOrDefault<T>( this IList<T> items, T item )
+	{
+		var index = items.IndexOf( item );
+		return index > 0 ? items[index - 1] : default;
+	}
 }
 
 /// <summary>Расширения для сборок.</summary>

@@ -36,14 +36,14 @@ internal class RepositoryMaintenanceService(ILogger<RepositoryMaintenanceService
 	/// <summary> Каталог архивов </summary>
 	public static string ArchivesDirectory { get; } = Path.Combine(Globals.ProductDataDirectory.FullName, "Archives");
 
-	public List<string> GetArchives() => Directory.Exists(ArchivesDirectory)
-		? Directory.GetFiles(ArchivesDirectory).Select(Path.GetFileName).Order().ToList()!
+	public List<string> GetArchives() => System.IO.Directory.Exists(ArchivesDirectory)
+		? System.IO.Directory.GetFiles(ArchivesDirectory).Select(Path.GetFileName).Order().ToList()!
 		: [];
 
 	public string StartBackup(RepositoryLocation location)
 	{
 		var builder = DbConnectionStringBuilder.Parse(location);
-		Directory.CreateDirectory(ArchivesDirectory);
+		System.IO.Directory.CreateDirectory(ArchivesDirectory);
 		string archive = $"{builder.InitialCatalog}_{DateTime.Now:yyyyMMdd_HHmmss_fff}.json";
 
 		return Start(_Backups, archive, progress => RepositoriesManager.ExportRepository(location, ToFileLocation(archive), progress));
@@ -72,7 +72,7 @@ internal class RepositoryMaintenanceService(ILogger<RepositoryMaintenanceService
 		{
 			try
 			{
-				action(new Progress<string>(message => { lock (process.Messages) process.Messages.Add(message); }));
+				action(new MessagesProgress(process.Messages));
 				process.State = OperationState.Completed;
 			}
 			catch (Exception ex)
@@ -85,5 +85,15 @@ internal class RepositoryMaintenanceService(ILogger<RepositoryMaintenanceService
 		});
 
 		return process.Id;
+	}
+
+	/// <summary> Adds each message to the process description at once (Progress&lt;T&gt; would post it later) </summary>
+	private sealed class MessagesProgress(List<string> messages) : IProgress<string>
+	{
+		public void Report(string value)
+		{
+			lock (messages)
+				messages.Add(value);
+		}
 	}
 }

@@ -39,7 +39,7 @@ internal sealed class ParametersController(ILogger<ParametersController> logger,
             // its default form: lowercase, hyphenated, 36 characters.
             var searchTableId = $"{{\"tableId\":\"{request.UsingTableId}\"";
             var usingTableParameters = await _Repository.Parameters
-                .Where(item => item.ValueSourceType == ValueSourceType.LookUpTable && item.ValueSource.StartsWith(searchTableId))
+                .Where(item => item.ValueSourceType == ValueSourceType.Table && item.ValueSource.StartsWith(searchTableId))
                 .ToListAsync(cancellationToken);
             var resultParameters = usingTableParameters.Select(item => item.ToDto()).ToList();
             if (request.WithPaths)
@@ -106,9 +106,9 @@ internal sealed class ParametersController(ILogger<ParametersController> logger,
         if (!request.WithPaths)
         {
             int orderStep = 0;
-            // Starting at Calculated means a leading Calculated run also starts at 0 without a
+            // Starting at Calculation means a leading Calculation run also starts at 0 without a
             // reset.
-            ValueSourceType? lastValueType = ValueSourceType.Calculated;
+            ValueSourceType? lastValueType = ValueSourceType.Calculation;
             foreach (var parameter in result!)
             {
                 if (lastValueType != parameter.ValueSource.Type)
@@ -128,9 +128,9 @@ internal sealed class ParametersController(ILogger<ParametersController> logger,
     [HttpPost("get-by-id"), Produces("application/json")]
     [ProducesResponseType(200),
         ProducesResponseType(typeof(ProblemDetails), 404)]
-    public async Task<ActionResult<ParameterDto>> GetParameter([FromQuery] Guid id, [FromQuery] bool? withPath, CancellationToken cancellationToken)
+    public async Task<ActionResult<ParameterDto>> GetParameter([FromBody] IdentifiableEntityRequestDto request, [FromQuery] bool? withPath, CancellationToken cancellationToken)
     {
-        var parameter = await _Repository.Parameters.FirstOrDefaultAsync(item => item.Id == id, cancellationToken);
+        var parameter = await _Repository.Parameters.FirstOrDefaultAsync(item => item.Id == request.Id, cancellationToken);
         if (parameter == null)
             return Problem(Resources.ParameterNotFoundInDirectory, statusCode: StatusCodes.Status404NotFound);
 

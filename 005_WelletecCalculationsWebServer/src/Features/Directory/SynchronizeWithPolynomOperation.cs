@@ -108,7 +108,7 @@ namespace Welletec.Calculations.Web.Server.Features.Directory
 
                 // Получаем все параметры, слежение за значениями которых осуществляется из библиотеки параметров
                 var parameters = await context.Repository.Parameters
-                    .Where(item => item.ValueSourceType == ParameterValueSourceType.Guide)
+                    .Where(item => item.ValueSourceType == ValueSourceType.Guide)
                     .ToListAsync(cancellationToken);
 
                 // Cache of library properties by name, case-insensitive, so "Width" and "width"
@@ -179,11 +179,11 @@ namespace Welletec.Calculations.Web.Server.Features.Directory
                                 break;
                             }
                         // Any property type not listed, including types added to the library
-                        // later, becomes Undefined.
+                        // later, becomes Double, the default value type.
                         default:
                             {
                                 // не поддерживаемые типы данных значений параметров
-                                parameter.ValueType = ParameterValueType.Undefined;
+                                parameter.ValueType = ParameterValueType.Double;
                                 break;
                             }
                     }

@@ -82,7 +82,7 @@ internal sealed class TablesController : ControllerBase
         // Only parameters whose value comes from a table and whose source is set are read; each
         // source is a JSON string holding a table reference.
         List<string> sources = await _Repository.Parameters.Where(item => item.CalculationId == request.CalculationId &&
-        item.ValueSourceType == ParameterValueSourceType.Table && item.ValueSource != null).Select(item => item.ValueSource!).ToListAsync(cancellationToken);
+        item.ValueSourceType == ValueSourceType.Table && item.ValueSource != null).Select(item => item.ValueSource!).ToListAsync(cancellationToken);
 
         // The full path is assumed to run from the root down to the requested calculation, so the
         // last item is the one already queried above.
@@ -99,7 +99,7 @@ internal sealed class TablesController : ControllerBase
             {
                 Guid calculationId = parentCalculations[^1].Id;
                 List<string> sources2 = await _Repository.Parameters.Where(item => item.CalculationId == calculationId &&
-                item.ValueSourceType == ParameterValueSourceType.Table && item.ValueSource != null).Select(item => item.ValueSource!).ToListAsync(cancellationToken);
+                item.ValueSourceType == ValueSourceType.Table && item.ValueSource != null).Select(item => item.ValueSource!).ToListAsync(cancellationToken);
                 // Sources from every level go into one list; duplicates are removed later by the
                 // id set.
                 sources.AddRange(sources2);
@@ -142,7 +142,7 @@ internal sealed class TablesController : ControllerBase
     [Produces("application/json")]
     [ProducesResponseType(200)]
     [ProducesResponseType(typeof(ProblemDetails), 404)]
-    public async Task<ActionResult<ParameterDto>> GetTable(IdentifiableEntityRequestDto request, CancellationToken cancellationToken)
+    public async Task<ActionResult<TableDto>> GetTable(IdentifiableEntityRequestDto request, CancellationToken cancellationToken)
     {
         Table? table = await _Repository.Tables.FirstOrDefaultAsync(item => item.Id == request.Id, cancellationToken);
         if (table == null)
