@@ -22,13 +22,13 @@ namespace Welletec.Calculations.UI
 			if (restriction is SingleRestrictionViewModel<double>)
 				return new DoubleValueBox
 				{
-					[DoubleValueBox.ValueProperty] = new global::Avalonia.Data.Binding(nameof(SingleRestrictionViewModel<double>.Value))
+					[!DoubleValueBox.ValueProperty] = new global::Avalonia.Data.Binding(nameof(SingleRestrictionViewModel<double>.Value))
 				};
 
 			if (restriction is SingleRestrictionViewModel<string>)
 				return new TextBox
 				{
-					[TextBox.TextProperty] = new global::Avalonia.Data.Binding(nameof(SingleRestrictionViewModel<string>.Value))
+					[!TextBox.TextProperty] = new global::Avalonia.Data.Binding(nameof(SingleRestrictionViewModel<string>.Value))
 				};
 
 			// The binding name is taken from the string view model, but only the property name
@@ -36,7 +36,7 @@ namespace Welletec.Calculations.UI
 			if (restriction is SingleRestrictionViewModel<bool>)
 				return new CheckBox
 				{
-					[ToggleButton.IsCheckedProperty] = new global::Avalonia.Data.Binding(nameof(SingleRestrictionViewModel<string>.Value))
+					[!ToggleButton.IsCheckedProperty] = new global::Avalonia.Data.Binding(nameof(SingleRestrictionViewModel<string>.Value))
 				};
 
 			// Null for any other element type, including numeric types other than double.
@@ -63,7 +63,7 @@ namespace Welletec.Calculations.UI
 			// Without a column set, this box stays in column 0.
 			var box1 = new DoubleValueBox
 			{
-				[DoubleValueBox.ValueProperty] = new global::Avalonia.Data.Binding(nameof(RangeRestrictionViewModel<double>.Min))
+				[!DoubleValueBox.ValueProperty] = new global::Avalonia.Data.Binding(nameof(RangeRestrictionViewModel<double>.Min))
 			};
 
 			var tbld = new TextBlock { Text = "—", VerticalAlignment = VerticalAlignment.Center };
@@ -71,7 +71,7 @@ namespace Welletec.Calculations.UI
 
 			var box2 = new DoubleValueBox
 			{
-				[DoubleValueBox.ValueProperty] = new global::Avalonia.Data.Binding(nameof(RangeRestrictionViewModel<double>.Max)),
+				[!DoubleValueBox.ValueProperty] = new global::Avalonia.Data.Binding(nameof(RangeRestrictionViewModel<double>.Max)),
 			};
 			box2.SetValue(Grid.ColumnProperty, 2);
 

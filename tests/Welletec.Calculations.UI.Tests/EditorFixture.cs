@@ -13,6 +13,7 @@ using Avalonia.Threading;
 using Avalonia.VisualTree;
 using Microsoft.AspNetCore.Builder;
 using Npgsql;
+using Welletec.Avalonia;
 using Welletec.Avalonia.Extensions;
 using Welletec.Calculations.Web.Server.Repositories;
 using Welletec.Common.Web.Integration.AUI;
@@ -20,6 +21,7 @@ using Welletec.Data;
 using Xunit;
 
 [assembly: AvaloniaTestApplication(typeof(Welletec.Calculations.UI.Tests.EditorFixture))]
+[assembly: AvaloniaTestIsolation(AvaloniaTestIsolationLevel.PerAssembly)]
 // One server, one application and one signed-in editor serve every test: the tests do not interleave.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -46,11 +48,8 @@ public sealed class EditorFixture : IAsyncLifetime
 
 	readonly string _Directory = Directory.CreateTempSubdirectory("calc-ui-tests-").FullName;
 
-	/// <summary>The editor's own application on the headless platform, under the desktop lifetime that creates its main window.</summary>
-	public static AppBuilder BuildAvaloniaApp() => AppBuilder.Configure<Editor.App>()
-		.UseHeadless(new AvaloniaHeadlessPlatformOptions())
-		.AfterSetup(builder => builder.Instance!.ApplicationLifetime =
-			new ClassicDesktopStyleApplicationLifetime { ShutdownMode = ShutdownMode.OnExplicitShutdown });
+	/// <summary>The editor's own application on the headless platform.</summary>
+	public static AppBuilder BuildAvaloniaApp() => AppBuilder.Configure<TestApp>().UseHeadless(new AvaloniaHeadlessPlatformOptions());
 
 	public string DatabaseName { get; } = "calc_ui_test_" + Guid.NewGuid().ToString("N");
 
@@ -62,16 +61,12 @@ public sealed class EditorFixture : IAsyncLifetime
 
 	public async Task InitializeAsync()
 	{
-		var root = new DirectoryInfo(AppContext.BaseDirectory);
-		while (!File.Exists(Path.Combine(root.FullName, "Welletec.Calculations.slnx")))
-			root = root.Parent!;
-
-		var polynom = await StartAsync(PolynomServer.Program.CreateApp, Path.Combine(root.FullName, "stubs/PolynomServer/data.json"));
+		var polynom = await StartAsync(PolynomServer.Program.CreateApp, Path.Combine(AppContext.BaseDirectory, "polynom-server.json"));
 
 		// The sample users and products kit, with the addresses of this run.
 		var serverPort = GetFreePort();
 		ServerAddress = new Uri($"http://127.0.0.1:{serverPort}");
-		var data = JsonNode.Parse(File.ReadAllText(Path.Combine(root.FullName, "stubs/CommonServer/data.json")))!;
+		var data = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "common-server.json")))!;
 		foreach (var product in data["productsKits"]!.AsArray().SelectMany(kit => kit!["products"]!.AsArray()))
 			product!["webServer"]!["remoteAddress"] = Guid.Parse(product["id"]!.GetValue<string>()) == Globals.PolynomId
 				? polynom.ToString().TrimEnd('/') : ServerAddress.ToString().TrimEnd('/');
@@ -118,7 +113,7 @@ public sealed class EditorFixture : IAsyncLifetime
 	/// Shows the editor's main window, whose main view signs in on loading, and signs in as the administrator once;
 	/// returns the execution context the main view has set.
 	/// </summary>
-	public async Task<ExecutionContext> SignInAsync()
+	internal async Task<ExecutionContext> SignInAsync()
 	{
 		var window = Application.Current.GetMainWindow()!;
 		if (!window.IsVisible)
@@ -189,5 +184,17 @@ public sealed class EditorFixture : IAsyncLifetime
 		using var listener = new TcpListener(IPAddress.Loopback, 0);
 		listener.Start();
 		return ((IPEndPoint)listener.LocalEndpoint).Port;
+	}
+}
+
+/// <summary>
+/// The editor's application under the desktop lifetime, for which it creates its main window (not shown until a sign-in).
+/// </summary>
+public class TestApp : Editor.App
+{
+	public override void RegisterServices()
+	{
+		ApplicationLifetime = new ClassicDesktopStyleApplicationLifetime { ShutdownMode = ShutdownMode.OnExplicitShutdown };
+		base.RegisterServices();
 	}
 }

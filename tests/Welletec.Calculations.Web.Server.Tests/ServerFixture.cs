@@ -39,10 +39,10 @@ public sealed class ServerFixture : IAsyncLifetime
 			  {"id": "{{Guid.NewGuid()}}", "login": "other", "password": "other", "name": "o", "roles": [{"id": "{{Admin}}", "name": "a"}], "productsKitId": "{{Guid.Empty}}"}],
 			 "productsKits": [
 			  {"id": "{{Kit}}", "name": "k1", "products": [
-			    {"id": "61632E66-61D6-41D3-A99C-C6A5BB05F1C8", "webServer": {"remoteAddress": "http://127.0.0.1:1", "identifier": "test-server"}},
-			    {"id": "27188154-5086-4F1D-AE78-B63914F4ACC0", "webServer": {"remoteAddress": "{{polynom}}", "identifier": "p"}, "database": {"configuration": "MDM"}}]},
+			    {"id": "61632E66-61D6-41D3-A99C-C6A5BB05F1C8", "webServer": {"remoteAddress": "http://127.0.0.1:1", "identifier": "test-server"} },
+			    {"id": "27188154-5086-4F1D-AE78-B63914F4ACC0", "webServer": {"remoteAddress": "{{polynom}}", "identifier": "p"}, "database": {"configuration": "MDM"} }]},
 			  {"id": "{{Guid.Empty}}", "name": "k2", "products": [
-			    {"id": "61632E66-61D6-41D3-A99C-C6A5BB05F1C8", "webServer": {"remoteAddress": "http://127.0.0.1:1", "identifier": "another-server"}}]}]}
+			    {"id": "61632E66-61D6-41D3-A99C-C6A5BB05F1C8", "webServer": {"remoteAddress": "http://127.0.0.1:1", "identifier": "another-server"} }]}]}
 			""");
 		CommonServer = await StartAsync(global::CommonServer.Program.CreateApp([_DataFile, "--urls", "http://127.0.0.1:0"]));
 

@@ -4,8 +4,9 @@ using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.Primitives;
 using Avalonia.Data;
+using Avalonia.Input;
 using Avalonia.Interactivity;
-using Avalonia.LogicalTree;
+using Avalonia.VisualTree;
 
 namespace Welletec.Avalonia.Controls;
 
@@ -76,6 +77,16 @@ public class CustomDialog : CustomWindow
 			cancelButton.Click += OnCancelButtonClick;
 	}
 
+	protected override void OnKeyDown(KeyEventArgs e)
+	{
+		base.OnKeyDown(e);
+		if (e.Key == Key.Escape && !e.Handled && Buttons != CustomDialogButtons.OkCancel)
+		{
+			e.Handled = true;
+			Close(false);
+		}
+	}
+
 	private void OnOkButtonClick(object? sender, RoutedEventArgs e)
 	{
 		e.Handled = true;
@@ -93,7 +104,7 @@ public class CustomDialog : CustomWindow
 	private bool CheckRequiredValues()
 	{
 		var isValid = true;
-		foreach (var control in this.GetLogicalDescendants().OfType<Control>())
+		foreach (var control in this.GetVisualDescendants().OfType<Control>())
 		{
 			if (!GetValueRequired(control) || !control.IsEffectivelyVisible || !control.IsEffectivelyEnabled || !IsEmpty(control))
 				continue;

@@ -24,10 +24,16 @@ public class EnumBox : Decorator
 		ItemTemplate = new FuncDataTemplate<object>((item, _) => new TextBlock { Text = GetDisplayName(item) })
 	};
 
+	private bool _IsSyncing;
+
 	public EnumBox()
 	{
 		Child = _ComboBox;
-		_ComboBox.SelectionChanged += (_, _) => SelectedItem = _ComboBox.SelectedItem;
+		_ComboBox.SelectionChanged += (_, _) =>
+		{
+			if (!_IsSyncing)
+				SelectedItem = _ComboBox.SelectedItem;
+		};
 	}
 
 	/// <summary>Тип перечисления, значения которого показываются в списке.</summary>
@@ -48,13 +54,20 @@ public class EnumBox : Decorator
 	{
 		base.OnPropertyChanged(change);
 
-		if (change.Property == ItemsSourceProperty)
+		if (change.Property != ItemsSourceProperty && change.Property != SelectedItemProperty)
+			return;
+
+		_IsSyncing = true;
+		try
 		{
-			_ComboBox.ItemsSource = ItemsSource is { IsEnum: true } type ? Enum.GetValues(type) : null;
+			if (change.Property == ItemsSourceProperty)
+				_ComboBox.ItemsSource = ItemsSource is { IsEnum: true } type ? Enum.GetValues(type) : null;
 			_ComboBox.SelectedItem = SelectedItem;
 		}
-		else if (change.Property == SelectedItemProperty)
-			_ComboBox.SelectedItem = SelectedItem;
+		finally
+		{
+			_IsSyncing = false;
+		}
 	}
 
 	private static string? GetDisplayName(object? item)

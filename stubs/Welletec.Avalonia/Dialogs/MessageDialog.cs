@@ -140,12 +140,15 @@ public class MessageDialog : CustomDialog
 
 	protected override void OnKeyDown(KeyEventArgs e)
 	{
-		base.OnKeyDown(e);
 		if (e.Key == Key.Escape && !e.Handled)
 		{
 			e.Handled = true;
+			_Result = MessageDialogResult.None;
 			Close(MessageDialogResult.None);
+			return;
 		}
+
+		base.OnKeyDown(e);
 	}
 
 	private async Task<MessageDialogResult> ShowAsync(Window? owner)

@@ -51,13 +51,8 @@ internal class RepositoryMaintenanceService(ILogger<RepositoryMaintenanceService
 
 	public RepositoryProcessDto? GetBackupDescription(string processId) => _Backups.GetValueOrDefault(processId);
 
-	public string StartRestore(RepositoryLocation location, string archive)
-	{
-		if (!File.Exists(Path.Combine(ArchivesDirectory, archive)))
-			throw new FileNotFoundException(Resources.DatabaseArchiveNameIsNotDefined, archive);
-
-		return Start(_Restores, archive, progress => RepositoriesManager.ImportRepository(location, ToFileLocation(archive), progress));
-	}
+	public string StartRestore(RepositoryLocation location, string archive) =>
+		Start(_Restores, archive, progress => RepositoriesManager.ImportRepository(location, ToFileLocation(archive), progress));
 
 	public RepositoryProcessDto? GetRestoreDescription(string processId) => _Restores.GetValueOrDefault(processId);
 

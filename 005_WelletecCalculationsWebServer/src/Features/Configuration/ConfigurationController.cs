@@ -230,7 +230,7 @@ namespace Welletec.Calculations.Web.Server.Features.Configuration
                         .Run(item => item.Value
                             .Run(error => modelState.AddModelError(item.Key, error)));
 
-                    return ValidationProblem(modelState);
+                    return ValidationProblem(statusCode: StatusCodes.Status422UnprocessableEntity, modelStateDictionary: modelState);
                 }
 
                 return Problem(Resources.FailedToUpdateGlobalConfiguration, statusCode: exc.StatusCode);

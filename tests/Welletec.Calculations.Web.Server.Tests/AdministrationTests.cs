@@ -1,0 +1,133 @@
+using System.Net;
+using System.Net.Http.Json;
+using System.Text;
+using Microsoft.EntityFrameworkCore;
+using Welletec.Calculations.Web.Client;
+using Welletec.Calculations.Web.DataModels;
+using Welletec.Calculations.Web.Server.Features.Administration;
+using Welletec.Calculations.Web.Server.Repositories;
+using Welletec.Common.Web.Client;
+using Welletec.Data;
+using Welletec.Data.Manipulation;
+using Xunit;
+
+namespace Welletec.Calculations.Web.Server.Tests;
+
+/// <summary> Maintenance operations, global configuration, server mode and repository administration </summary>
+[Collection("server")]
+public class AdministrationTests(ServerFixture fixture)
+{
+	private static readonly Guid _Synchronization = new("367E03CD-C090-4168-8A1C-4AEBEB61048A");
+
+	private static StringContent Text(string text) => new(text, Encoding.UTF8, "text/plain");
+
+	private static async Task<T> PollAsync<T>(Func<Task<T>> read, Func<T, bool> done)
+	{
+		for (int i = 0; i < 200; i++)
+		{
+			var value = await read();
+			if (done(value))
+				return value;
+			await Task.Delay(50);
+		}
+		throw new TimeoutException();
+	}
+
+	[Fact]
+	public async Task Synchronization_UpdatesGuideParametersFromPolynomDefinitions()
+	{
+		var client = await fixture.ClientAsync("admin");
+		var directory = new DirectoryClient(client);
+		var calculation = new CalculationDto { Name = "Справочник" };
+		await directory.Calculations.CreateAsync(calculation);
+		var known = new ParameterDto { CalculationId = calculation.Id, Name = "Сортамент", Designation = "S", ValueSource = new GuideValueSourceDto() };
+		var unknown = new ParameterDto { CalculationId = calculation.Id, Name = "Нет в справочнике", Designation = "N", ValueSource = new GuideValueSourceDto() };
+		await directory.Parameters.CreateAsync(known);
+		await directory.Parameters.CreateAsync(unknown);
+
+		var maintenance = new MaintenanceClient(client);
+		await maintenance.StartOperationAsync(_Synchronization);
+		var operation = await PollAsync(() => maintenance.GetOperationByIdAsync(_Synchronization), item => item!.State != OperationState.InProgress);
+
+		Assert.Equal(OperationState.Completed, operation!.State);
+		var updated = (await directory.Parameters.GetByIdAsync(known.Id))!;
+		Assert.Equal(ParameterValueType.String, updated.ValueType);
+		Assert.Equal("ASSORTMENT", ((GuideValueSourceDto)updated.ValueSource).Reference);
+		Assert.Equal("", ((GuideValueSourceDto)(await directory.Parameters.GetByIdAsync(unknown.Id))!.ValueSource).Reference);
+	}
+
+	[Fact]
+	public async Task GlobalConfiguration_IsSavedAndReadBack()
+	{
+		var configuration = new GlobalConfigurationApiClient(await fixture.ClientAsync("admin"));
+		var config = await configuration.GetAsync();
+		Assert.Equal("MDM", Assert.Single(config.Polynom).Storage);
+
+		config.DecimalPlaces = 2;
+		config.Polynom[0].Locations.MaterialsAndSortaments = "<location/>";
+		await configuration.UpdateAsync(config);
+
+		var read = await new GlobalConfigurationApiClient(await fixture.ClientAsync("user")).GetAsync();
+		Assert.Equal(2, read.DecimalPlaces);
+		Assert.Equal("<location/>", Assert.Single(read.Polynom).Locations.MaterialsAndSortaments);
+
+		// The common server refuses a node without a name; its validation errors come back as 422.
+		config.Polynom[0].Storage = "";
+		Assert.Equal(422, (await Assert.ThrowsAnyAsync<WebApiClientException>(() => configuration.UpdateAsync(config))).StatusCode);
+	}
+
+	[Fact]
+	public async Task ServerDatabase_IsChangedOnlyInMaintenanceMode()
+	{
+		var client = await fixture.ClientAsync("admin");
+		Assert.Equal(HttpStatusCode.BadRequest, (await client.PostAsync("api/administration/server/switch-to-normal-mode", null)).StatusCode);
+		Assert.Equal(HttpStatusCode.BadRequest, (await client.PostAsync("api/administration/repository/create", Text(fixture.Location))).StatusCode);
+		Assert.Equal(HttpStatusCode.NoContent, (await client.PostAsync("api/administration/repository/create", Text(await fixture.CreateDatabaseAsync(false)))).StatusCode);
+
+		Assert.Equal(HttpStatusCode.NoContent, (await client.PostAsync("api/administration/server/switch-to-maintenance-mode", null)).StatusCode);
+		try
+		{
+			Assert.Equal(HttpStatusCode.BadRequest, (await client.PostAsync("api/administration/server/switch-to-maintenance-mode", null)).StatusCode);
+			Assert.Equal(HttpStatusCode.NoContent, (await client.PostAsync("api/administration/repository/update", Text(fixture.Location))).StatusCode);
+			Assert.Equal("0", await (await client.PostAsync("api/administration/repository/get-status", Text(fixture.Location))).Content.ReadAsStringAsync());
+		}
+		finally
+		{
+			await client.PostAsync("api/administration/server/switch-to-normal-mode", null);
+			await fixture.WaitForStateAsync(ServerState.Normal);
+		}
+	}
+
+	[Fact]
+	public async Task Backup_RestoredIntoAnotherDatabase_GivesTheSameRows()
+	{
+		var client = await fixture.ClientAsync("admin");
+		await new DirectoryClient(client).Calculations.CreateAsync(new CalculationDto { Name = "В архив" });
+
+		async Task<RepositoryProcessDto> RunAsync(string start, string describe, string location)
+		{
+			var id = await (await client.PostAsync($"api/administration/repository/{start}", Text(location))).EnsureSuccessStatusCode().Content.ReadAsStringAsync();
+			return await PollAsync(async () => (await (await client.PostAsync($"api/administration/repository/{describe}", Text(id))).Content.ReadFromJsonAsync<RepositoryProcessDto>())!,
+				item => item.State != OperationState.InProgress);
+		}
+
+		var backup = await RunAsync("start-backup", "get-backup-description", fixture.Location);
+		try
+		{
+			Assert.Equal(OperationState.Completed, backup.State);
+			Assert.Contains(backup.Archive, await client.PostAsync("api/administration/repository/get-archives", null).Result.Content.ReadFromJsonAsync<List<string>>());
+
+			string copy = await fixture.CreateDatabaseAsync();
+			Assert.Equal(OperationState.Completed, (await RunAsync($"start-restore?archive={backup.Archive}", "get-restore-description", copy)).State);
+
+			await using var source = Repository.Create(new RepositoryLocation(fixture.Location));
+			await using var target = Repository.Create(new RepositoryLocation(copy));
+			Assert.Equal(await source.Calculations.Select(item => item.Id).OrderBy(item => item).ToListAsync(), await target.Calculations.Select(item => item.Id).OrderBy(item => item).ToListAsync());
+			Assert.Equal(await source.Parameters.CountAsync(), await target.Parameters.CountAsync());
+		}
+		finally
+		{
+			File.Delete(Path.Combine(RepositoryMaintenanceService.ArchivesDirectory, backup.Archive));
+		}
+	}
+}
