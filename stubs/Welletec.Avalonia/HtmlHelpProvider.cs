@@ -14,15 +14,11 @@ public class HtmlHelpProvider : AvaloniaObject
 {
 	/// <summary>Базовый адрес справки (задаётся приложению).</summary>
 	public static readonly AttachedProperty<string?> BaseAddressProperty =
-		AvaloniaProperty.RegisterAttached<HtmlHelpProvider, AvaloniaObject, string?>("BaseAddress", inherits: true);
+		AvaloniaProperty.RegisterAttached<HtmlHelpProvider, AvaloniaObject, string?>("BaseAddress");
 
 	/// <summary>Раздел справки окна или элемента управления.</summary>
 	public static readonly AttachedProperty<string?> TopicProperty =
 		AvaloniaProperty.RegisterAttached<HtmlHelpProvider, AvaloniaObject, string?>("Topic");
-
-	public static string? GetBaseAddress(AvaloniaObject element) => element.GetValue(BaseAddressProperty);
-
-	public static void SetBaseAddress(AvaloniaObject element, string? value) => element.SetValue(BaseAddressProperty, value);
 
 	public static string? GetTopic(AvaloniaObject element) => element.GetValue(TopicProperty);
 
@@ -36,7 +32,7 @@ public class HtmlHelpProvider : AvaloniaObject
 		ArgumentNullException.ThrowIfNull(window);
 
 		var topic = FindTopic(window.FocusManager?.GetFocusedElement() as Visual, window) ?? GetTopic(window);
-		var baseAddress = GetBaseAddress(window) ?? Application.Current?.GetValue(BaseAddressProperty);
+		var baseAddress = Application.Current?.GetValue(BaseAddressProperty);
 		if (string.IsNullOrEmpty(topic) || string.IsNullOrEmpty(baseAddress))
 			return;
 

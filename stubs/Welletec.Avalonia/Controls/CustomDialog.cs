@@ -64,9 +64,6 @@ public class CustomDialog : CustomWindow
 	/// </summary>
 	protected virtual bool OnOk() => true;
 
-	/// <summary>Вызывается по кнопке Cancel; диалог закрывается с результатом false, если метод вернул true.</summary>
-	protected virtual bool OnCancel() => true;
-
 	protected override void OnApplyTemplate(TemplateAppliedEventArgs e)
 	{
 		base.OnApplyTemplate(e);
@@ -97,8 +94,7 @@ public class CustomDialog : CustomWindow
 	private void OnCancelButtonClick(object? sender, RoutedEventArgs e)
 	{
 		e.Handled = true;
-		if (OnCancel())
-			Close(false);
+		Close(false);
 	}
 
 	private bool CheckRequiredValues()

@@ -35,8 +35,6 @@ public enum MessageDialogResult
 /// <summary>Значок окна сообщения.</summary>
 public enum MessageDialogIcon
 {
-	None,
-	Information,
 	Question,
 	Warning,
 	Error
@@ -69,8 +67,7 @@ public class MessageDialog : CustomDialog
 			text.Children.Add(new TextBlock { Text = footer, TextWrapping = TextWrapping.Wrap, FontStyle = FontStyle.Italic });
 
 		var body = new DockPanel();
-		if (CreateIcon(icon) is { } iconBlock)
-			body.Children.Add(iconBlock);
+		body.Children.Add(CreateIcon(icon));
 		body.Children.Add(text);
 
 		var buttons = new StackPanel { Orientation = Orientation.Horizontal, Spacing = 8, HorizontalAlignment = HorizontalAlignment.Right };
@@ -171,18 +168,14 @@ public class MessageDialog : CustomDialog
 		_ => [(MessageDialogResult.OK, "OK")]
 	};
 
-	private static Control? CreateIcon(MessageDialogIcon icon)
+	private static Control CreateIcon(MessageDialogIcon icon)
 	{
 		var (glyph, color) = icon switch
 		{
-			MessageDialogIcon.Information => ("i", Colors.SteelBlue),
 			MessageDialogIcon.Question => ("?", Colors.SteelBlue),
-			MessageDialogIcon.Warning => ("!", Colors.DarkOrange),
 			MessageDialogIcon.Error => ("✕", Colors.Firebrick),
-			_ => (null, default)
+			_ => ("!", Colors.DarkOrange)
 		};
-		if (glyph == null)
-			return null;
 
 		var iconBorder = new Border
 		{
