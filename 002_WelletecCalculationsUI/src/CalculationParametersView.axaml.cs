@@ -14,9 +14,20 @@ public partial class CalculationParametersView : UserControl
 	public static readonly StyledProperty<CalculationDto?> CalculationProperty =
 		AvaloniaProperty.Register<CalculationParametersView, CalculationDto?>(nameof(Calculation));
 
+	/// <summary>
+	/// Скопированный или вырезанный параметр. Буфер обмена хранит его по слабой ссылке, а список, из которого он взят,
+	/// заменяется при выборе другого расчёта; ссылка здесь позволяет вставить параметр в другой расчёт.
+	/// </summary>
+	private object? _ClipboardObject;
+
 	public CalculationParametersView()
 	{
 		InitializeComponent();
+		ClipboardManager.Changed += (_, _) =>
+		{
+			_ClipboardObject = ClipboardManager.StoredObject;
+			(DataContext as CalculationParametersViewModel)?.UpdateCommands();
+		};
 	}
 
 	/// <summary>

@@ -84,6 +84,7 @@ public class CalculationsSectionTests(EditorFixture fixture)
 		await CloseAsync(picker, "PART_OkButton");
 		await WaitAsync(() => source.MeasurementsUnitId == unit.Id, "the unit");
 		await CloseAsync(dialog, "PART_OkButton");
+		await WaitAsync(() => parameters.Parameters.Count == 1, "the first parameter");
 
 		parameters.AddParameterCommand.Execute(null);
 		await FillAsync<ParameterEditDialog, ParameterViewModel>(viewModel => (viewModel.Designation, viewModel.Name) = ("M", "Масса"));
@@ -179,9 +180,10 @@ public class CalculationsSectionTests(EditorFixture fixture)
 	async Task<CalculationsTreeViewModel> TreeAsync()
 	{
 		await fixture.SignInAsync();
-		var view = Desktop.MainWindow!.GetVisualDescendants().OfType<CalculationsTreeView>().Single();
+		// Other tests may have left the main view on another section.
+		Desktop.MainWindow!.GetVisualDescendants().OfType<TabControl>().First().SelectedIndex = 0;
 		CalculationsTreeViewModel tree = null;
-		await WaitAsync(() => (tree = view.DataContext as CalculationsTreeViewModel)?.State == ViewModelState.Normal, "the calculations tree");
+		await WaitAsync(() => (tree = Desktop.MainWindow.GetVisualDescendants().OfType<CalculationsTreeView>().SingleOrDefault()?.DataContext as CalculationsTreeViewModel)?.State == ViewModelState.Normal, "the calculations tree");
 		return tree;
 	}
 
@@ -240,7 +242,7 @@ public class CalculationsSectionTests(EditorFixture fixture)
 	static async Task<T> DialogAsync<T>() where T : Window
 	{
 		T dialog = null;
-		await WaitAsync(() => (dialog = Desktop.Windows.OfType<T>().LastOrDefault(window => window.IsVisible)) != null, typeof(T).Name);
+		await WaitAsync(() => (dialog = Desktop.MainWindow!.OwnedWindows.OfType<T>().LastOrDefault(window => window.IsVisible)) != null, typeof(T).Name);
 		return dialog;
 	}
 

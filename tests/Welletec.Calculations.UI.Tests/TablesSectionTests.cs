@@ -64,6 +64,7 @@ public class TablesSectionTests(EditorFixture fixture)
 	{
 		var nature = UnitsDirectory.Instance.Natures.First(item => item.Units.Count(unit => !unit.IsBasic && unit.Offset == 0) > 0);
 		var unit = nature.Units.First(item => !item.IsBasic && item.Offset == 0);
+		await fixture.SignInAsync();
 		var table = await CreateTableAsync(nature.BasicUnit.Id, "10");
 		var (list, section) = await SectionAsync();
 		list.SelectedItem = list.Items.Single(item => item.Id == table.Id);
@@ -84,6 +85,7 @@ public class TablesSectionTests(EditorFixture fixture)
 	[AvaloniaFact]
 	public async Task DeletingTableUsedByParameterWarns()
 	{
+		await fixture.SignInAsync();
 		var table = await CreateTableAsync(null, "1");
 		var calculation = new CalculationDto { Name = "Расчёт " + Guid.NewGuid().ToString("N")[..8], IsFinal = true };
 		await Context.Directory.Calculations.CreateAsync(calculation);
@@ -152,9 +154,11 @@ public class TablesSectionTests(EditorFixture fixture)
 	internal static async Task<T> DialogAsync<T>() where T : Window
 	{
 		T dialog = null;
-		await WaitAsync(() => (dialog = Desktop.Windows.OfType<T>().LastOrDefault(window => window.IsVisible)) != null, typeof(T).Name);
+		await WaitAsync(() => (dialog = Owned(Desktop.MainWindow!).OfType<T>().LastOrDefault(window => window.IsVisible)) != null, typeof(T).Name);
 		return dialog;
 	}
+
+	static IEnumerable<Window> Owned(Window window) => window.OwnedWindows.SelectMany(owned => Owned(owned).Prepend(owned));
 
 	/// <summary>Presses the named button of the dialog (the default one when no name is given) and waits for it to close.</summary>
 	internal static async Task CloseAsync(Window dialog, string? button)

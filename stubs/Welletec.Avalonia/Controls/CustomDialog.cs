@@ -100,7 +100,7 @@ public class CustomDialog : CustomWindow
 	private bool CheckRequiredValues()
 	{
 		var isValid = true;
-		foreach (var control in this.GetVisualDescendants().OfType<Control>())
+		foreach (var control in this.GetVisualDescendants().OfType<Control>().ToList())
 		{
 			if (!GetValueRequired(control) || !control.IsEffectivelyVisible || !control.IsEffectivelyEnabled || !IsEmpty(control))
 				continue;

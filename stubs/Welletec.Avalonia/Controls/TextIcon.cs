@@ -1,5 +1,6 @@
 // Stand-in for the maker's glyph icons (Welletec.Avalonia.Controls.TextIcon and IconBlock): a text block showing the
-// glyph given as Source (a character or a string of the current font); IconBlock has the theme's icon size.
+// glyph given as Source (a character or a string of the current font; private-use glyphs of the maker's icon font,
+// which is not to be had, are left blank); IconBlock has the theme's icon size.
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Layout;
@@ -15,10 +16,16 @@ public class TextIcon : TextBlock
 
 	static TextIcon()
 	{
-		SourceProperty.Changed.AddClassHandler<TextIcon>((icon, args) => icon.Text = args.NewValue?.ToString());
+		SourceProperty.Changed.AddClassHandler<TextIcon>((icon, args) => icon.Text = ToText(args.NewValue));
 		VerticalAlignmentProperty.OverrideDefaultValue<TextIcon>(VerticalAlignment.Center);
 		TextAlignmentProperty.OverrideDefaultValue<TextIcon>(TextAlignment.Center);
 	}
+
+	/// <summary>
+	/// Текст значка; символы области частного использования (глифы шрифта значков, которого нет) не показываются.
+	/// </summary>
+	private static string? ToText(object? source) =>
+		source?.ToString() is { } text && text.All(symbol => symbol is >= '\uE000' and <= '\uF8FF') ? string.Empty : source?.ToString();
 
 	/// <summary>Символ значка.</summary>
 	public object? Source

@@ -81,7 +81,10 @@ public class MessageDialog : CustomDialog
 			};
 			buttons.Children.Add(item);
 			if (result == defaultResult)
+			{
+				item.Classes.Add("accent");
 				Opened += (_, _) => item.Focus();
+			}
 		}
 
 		var root = new DockPanel();
