@@ -1,8 +1,12 @@
 using System.Net;
 using System.Net.Http.Json;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging.Abstractions;
 using Npgsql;
 using Welletec.Calculations.Web.Client;
 using Welletec.Calculations.Web.DataModels;
+using Welletec.Calculations.Web.Server.Features.Configuration;
 using Welletec.Calculations.Web.Server.Repositories;
 using Welletec.Calculations.Web.Server.Repositories.Entities;
 using Welletec.Common.Web.Client;
@@ -130,6 +134,21 @@ public class DirectoryTests(ServerFixture fixture)
 
 		await directory.Requirements.DeleteAsync(own.Id);
 		Assert.Null(await directory.Requirements.GetByIdAsync(own.Id));
+	}
+
+	[Fact]
+	public async Task ProductsKits_AreLoadedAgainAfterAFailedLoad()
+	{
+		var configuration = new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?> { ["CommonServer:RemoteAddress"] = "http://127.0.0.1:1" }).Build();
+		var httpClientFactory = new ServiceCollection().AddHttpClient().BuildServiceProvider().GetRequiredService<IHttpClientFactory>();
+		var manager = new ProductsKitsManager(configuration, httpClientFactory, NullLogger<ProductsKitsManager>.Instance);
+
+		await manager.UpdateAsync(DateTimeOffset.FromUnixTimeMilliseconds(1000));
+		Assert.Empty(manager.GetProductsKits());
+
+		configuration["CommonServer:RemoteAddress"] = fixture.CommonServer;
+		await manager.UpdateAsync(DateTimeOffset.FromUnixTimeMilliseconds(1000));
+		Assert.NotEmpty(manager.GetProductsKits());
 	}
 
 	[Fact]

@@ -64,10 +64,10 @@ internal class ProductsKitsManager : IHostedService
         }
 
         // While a load is in flight, every caller gets that same task instead of sending a second
-        // request.
+        // request; a finished one (a failed load is never cleared) does not hold a new load back.
         Task updateTask = _UpdateTask;
 
-        if (updateTask != null)
+        if (updateTask != null && updateTask.IsCompleted == false)
         {
             return updateTask;
         }
