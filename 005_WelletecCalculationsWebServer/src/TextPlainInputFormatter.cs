@@ -17,6 +17,10 @@ internal class TextPlainInputFormatter : TextInputFormatter
 
 	protected override bool CanReadType(Type type) => type == typeof(string) || type == typeof(Guid);
 
+	/// <summary> An empty text/plain body is an empty string, which the actions check themselves </summary>
+	public override Task<InputFormatterResult> ReadAsync(InputFormatterContext context) =>
+		context.HttpContext.Request.ContentLength == 0 && context.ModelType == typeof(string) ? InputFormatterResult.SuccessAsync(string.Empty) : base.ReadAsync(context);
+
 	public override async Task<InputFormatterResult> ReadRequestBodyAsync(InputFormatterContext context, Encoding encoding)
 	{
 		using var reader = new StreamReader(context.HttpContext.Request.Body, encoding);

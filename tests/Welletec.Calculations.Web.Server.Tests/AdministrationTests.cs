@@ -83,6 +83,8 @@ public class AdministrationTests(ServerFixture fixture)
 		Assert.Equal(HttpStatusCode.BadRequest, (await client.PostAsync("api/administration/server/switch-to-normal-mode", null)).StatusCode);
 		Assert.Equal(HttpStatusCode.BadRequest, (await client.PostAsync("api/administration/repository/create", Text(fixture.Location))).StatusCode);
 		Assert.Equal(HttpStatusCode.NoContent, (await client.PostAsync("api/administration/repository/create", Text(await fixture.CreateDatabaseAsync(false)))).StatusCode);
+		// An empty location reaches the action, which answers it itself.
+		Assert.Equal("1", await (await client.PostAsync("api/administration/repository/get-status", Text(""))).Content.ReadAsStringAsync());
 
 		Assert.Equal(HttpStatusCode.NoContent, (await client.PostAsync("api/administration/server/switch-to-maintenance-mode", null)).StatusCode);
 		try

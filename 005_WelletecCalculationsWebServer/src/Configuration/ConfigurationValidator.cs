@@ -16,8 +16,8 @@ public class ConfigurationValidator
 		if (string.IsNullOrWhiteSpace(config.Identifier))
 			result.AddModelError("identifier", Welletec.Resources.ValueRequired);
 
-		ValidateAddress(result, "commonServer.remoteAddress", config.CommonServer?.RemoteAddress, true);
-		ValidateAddress(result, "commonServer.localAddress", config.CommonServer?.LocalAddress, false);
+		ValidateAddress(result, "commonServer.remoteAddress", config.CommonServer?.RemoteAddress);
+		ValidateAddress(result, "commonServer.localAddress", config.CommonServer?.LocalAddress);
 
 		string location = config.Repository?.Location;
 		if (string.IsNullOrWhiteSpace(location))
@@ -37,13 +37,10 @@ public class ConfigurationValidator
 		return result;
 	}
 
-	private static void ValidateAddress(ModelStateDictionary result, string key, string value, bool required)
+	private static void ValidateAddress(ModelStateDictionary result, string key, string value)
 	{
 		if (string.IsNullOrWhiteSpace(value))
-		{
-			if (required)
-				result.AddModelError(key, Welletec.Resources.ValueRequired);
-		}
+			result.AddModelError(key, Welletec.Resources.ValueRequired);
 		else if (!Uri.TryCreate(value, UriKind.Absolute, out _))
 		{
 			result.AddModelError(key, Welletec.Resources.ValueHasIncorrectFormat);
