@@ -472,9 +472,8 @@ namespace Welletec.Calculations.UI
          CalculationDto newCalculation = null;
 
          // The copy or move runs on the thread pool. The continuation below runs on the captured
-         // synchronization context, so the tree collections are only changed there. The
-         // continuation checks only IsFaulted, and a server error inside the switch is caught and
-         // shown without faulting the task.
+         // synchronization context, so the tree collections are only changed there. A server error
+         // inside the switch is caught and shown without faulting the task, leaving no new entry.
          await Task.Run(async () =>
          {
             switch (ClipboardManager.PasteMode)
@@ -524,7 +523,7 @@ namespace Welletec.Calculations.UI
             }
          }).ContinueWith(task =>
          {
-            if (task.IsFaulted)
+            if (task.IsFaulted || newCalculation == null)
                return;
 
             var item = new CalculationsTreeItemViewModel(newCalculation, parentItem, _Context, newCalculation.IsFinal);

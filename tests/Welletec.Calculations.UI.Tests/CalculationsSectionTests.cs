@@ -53,6 +53,10 @@ public class CalculationsSectionTests(EditorFixture fixture)
 		var children = await directory.GetMultipleAsync(new CalculationsRequestDto { ParentId = group.Id });
 		Assert.Equal(["Расчёт 1", "Расчёт 1 ("], children.Select(item => item.Name[..Math.Min(10, item.Name.Length)]).Order());
 
+		// Pasted into the root, the copy stands at the top of the tree.
+		tree.PasteCalculationInRootCommand.Execute(null);
+		await WaitAsync(() => tree.Items.Any(item => item.Name == "Расчёт 1"), "the copy in the root");
+
 		tree.SelectedItem = group;
 		tree.RemoveCalculationCommand.Execute(null);
 		await AnswerAsync();
@@ -191,7 +195,7 @@ public class CalculationsSectionTests(EditorFixture fixture)
 	async Task<(CalculationParametersViewModel, CalculationDto)> OpenCalculationAsync()
 	{
 		var tree = await TreeAsync();
-		var calculation = new CalculationDto { Name = "Расчёт " + Guid.NewGuid().ToString("N")[..8], IsFinal = true };
+		var calculation = new CalculationDto { Name = "Расчёт " + Guid.NewGuid().ToString("N")[..8], IsFinal = true, ParentId = Web.Server.Repositories.RepositoryManager.RootCalculationId };
 		await Application.Current.GetExecutionContext().Directory.Calculations.CreateAsync(calculation);
 		await tree.InitializeAsync(CancellationToken.None);
 		return await SelectAsync(calculation);

@@ -17,14 +17,21 @@ internal abstract class RepositoryManager(RepositoryLocation location)
 	/// <summary> Создать контекст базы данных </summary>
 	public abstract Repository CreateRepository();
 
-	/// <summary> Создать базу данных (если её нет) и её структуру с записью о текущей версии </summary>
+	/// <summary> Корень дерева расчётов: редактор создаёт и вставляет в него расчёты верхнего уровня </summary>
+	public static readonly Guid RootCalculationId = new("C18D2606-0441-4FEF-A34F-12B816B70245");
+
+	/// <summary> Создать базу данных (если её нет) и её структуру с записью о текущей версии и корнем дерева расчётов </summary>
 	public async Task CreateAsync(CancellationToken cancellationToken)
 	{
 		await using var repository = CreateRepository();
 
 		// A database that already holds tables is left as it is.
 		if (await repository.Database.EnsureCreatedAsync(cancellationToken))
+		{
 			await repository.Database.ExecuteSqlRawAsync(CreateTriggerCommand, cancellationToken);
+			repository.Calculations.Add(new Entities.Calculation { Id = RootCalculationId, Name = "Справочник расчётов" });
+			await repository.SaveChangesAsync(cancellationToken);
+		}
 	}
 
 	/// <summary> Обновить структуру хранилища до текущей версии </summary>
