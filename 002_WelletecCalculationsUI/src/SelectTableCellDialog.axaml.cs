@@ -9,14 +9,16 @@ namespace Welletec.Calculations.UI;
 /// </summary>
 internal partial class SelectTableCellDialog : CustomDialog
 {
-	private readonly TableDto _Table;
-
 	public SelectTableCellDialog(TableDto table)
 	{
 		InitializeComponent();
-		_Table = table;
 		if (!string.IsNullOrEmpty(table.Content))
-			_DataTableView.DataTable = DataTableReaderWriter.Read(table.Content);
+		{
+			// Shown in the table's unit, as the tables section shows it.
+			var dataTable = DataTableReaderWriter.Read(table.Content);
+			dataTable.ConvertFromBasic(TableContentViewModel.GetMeasurementUnit(table.MeasurementsUnitId));
+			_DataTableView.DataTable = dataTable;
+		}
 	}
 
 	/// <summary>
@@ -35,7 +37,7 @@ internal partial class SelectTableCellDialog : CustomDialog
 		if (cell is null)
 			return false;
 		SelectedCellId = cell.Id;
-		SelectedCellValue = TableParameterValueSourceViewModel.ConvertValueForDisplay(cell.Value, _Table.MeasurementsUnitId);
+		SelectedCellValue = cell.Value;
 		return true;
 	}
 }
