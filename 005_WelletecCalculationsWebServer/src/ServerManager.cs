@@ -144,7 +144,7 @@ class ServerManager : IHostedService
 
             _Logger.LogError(sb.ToString());
 
-            var commonServerResults = validationResult.Keys.Where(item => !item.StartsWith("commonServer")).Select(item => validationResult[item]).ToList();
+            var commonServerResults = validationResult.Keys.Where(item => item.StartsWith("commonServer")).Select(item => validationResult[item]).ToList();
             var repositoryResults = validationResult.Keys.Where(item => item.StartsWith("repository")).Select(item => validationResult[item]).ToList();
             if (commonServerResults.Count > 0 || repositoryResults.Count > 0)
             {

@@ -5,8 +5,11 @@ using Microsoft.EntityFrameworkCore;
 using Welletec.Calculations.Web.Client;
 using Welletec.Calculations.Web.DataModels;
 using Welletec.Calculations.Web.Server.Features.Administration;
+using Welletec.Calculations.Web.Server.Features.Configuration;
+using Welletec.Calculations.Web.Server.Features.Directory;
 using Welletec.Calculations.Web.Server.Repositories;
 using Welletec.Common.Web.Client;
+using Welletec.Common.Web.DataModels;
 using Welletec.Data;
 using Welletec.Data.Manipulation;
 using Xunit;
@@ -55,6 +58,45 @@ public class AdministrationTests(ServerFixture fixture)
 		Assert.Equal("ASSORTMENT", ((GuideValueSourceDto)updated.ValueSource).Reference);
 		Assert.Equal("", ((GuideValueSourceDto)(await directory.Parameters.GetByIdAsync(unknown.Id))!.ValueSource).Reference);
 	}
+
+	[Fact]
+	public async Task Synchronization_StoppedWhileRunning_IsCancelled()
+	{
+		var directory = new DirectoryClient(await fixture.ClientAsync("admin"));
+		var calculation = new CalculationDto { Name = "Остановка" };
+		await directory.Calculations.CreateAsync(calculation);
+		await directory.Parameters.CreateAsync(new ParameterDto { CalculationId = calculation.Id, Name = "Ждёт", Designation = "W", ValueSource = new GuideValueSourceDto() });
+
+		// The library answers no request, so the operation runs until it is stopped.
+		var requested = new TaskCompletionSource();
+		var operation = new SynchronizeWithPolynomOperation();
+		operation.Start(new OperationExecutionContext
+		{
+			AccessToken = "", HttpClientFactory = new SilentHttpClientFactory(requested),
+			ProductsKit = new ProductsKit(new ProductsKitDto { Products = [new() { Id = Globals.PolynomId, WebServer = new() { RemoteAddress = "http://127.0.0.1:1" } }] }),
+			Repository = Repository.Create(new RepositoryLocation(fixture.Location)),
+		});
+		await requested.Task.WaitAsync(TimeSpan.FromSeconds(10));
+		operation.Stop();
+
+		Assert.Equal(OperationState.Cancelled, await PollAsync(() => Task.FromResult(operation.State), state => state != OperationState.InProgress));
+	}
+
+	private sealed class SilentHttpClientFactory(TaskCompletionSource requested) : HttpMessageHandler, IHttpClientFactory
+	{
+		public HttpClient CreateClient(string name) => new(this, false);
+
+		protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+		{
+			requested.TrySetResult();
+			await Task.Delay(Timeout.Infinite, cancellationToken);
+			return new HttpResponseMessage();
+		}
+	}
+
+	[Fact]
+	public async Task Server_WithACommonServerSettingError_StartsInMaintenanceMode() =>
+		await fixture.WaitForStateAsync(ServerState.Maintenance, await fixture.StartServerAsync("--commonServer:localAddress=not-a-url"));
 
 	[Fact]
 	public async Task GlobalConfiguration_IsSavedAndReadBack()

@@ -47,10 +47,13 @@ public sealed class ServerFixture : IAsyncLifetime
 		CommonServer = await StartAsync(global::CommonServer.Program.CreateApp([_DataFile, "--urls", "http://127.0.0.1:0"]));
 
 		Location = await CreateDatabaseAsync();
-		Server = await StartAsync(Program.CreateApp(["--urls", "http://127.0.0.1:0", "--identifier=test-server",
-			$"--commonServer:remoteAddress={CommonServer}", $"--commonServer:localAddress={CommonServer}", $"--repository:location={Location}"]));
+		Server = await StartServerAsync();
 		await WaitForStateAsync(ServerState.Normal);
 	}
+
+	/// <summary> Starts a server with the fixture's settings; the given arguments come last and override them </summary>
+	public Task<string> StartServerAsync(params string[] settings) => StartAsync(Program.CreateApp(["--urls", "http://127.0.0.1:0", "--identifier=test-server",
+		$"--commonServer:remoteAddress={CommonServer}", $"--commonServer:localAddress={CommonServer}", $"--repository:location={Location}", .. settings]));
 
 	public async Task DisposeAsync()
 	{
@@ -88,9 +91,9 @@ public sealed class ServerFixture : IAsyncLifetime
 		return client;
 	}
 
-	public async Task WaitForStateAsync(ServerState state)
+	public async Task WaitForStateAsync(ServerState state, string? server = null)
 	{
-		using var client = new HttpClient { BaseAddress = new Uri(Server) };
+		using var client = new HttpClient { BaseAddress = new Uri(server ?? Server) };
 		for (int i = 0; i < 300; i++)
 		{
 			var description = await client.GetFromJsonAsync<Description>("api/description");

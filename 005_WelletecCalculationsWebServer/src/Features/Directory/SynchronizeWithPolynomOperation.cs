@@ -200,9 +200,9 @@ namespace Welletec.Calculations.Web.Server.Features.Directory
             }
             catch (TaskCanceledException)
             {
-                // Cancellation marks the step Stopped without a result message; other exceptions
+                // Cancellation marks the step Cancelled without a result message; other exceptions
                 // mark it Fail and record the message.
-                step.State = Data.Manipulation.OperationState.Stopped;
+                step.State = Data.Manipulation.OperationState.Cancelled;
             }
             catch (Exception exc)
             {
