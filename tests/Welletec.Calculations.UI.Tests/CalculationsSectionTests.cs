@@ -3,12 +3,12 @@ using System.Text.Json;
 using System.Windows.Input;
 using Avalonia;
 using Avalonia.Controls;
-using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Headless.XUnit;
 using Avalonia.Interactivity;
 using Avalonia.LogicalTree;
 using Avalonia.VisualTree;
 using Welletec.Avalonia;
+using Welletec.Avalonia.Extensions;
 using Welletec.Avalonia.Dialogs;
 using Welletec.Calculations.Web;
 using Welletec.Calculations.Web.DataModels;
@@ -27,8 +27,6 @@ namespace Welletec.Calculations.UI.Tests;
 [Collection(EditorCollection.Name)]
 public class CalculationsSectionTests(EditorFixture fixture)
 {
-	static IClassicDesktopStyleApplicationLifetime Desktop => (IClassicDesktopStyleApplicationLifetime)Application.Current!.ApplicationLifetime!;
-
 	[AvaloniaFact]
 	public async Task CalculationIsCreatedRenamedCopiedAndDeleted()
 	{
@@ -185,9 +183,9 @@ public class CalculationsSectionTests(EditorFixture fixture)
 	{
 		await fixture.SignInAsync();
 		// Other tests may have left the main view on another section.
-		Desktop.MainWindow!.GetVisualDescendants().OfType<TabControl>().First().SelectedIndex = 0;
+		Application.Current.GetMainWindow()!.GetVisualDescendants().OfType<TabControl>().First().SelectedIndex = 0;
 		CalculationsTreeViewModel tree = null;
-		await WaitAsync(() => (tree = Desktop.MainWindow.GetVisualDescendants().OfType<CalculationsTreeView>().SingleOrDefault()?.DataContext as CalculationsTreeViewModel)?.State == ViewModelState.Normal, "the calculations tree");
+		await WaitAsync(() => (tree = Application.Current.GetMainWindow().GetVisualDescendants().OfType<CalculationsTreeView>().SingleOrDefault()?.DataContext as CalculationsTreeViewModel)?.State == ViewModelState.Normal, "the calculations tree");
 		return tree;
 	}
 
@@ -205,7 +203,7 @@ public class CalculationsSectionTests(EditorFixture fixture)
 	{
 		var tree = await TreeAsync();
 		tree.SelectedItem = tree.Items.Single(item => item.Id == calculation.Id);
-		var view = Desktop.MainWindow!.GetVisualDescendants().OfType<CalculationParametersView>().Single();
+		var view = Application.Current.GetMainWindow()!.GetVisualDescendants().OfType<CalculationParametersView>().Single();
 		CalculationParametersViewModel parameters = null;
 		await WaitAsync(() => view.Calculation?.Id == calculation.Id && (parameters = view.DataContext as CalculationParametersViewModel)?.State == ViewModelState.Normal, "the parameters");
 		return (parameters, calculation);
@@ -236,26 +234,5 @@ public class CalculationsSectionTests(EditorFixture fixture)
 	}
 
 	/// <summary>Answers the message dialog with its default button.</summary>
-	static async Task AnswerAsync()
-	{
-		var dialog = await DialogAsync<MessageDialog>();
-		dialog.GetVisualDescendants().OfType<Button>().Single(button => button.IsDefault).RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
-		await WaitAsync(() => !dialog.IsVisible, "the message dialog to close");
-	}
-
-	static async Task<T> DialogAsync<T>() where T : Window
-	{
-		T dialog = null;
-		await WaitAsync(() => (dialog = Desktop.MainWindow!.OwnedWindows.OfType<T>().LastOrDefault(window => window.IsVisible)) != null, typeof(T).Name);
-		return dialog;
-	}
-
-	static void Click(Window dialog, string button) =>
-		dialog.GetVisualDescendants().OfType<Button>().Single(item => item.Name == button).RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
-
-	static async Task CloseAsync(Window dialog, string button)
-	{
-		Click(dialog, button);
-		await WaitAsync(() => !dialog.IsVisible, dialog.GetType().Name + " to close");
-	}
+	static async Task AnswerAsync() => await CloseAsync(await DialogAsync<MessageDialog>(), null);
 }

@@ -4,10 +4,10 @@ using Avalonia.Headless.XUnit;
 using Avalonia.Interactivity;
 using Avalonia.VisualTree;
 using Welletec.Avalonia;
+using Welletec.Avalonia.Extensions;
 using Welletec.Data.Manipulation;
 using Xunit;
 using static Welletec.Calculations.UI.Tests.EditorFixture;
-using static Welletec.Calculations.UI.Tests.TablesSectionTests;
 
 namespace Welletec.Calculations.UI.Tests;
 
@@ -63,7 +63,7 @@ public class DialogsTests(EditorFixture fixture)
 	/// <summary>The title bar's Configurations (0) or Maintenance (1) button, the last two of the main window's title.</summary>
 	static Button TitleBarButton(int index)
 	{
-		var maintenance = Desktop.MainWindow!.GetVisualDescendants().OfType<Button>().Single(button => ToolTip.GetTip(button) as string == Resources.Maintenance);
+		var maintenance = Application.Current.GetMainWindow()!.GetVisualDescendants().OfType<Button>().Single(button => ToolTip.GetTip(button) as string == Resources.Maintenance);
 		return index == 1 ? maintenance : ((Panel)maintenance.Parent!).Children.OfType<Button>().Reverse().Skip(1).First();
 	}
 

@@ -157,6 +157,27 @@ public sealed class EditorFixture : IAsyncLifetime
 		}
 	}
 
+	/// <summary>Waits for the visible dialog of the type that the main window owns, directly or through another dialog.</summary>
+	public static async Task<T> DialogAsync<T>() where T : Window
+	{
+		T dialog = null;
+		await WaitAsync(() => (dialog = Owned(Application.Current.GetMainWindow()!).OfType<T>().LastOrDefault(window => window.IsVisible)) != null, typeof(T).Name);
+		return dialog;
+	}
+
+	static IEnumerable<Window> Owned(Window window) => window.OwnedWindows.SelectMany(owned => Owned(owned).Prepend(owned));
+
+	/// <summary>Presses the named button of the dialog (the default one when no name is given).</summary>
+	public static void Click(Window dialog, string? button) =>
+		dialog.GetVisualDescendants().OfType<Button>().Single(item => button == null ? item.IsDefault : item.Name == button).RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+
+	/// <summary>Presses the named button of the dialog (the default one when no name is given) and waits for it to close.</summary>
+	public static async Task CloseAsync(Window dialog, string? button)
+	{
+		Click(dialog, button);
+		await WaitAsync(() => !dialog.IsVisible, dialog.GetType().Name + " to close");
+	}
+
 	/// <summary>Waits, at most 30 s, until the server reports the state (0 initialization, 1 normal, 2 maintenance).</summary>
 	public async Task WaitForServerStateAsync(int state)
 	{

@@ -1,12 +1,12 @@
 using Avalonia;
 using Avalonia.Controls;
-using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
 using Avalonia.Input;
 using Avalonia.Interactivity;
 using Avalonia.VisualTree;
 using Welletec.Avalonia;
+using Welletec.Avalonia.Extensions;
 using Welletec.Avalonia.Dialogs;
 using Welletec.Calculations.Web;
 using Welletec.Calculations.Web.DataModels;
@@ -23,8 +23,6 @@ namespace Welletec.Calculations.UI.Tests;
 [Collection(EditorCollection.Name)]
 public class TablesSectionTests(EditorFixture fixture)
 {
-	internal static IClassicDesktopStyleApplicationLifetime Desktop => (IClassicDesktopStyleApplicationLifetime)Application.Current!.ApplicationLifetime!;
-
 	[AvaloniaFact]
 	public async Task TableIsCreatedAndItsEditedContentIsSavedAndReadBack()
 	{
@@ -115,10 +113,10 @@ public class TablesSectionTests(EditorFixture fixture)
 	async Task<(TablesListViewModel, TablesSectionView)> SectionAsync()
 	{
 		await fixture.SignInAsync();
-		Desktop.MainWindow!.GetVisualDescendants().OfType<TabControl>().First().SelectedIndex = 1;
+		Application.Current.GetMainWindow()!.GetVisualDescendants().OfType<TabControl>().First().SelectedIndex = 1;
 		TablesSectionView section = null;
 		TablesListViewModel list = null;
-		await WaitAsync(() => (list = (section = Desktop.MainWindow.GetVisualDescendants().OfType<TablesSectionView>().SingleOrDefault())?.DataContext as TablesListViewModel)?.State == ViewModelState.Normal, "the tables list");
+		await WaitAsync(() => (list = (section = Application.Current.GetMainWindow().GetVisualDescendants().OfType<TablesSectionView>().SingleOrDefault())?.DataContext as TablesListViewModel)?.State == ViewModelState.Normal, "the tables list");
 		await list.InitializeAsync(CancellationToken.None);
 		return (list, section);
 	}
@@ -149,21 +147,5 @@ public class TablesSectionTests(EditorFixture fixture)
 		window.MouseDown(point, MouseButton.Left);
 		window.MouseUp(point, MouseButton.Left);
 		await WaitAsync(() => view.IsSelected, "the selected cell");
-	}
-
-	internal static async Task<T> DialogAsync<T>() where T : Window
-	{
-		T dialog = null;
-		await WaitAsync(() => (dialog = Owned(Desktop.MainWindow!).OfType<T>().LastOrDefault(window => window.IsVisible)) != null, typeof(T).Name);
-		return dialog;
-	}
-
-	static IEnumerable<Window> Owned(Window window) => window.OwnedWindows.SelectMany(owned => Owned(owned).Prepend(owned));
-
-	/// <summary>Presses the named button of the dialog (the default one when no name is given) and waits for it to close.</summary>
-	internal static async Task CloseAsync(Window dialog, string? button)
-	{
-		dialog.GetVisualDescendants().OfType<Button>().Single(item => button == null ? item.IsDefault : item.Name == button).RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
-		await WaitAsync(() => !dialog.IsVisible, dialog.GetType().Name + " to close");
 	}
 }
