@@ -116,6 +116,10 @@ public class AdministrationTests(ServerFixture fixture)
 		// The common server refuses a node without a name; its validation errors come back as 422.
 		config.Polynom[0].Storage = "";
 		Assert.Equal(422, (await Assert.ThrowsAnyAsync<WebApiClientException>(() => configuration.UpdateAsync(config))).StatusCode);
+		// The refused write keeps the saved settings.
+		read = await configuration.GetAsync();
+		Assert.Equal(2, read.DecimalPlaces);
+		Assert.Equal("<location/>", Assert.Single(read.Polynom).Locations.MaterialsAndSortaments);
 	}
 
 	[Fact]

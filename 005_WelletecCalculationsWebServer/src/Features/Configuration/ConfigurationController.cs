@@ -193,8 +193,9 @@ namespace Welletec.Calculations.Web.Server.Features.Configuration
                     ]
                 };
                 // The old Global node is deleted and a new one written, replacing the tree rather
-                // than merging; if writing fails after the delete, the saved settings are lost.
+                // than merging; it is read first, so that a failed write puts it back.
                 var exists = await _Profiles.ExistsNodeAsync(profilesRequest, cancellationToken);
+                var savedNode = exists ? await _Profiles.GetTreeAsync(profilesRequest, cancellationToken) : null;
                 if (exists)
                 {
                     await _Profiles.DeleteNodeAsync(profilesRequest, cancellationToken);
@@ -210,7 +211,16 @@ namespace Welletec.Calculations.Web.Server.Features.Configuration
                 };
                 profilesTreeRequest.Nodes.Add(globalNode);
 
-                await _Profiles.UpdateTreeAsync(profilesTreeRequest, cancellationToken);
+                try
+                {
+                    await _Profiles.UpdateTreeAsync(profilesTreeRequest, cancellationToken);
+                }
+                catch when (savedNode != null)
+                {
+                    profilesTreeRequest.Nodes[0] = savedNode;
+                    await _Profiles.UpdateTreeAsync(profilesTreeRequest, CancellationToken.None);
+                    throw;
+                }
 
                 _Logger.LogInformation("Глобальные настройки обновлены.");
 
