@@ -210,6 +210,11 @@ namespace Welletec.Calculations.Web.Server
         public static string FailedToUpdateGlobalConfiguration => GetString("FailedToUpdateGlobalConfiguration", string.Empty);
 
         /// <summary>
+        ///   Ищет локализованную строку, похожую на Расчёт нельзя переместить в него самого или в один из его вложенных расчётов..
+        /// </summary>
+        public static string CalculationCannotBeMovedUnderItself => GetString("CalculationCannotBeMovedUnderItself", string.Empty);
+
+        /// <summary>
         ///   Ищет локализованную строку, похожую на Не найдены данные о родительском расчёте с указанным идентификатором в справочнике расчётов..
         /// </summary>
         public static string ParentCalculationNotFoundInDirectory => GetString("ParentCalculationNotFoundInDirectory", string.Empty);

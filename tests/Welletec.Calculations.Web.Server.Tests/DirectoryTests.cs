@@ -75,6 +75,19 @@ public class DirectoryTests(ServerFixture fixture)
 	}
 
 	[Fact]
+	public async Task Calculations_AreNotMovedUnderThemselvesOrTheirDescendants()
+	{
+		var (directory, parent, child) = await TreeAsync("Перенос");
+		var grandchild = await CreateAsync(directory, "Внук", child.Id);
+
+		foreach (var target in new[] { parent, child, grandchild })
+			Assert.Equal(400, (await Assert.ThrowsAnyAsync<WebApiClientException>(() => directory.Calculations.MoveAsync(parent.Id, target.Id))).StatusCode);
+
+		Assert.Equal([parent.Id, child.Id], (await directory.Calculations.GetSingleAsync(new() { Id = grandchild.Id, WithPath = true }))!.Path!.Select(item => item.Id));
+		Assert.Equal(grandchild.Id, (await directory.Calculations.MoveAsync(grandchild.Id, parent.Id)).Id);
+	}
+
+	[Fact]
 	public async Task Parameters_AreFoundWithInheritedOnesSwappedAndReadById()
 	{
 		var (directory, parent, child) = await TreeAsync("Родитель");

@@ -257,6 +257,7 @@ internal sealed class CalculationsController: ControllerBase
     [AuthorizeAdmin]
     [Produces("application/json")]
     [ProducesResponseType(StatusCodes.Status200OK)]
+    [ProducesResponseType(typeof(ProblemDetails), StatusCodes.Status400BadRequest)]
     [ProducesResponseType(typeof(ProblemDetails), StatusCodes.Status404NotFound)]
     public async Task<ActionResult<CalculationDto>> Move(
         [FromBody] CopyOrMoveCalculationRequestDto request,
@@ -279,6 +280,16 @@ internal sealed class CalculationsController: ControllerBase
             return Problem(
                 statusCode: StatusCodes.Status404NotFound,
                 detail:Resources.ParentCalculationNotFoundInDirectory);
+        }
+
+        // An entry moved under itself or under one of its descendants would close a loop of
+        // parents and leave the root.
+        var newParent = await _Repository.Calculations.FirstAsync(item => item.Id == request.NewParentCalculationId, cancellationToken);
+        if (newParent.Id == calculation.Id || (await _Repository.Calculations.GetPathAsync(newParent, cancellationToken)).Any(item => item.Id == calculation.Id))
+        {
+            return Problem(
+                statusCode: StatusCodes.Status400BadRequest,
+                detail:Resources.CalculationCannotBeMovedUnderItself);
         }
 
         calculation.ParentId = request.NewParentCalculationId;
