@@ -2,6 +2,7 @@ using System.Net;
 using System.Net.Http.Json;
 using System.Text;
 using Microsoft.EntityFrameworkCore;
+using Npgsql;
 using Welletec.Calculations.Web.Client;
 using Welletec.Calculations.Web.DataModels;
 using Welletec.Calculations.Web.Server.Features.Administration;
@@ -77,6 +78,29 @@ public class AdministrationTests(ServerFixture fixture)
 			Repository = Repository.Create(new RepositoryLocation(fixture.Location)),
 		});
 		await requested.Task.WaitAsync(TimeSpan.FromSeconds(10));
+		operation.Stop();
+
+		Assert.Equal(OperationState.Cancelled, await PollAsync(() => Task.FromResult(operation.State), state => state != OperationState.InProgress));
+	}
+
+	[Fact]
+	public async Task Synchronization_StoppedDuringTheDatabaseQuery_IsCancelled()
+	{
+		// Another transaction holds the parameters table, so the operation's query waits until it is stopped.
+		await using var connection = new NpgsqlConnection(new RepositoryLocation(fixture.Location).Parameters);
+		await connection.OpenAsync();
+		await using var transaction = await connection.BeginTransactionAsync();
+		await new NpgsqlCommand("LOCK TABLE parameters IN ACCESS EXCLUSIVE MODE", connection, transaction).ExecuteNonQueryAsync();
+
+		var operation = new SynchronizeWithPolynomOperation();
+		operation.Start(new OperationExecutionContext
+		{
+			AccessToken = "", HttpClientFactory = new SilentHttpClientFactory(new TaskCompletionSource()),
+			ProductsKit = new ProductsKit(new ProductsKitDto { Products = [new() { Id = Globals.PolynomId, WebServer = new() { RemoteAddress = "http://127.0.0.1:1" } }] }),
+			Repository = Repository.Create(new RepositoryLocation(fixture.Location)),
+		});
+		await PollAsync(async () => await new NpgsqlCommand("SELECT count(*) FROM pg_locks WHERE NOT granted AND relation = 'parameters'::regclass", connection, transaction).ExecuteScalarAsync(),
+			count => (long)count! > 0);
 		operation.Stop();
 
 		Assert.Equal(OperationState.Cancelled, await PollAsync(() => Task.FromResult(operation.State), state => state != OperationState.InProgress));

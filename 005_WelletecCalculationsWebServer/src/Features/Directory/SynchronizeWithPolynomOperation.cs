@@ -198,7 +198,7 @@ namespace Welletec.Calculations.Web.Server.Features.Directory
                 step.Result.Add(string.Format(Resources.UpdateParamatersFromGuideResults, parameters.Count, updatedCount, notFoundCount));
                 step.State = Data.Manipulation.OperationState.Completed;
             }
-            catch (TaskCanceledException)
+            catch (OperationCanceledException)
             {
                 // Cancellation marks the step Cancelled without a result message; other exceptions
                 // mark it Fail and record the message.
