@@ -39,7 +39,7 @@ namespace Welletec
 			string str = defaultPaths.Find(item => item.Contains($"{directorySeparatorChar}common") || item.Contains($"{directorySeparatorChar}Common"));
 			string path = GetEnvironmentVariable(SYSTEM_PATH) ?? string.Empty;
 			if (!string.IsNullOrEmpty(str) && !path.Contains(str))
-				SetEnvironmentVariable(SYSTEM_PATH, path + ";" + str, EnvironmentVariableTarget.Process);
+				SetEnvironmentVariable(SYSTEM_PATH, path + Path.PathSeparator + str, EnvironmentVariableTarget.Process);
 		}
 
 		/// <summary> Активировать ассамблера </summary>

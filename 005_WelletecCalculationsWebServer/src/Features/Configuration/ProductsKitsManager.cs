@@ -25,6 +25,7 @@ internal class ProductsKitsManager : IHostedService
     private readonly ILogger<ProductsKitsManager> _Logger;
 
     private Task _UpdateTask;
+    private readonly object _UpdateLock = new();
     private ProductsKitsData _Data = new();
 
     public ProductsKitsManager(Microsoft.Extensions.Configuration.IConfiguration configuration, IHttpClientFactory httpClientFactory, ILogger<ProductsKitsManager> logger)
@@ -65,35 +66,39 @@ internal class ProductsKitsManager : IHostedService
 
         // While a load is in flight, every caller gets that same task instead of sending a second
         // request; a finished one (a failed load is never cleared) does not hold a new load back.
-        Task updateTask = _UpdateTask;
-
-        if (updateTask != null && updateTask.IsCompleted == false)
+        // The check and the start are made under one lock, so concurrent callers start one load.
+        lock (_UpdateLock)
         {
+            Task updateTask = _UpdateTask;
+
+            if (updateTask != null && updateTask.IsCompleted == false)
+            {
+                return updateTask;
+            }
+
+            // On a failed or null load the old snapshot is kept and only an error is logged; on
+            // success the new snapshot is swapped in and _UpdateTask is cleared, so a later, newer
+            // timestamp can start another load.
+            updateTask = LoadAsync().ContinueWith(result =>
+            {
+                if (result.IsFaulted || result.Result == null)
+                {
+                    _Logger.LogError(result.Exception, "Не удалось обновить текущий набор комплектов продуктов");
+                }
+                else
+                {
+                    // Readers get either the whole old snapshot or the whole new one, never a mix of
+                    // kits and timestamp.
+                    _ = Interlocked.Exchange(ref _Data, result.Result);
+                    _UpdateTask = null;
+                    _Logger.LogInformation("Обновлен текущий набор комплектов продуктов");
+                }
+            });
+
+            _UpdateTask = updateTask;
+
             return updateTask;
         }
-
-        // On a failed or null load the old snapshot is kept and only an error is logged; on
-        // success the new snapshot is swapped in and _UpdateTask is cleared, so a later, newer
-        // timestamp can start another load.
-        updateTask = LoadAsync().ContinueWith(result =>
-        {
-            if (result.IsFaulted || result.Result == null)
-            {
-                _Logger.LogError(result.Exception, "Не удалось обновить текущий набор комплектов продуктов");
-            }
-            else
-            {
-                // Readers get either the whole old snapshot or the whole new one, never a mix of
-                // kits and timestamp.
-                _ = Interlocked.Exchange(ref _Data, result.Result);
-                _UpdateTask = null;
-                _Logger.LogInformation("Обновлен текущий набор комплектов продуктов");
-            }
-        });
-
-        _UpdateTask = updateTask;
-
-        return updateTask;
     }
 
     public ProductsKit[] GetProductsKits()

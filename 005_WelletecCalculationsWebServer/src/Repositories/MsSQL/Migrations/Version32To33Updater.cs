@@ -74,7 +74,7 @@ namespace Welletec.Calculations.Web.Server.Repositories.MsSQL.Migrations
 					}
 					// Single quotes in the Id are doubled because the value is inlined into the
 					// SQL text rather than passed as a parameter.
-					script.AppendLine($"UPDATE Parameters SET ValueSource='0d7c41bd83754d688a1f70eb8aa63590' WHERE Id='{parameter.Id.Replace("'", "''")}'");
+					script.AppendLine($"UPDATE Parameters SET ValueSource='V0d7c41bd83754d688a1f70eb8aa63590' WHERE Id='{parameter.Id.Replace("'", "''")}'");
 				}
 				script.AppendLine("COMMIT TRANSACTION");
 

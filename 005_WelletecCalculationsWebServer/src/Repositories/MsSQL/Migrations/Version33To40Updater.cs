@@ -323,9 +323,9 @@ namespace Welletec.Calculations.Web.Server.Repositories.MsSQL.Migrations
         private TableV33 ReadTable(SqlDataReader reader)
         {
             byte[] content = null;
-            // Unlike ReadCalculation, this has no IsDBNull check before GetBytes. When the size is
-            // 0, content stays null, and ConvertTableContent turns null into an empty table.
-            long size = reader.GetBytes(2, 0, null, 0, 0);
+            // As in ReadCalculation, a NULL content is not passed to GetBytes. When it is NULL or its
+            // size is 0, content stays null, and ConvertTableContent turns null into an empty table.
+            long size = reader.IsDBNull(2) ? 0 : reader.GetBytes(2, 0, null, 0, 0);
             if (size > 0)
             {
                 content = new byte[size];
