@@ -25,6 +25,16 @@ public class BooleanParameterValueDto : ParameterValueDto
     }
 
     /// <summary>
+    /// Конструктор.
+    /// </summary>
+    public BooleanParameterValueDto()
+    {
+        // Sets the inherited kind tag so readers can tell this value holds a bool. Restrictions
+        // stays null until it is assigned.
+        this.Type = ParameterValueType.Boolean;
+    }
+
+    /// <summary>
     /// Создает копию текущего экземпляра и возвращает её.
     /// </summary>
     /// <returns>Созданный экземпляр класса.</returns>

@@ -25,9 +25,9 @@ public class CalculationDto : DocumentElementDto
 
     /// <summary>
     /// Возвращает или задает информацию об источнике 
-    /// вычислений <see cref="CalculationSource"/>.
+    /// вычислений <see cref="CalculationSourceDto"/>.
     /// </summary>
-    public CalculationSource Source { get; set; }
+    public CalculationSourceDto Source { get; set; }
 
     /// <summary>
     /// Возвращает или задает информацию о таблицах <see cref="List{T}"/>.
@@ -54,7 +54,7 @@ public class CalculationDto : DocumentElementDto
     /// </summary>
     public CalculationDto()
     {
-        Source = new CalculationSource();
+        Source = new CalculationSourceDto();
         Tables = [];
         Parameters = [];
         Requirements = [];

@@ -25,6 +25,16 @@ public class DoubleParameterValueDto : ParameterValueDto
     }
 
     /// <summary>
+    /// Конструктор.
+    /// </summary>
+    public DoubleParameterValueDto()
+    {
+        // Sets the inherited kind tag to Double. MeasurementsUnitId and Restrictions stay null
+        // unless they are assigned or read from JSON.
+        this.Type = ParameterValueType.Double;
+    }
+
+    /// <summary>
     /// Создает копию текущего экземпляра и возвращает её.
     /// </summary>
     /// <returns>Созданный экземпляр класса.</returns>

@@ -12,7 +12,7 @@ public class StringParameterValueDto : ParameterValueDto
     /// <summary>
     /// Текущее значение параметра вычислений.
     /// </summary>
-    public string Value { get; set; }
+    public string Value { get; set; } = string.Empty;
 
     /// <summary>
     /// Возвращает или задает ограничения на значения 
@@ -22,6 +22,16 @@ public class StringParameterValueDto : ParameterValueDto
     {
         get => (StringParameterValueRestrictionsDto?)base.Restrictions;
         set => base.Restrictions = value;
+    }
+
+    /// <summary>
+    /// Конструктор.
+    /// </summary>
+    public StringParameterValueDto()
+    {
+        // The property initializer runs before this body, so Value is already empty rather than
+        // null.
+        this.Type = ParameterValueType.String;
     }
 
     /// <summary>

@@ -21,7 +21,7 @@ public class StringParameterValueRestrictionsDto : ParameterValueRestrictionsDto
     public override StringParameterValueRestrictionsDto Clone()
     {
         StringParameterValueRestrictionsDto clone = this.Clone<StringParameterValueRestrictionsDto>();
-        clone.AllowableValues.AddRange(AllowableValues);
+        clone.AllowableValues = AllowableValues.ToList();
         return clone;
     }
 }
