@@ -278,9 +278,9 @@ public sealed class Calculation : DocumentElement
     {
         // Only calculated parameters that come later (a higher OrderStep for the same type, or a
         // higher type) are checked. The designation is matched as a whole word and is inserted
-        // into the pattern unescaped.
+        // into the pattern escaped.
         return Parameters.Where(param => param.Type == ParameterType.Calculated && ((param.Type == parameter.Type && param.OrderStep > parameter.OrderStep) || param.Type > parameter.Type))
-            .Select(param => new { param, searchKodRegEx = new Regex(@"\b(?>" + parameter.Designation + @")\b", RegexOptions.ECMAScript | RegexOptions.Compiled) })
+            .Select(param => new { param, searchKodRegEx = new Regex(@"\b(?>" + Regex.Escape(parameter.Designation) + @")\b", RegexOptions.ECMAScript | RegexOptions.Compiled) })
             .Where(e => e.searchKodRegEx.IsMatch(e.param.ValueSource))
             .Select(e => e.param)
             .Any();

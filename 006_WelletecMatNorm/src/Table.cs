@@ -70,15 +70,16 @@ namespace Welletec.MatNorm
             // the row check formulas, and the last header row holds the column check formulas.
             var rowDepth = first.RowSpan - 1;
             var columnDepth = first.ColumnSpan - 1;
-            var isFirstRow = new List<bool>();
+            var isFirstRow = new Dictionary<int, bool>();
             foreach (var row in Rows)
             {
                 var firstCell = this[row.Index, columnDepth];
                 if (firstCell.Style != null && firstCell.Style.Name.Equals("check", StringComparison.InvariantCultureIgnoreCase))
                 {
-                    // Inputs are replaced one at a time by plain text substitution.
+                    // Inputs are replaced one at a time by plain text substitution, the largest number
+                    // first, so that Input_1 does not rewrite the prefix of Input_10.
                     var formula = firstCell.Value;
-                    foreach (var item in GetCellCheckIndexes(firstCell))
+                    foreach (var item in GetCellCheckIndexes(firstCell).OrderByDescending(item => item))
                     {
                         if (item <= args.Length && !string.IsNullOrEmpty(args[item - 1]))
                             formula = formula.Replace($"Input_{item.ToString(CultureInfo.InvariantCulture)}", args[item - 1]);
@@ -108,13 +109,13 @@ namespace Welletec.MatNorm
                             var firstRowCell = this[rowDepth, column.Index];
                             if (firstRowCell.Style != null && firstRowCell.Style.Name.Equals("check", StringComparison.InvariantCultureIgnoreCase))
                             {
-                                bool firstRow = true;
                                 // A column check is evaluated only the first time the column is
-                                // met. isFirstRow caches the results in column order.
-                                if (column.Index >= isFirstRow.Count)
+                                // met. isFirstRow caches the results by column index.
+                                if (!isFirstRow.TryGetValue(column.Index, out bool firstRow))
                                 {
+                                    firstRow = true;
                                     formula = firstRowCell.Value;
-                                    foreach (var item in GetCellCheckIndexes(firstRowCell))
+                                    foreach (var item in GetCellCheckIndexes(firstRowCell).OrderByDescending(item => item))
                                     {
                                         if (item <= args.Length && !string.IsNullOrEmpty(args[item - 1]))
                                             formula = formula.Replace($"Input_{item.ToString(CultureInfo.InvariantCulture)}", args[item - 1]);
@@ -132,7 +133,7 @@ namespace Welletec.MatNorm
                                             Logger.Current.Error($"Не удалось вычислить формулу: {formula}.", e.GetMessage());
                                         }
                                     }
-                                    isFirstRow.Add(firstRow);
+                                    isFirstRow.Add(column.Index, firstRow);
                                 }
                                 if (firstRow)
                                     return this[row.Index, column.Index].Value;

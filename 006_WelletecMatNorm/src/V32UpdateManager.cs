@@ -306,7 +306,7 @@ internal class V32UpdateManager : UpdateManagerBase
         {
             case V3ParameterValueType.Number:
                 DoubleParameterValueDto doubleV = new DoubleParameterValueDto();
-                if (double.TryParse(currentValue, out double doubleD) == true)
+                if (double.TryParse(currentValue, NumberStyles.Float, CultureInfo.InvariantCulture.NumberFormat, out double doubleD) == true)
                     doubleV.Value = doubleD;
                 if (string.IsNullOrEmpty(measurementsUnitId) == false)
                     doubleV.MeasurementsUnitId = measurementsUnitId;
@@ -317,7 +317,7 @@ internal class V32UpdateManager : UpdateManagerBase
 
             case V3ParameterValueType.NumbersRange:
                 DoubleParameterValueDto doubleR = new DoubleParameterValueDto();
-                if (double.TryParse(currentValue, out double doubleR1) == true)
+                if (double.TryParse(currentValue, NumberStyles.Float, CultureInfo.InvariantCulture.NumberFormat, out double doubleR1) == true)
                     doubleR.Value = doubleR1;
                 if (string.IsNullOrEmpty(measurementsUnitId) == false)
                     doubleR.MeasurementsUnitId = measurementsUnitId;
@@ -349,7 +349,7 @@ internal class V32UpdateManager : UpdateManagerBase
 
             case V3ParameterValueType.NumbersEnum:
                 DoubleParameterValueDto doubleE = new DoubleParameterValueDto();
-                if (double.TryParse(currentValue, out double doubleE1) == true)
+                if (double.TryParse(currentValue, NumberStyles.Float, CultureInfo.InvariantCulture.NumberFormat, out double doubleE1) == true)
                     doubleE.Value = doubleE1;
                 if (string.IsNullOrEmpty(measurementsUnitId) == false)
                     doubleE.MeasurementsUnitId = measurementsUnitId;

@@ -50,7 +50,7 @@ internal class V3UpdateManager : UpdateManagerBase
             {
                 SimpleObject calculation = item.Objects.Find("Calculation").FirstOrDefault();
                 if (calculation == null)
-                    break;
+                    continue;
 
                 foreach (SimpleObject table in calculation.Objects.Find("CalcsTable"))
                 {

@@ -37,10 +37,10 @@ internal static class AssemblyResolver
                                             || item.Contains($@"{Path.DirectorySeparatorChar}Common"));
         var path = Environment.GetEnvironmentVariable(SYSTEM_PATH) ?? string.Empty;
         // Skipped when the folder is already part of PATH, so repeated initialisation does not
-        // grow PATH. The separator is always ";", whatever the platform.
+        // grow PATH. The separator is the platform's own (";" on Windows, ":" elsewhere).
         if (!string.IsNullOrEmpty(mgmapiPath) && !path.Contains(mgmapiPath))
         {
-            Environment.SetEnvironmentVariable(SYSTEM_PATH, path + ";" + mgmapiPath, EnvironmentVariableTarget.Process);
+            Environment.SetEnvironmentVariable(SYSTEM_PATH, path + Path.PathSeparator + mgmapiPath, EnvironmentVariableTarget.Process);
         }
     }
 
@@ -233,7 +233,7 @@ internal static class AssemblyResolver
             // which is the only branch that adds them.
             result.Add(Path.Combine(welletecPath, @"Polynom\Bin\Client\net8.0"));
             result.Add(Path.Combine(welletecPath, @"Polynom\Bin\Client\net8.0", CultureInfo.CurrentUICulture.Name));
-            result.Add(Path.Combine(welletecPath, @"Polynom\Bin\Client\net8.0", CultureInfo.CurrentUICulture.ThreeLetterISOLanguageName));
+            result.Add(Path.Combine(welletecPath, @"Polynom\Bin\Client\net8.0", CultureInfo.CurrentUICulture.TwoLetterISOLanguageName));
             result.Add(Path.Combine(welletecPath, @"Vertical"));
         }
         else
