@@ -58,6 +58,8 @@ public class Parameter : DocumentElement
         switch (Type)
         {
             case ParameterType.Constant:
+            case ParameterType.TableWidth:
+            case ParameterType.TableHeight:
                 Value.IsReadOnly = true;
                 break;
         }
