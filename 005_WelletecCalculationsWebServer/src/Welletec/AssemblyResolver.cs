@@ -164,7 +164,7 @@ namespace Welletec
 
 				list.Add(Path.Combine(installPath, @"Polynom\Bin\Client\net8.0"));
 				list.Add(Path.Combine(installPath, @"Polynom\Bin\Client\net8.0", CultureInfo.CurrentUICulture.Name));
-				list.Add(Path.Combine(installPath, @"Polynom\Bin\Client\net8.0", CultureInfo.CurrentUICulture.ThreeLetterISOLanguageName));
+				list.Add(Path.Combine(installPath, @"Polynom\Bin\Client\net8.0", CultureInfo.CurrentUICulture.TwoLetterISOLanguageName));
 
 				list.Add(Path.Combine(installPath, "Vertical"));
 			}
