@@ -177,7 +177,7 @@ internal class BinaryDataTableReaderWriter(Stream stream) : IDataTableReaderWrit
 
 		long i = 0;
 		int strLen = br.ReadInt32();
-		while (strLen != 0)
+		while (i < data.Length)
 		{
 			result.Add(ReadRow(br.ReadBytes(strLen)));
 
@@ -190,7 +190,7 @@ internal class BinaryDataTableReaderWriter(Stream stream) : IDataTableReaderWrit
 			}
 			else
 			{
-				strLen = 0;//в качестве конца данных принимается не только длина = 0, но и в том числе нехватка информации
+				strLen = 0;//конец данных - нехватка информации; длина = 0 - строка без ячеек
 			}
 		}
 
@@ -217,15 +217,15 @@ internal class BinaryDataTableReaderWriter(Stream stream) : IDataTableReaderWrit
 
 		long i = 0;
 		int strLen = br.ReadInt32();
-		while (strLen != 0)
+		while (i < data.Length)
 		{
 			byte[] rowData = br.ReadBytes(strLen);
 			using MemoryStream mss = new(rowData);
 			using BinaryReader brs = new(mss);
 			{
 				long j = 0;
-				// A row with no cells is written with length 0 and then ends the outer loop before
-				// this point; the check guards a row shorter than one length prefix.
+				// A row with no cells is written with length 0 and is read here as an empty list; the
+				// check also guards a row shorter than one length prefix.
 				int len = rowData.Length >= 4 ? brs.ReadInt32() : 0;
 				List<DataTableCellDto> cells = [];
 				while (len != 0)
@@ -257,7 +257,7 @@ internal class BinaryDataTableReaderWriter(Stream stream) : IDataTableReaderWrit
 			}
 			else
 			{
-				strLen = 0;//в качестве конца данных принимается не только длина = 0, но и в том числе нехватка информации
+				strLen = 0;//конец данных - нехватка информации; длина = 0 - строка без ячеек
 			}
 		}
 

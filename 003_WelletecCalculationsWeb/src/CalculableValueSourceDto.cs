@@ -3,7 +3,7 @@ using System.Text.Json.Serialization;
 namespace Welletec.Calculations.Web;
 
 /// <summary>
-/// Source whose value is computed from a formula; the constructor fixes Type to Calculation so the
+/// Source whose value is computed from a formula; the constructor fixes Type to Expression so the
 /// converter picks this record when reading it back.
 /// </summary>
 public record CalculableValueSourceDto : ValueSourceDto
@@ -32,6 +32,6 @@ public record CalculableValueSourceDto : ValueSourceDto
 
     public CalculableValueSourceDto()
     {
-        Type = ValueSourceType.Calculation;
+        Type = ValueSourceType.Expression;
     }
 }

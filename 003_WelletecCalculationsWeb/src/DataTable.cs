@@ -198,7 +198,7 @@ public class DataTable
                     {
                         Style = COMMENT_STYLE_NAME,
                         ColumnSpan = 3,
-                        RowSpan = 2,
+                        RowSpan = 1,
                         Value = "Комментарий"
                     },
                     new()
@@ -516,7 +516,7 @@ public class DataTable
                     leftCell.Value = string.Empty;
                     leftCell.ColumnSpan = 1;
                     leftCell.RowSpan = 1;
-                    leftCell.Style = Styles[TOPHEADER_STYLE_NAME];
+                    leftCell.Style = Styles[COMMENT_STYLE_NAME];
                     leftCell.IsMerged = true;
                 }
                 else
@@ -568,7 +568,7 @@ public class DataTable
                     cell.Style = Styles[COMMENT_STYLE_NAME];
                     // Only a column appended at the end lies outside the comment merge. It is
                     // merged in by widening the comment anchor in column 0.
-                    if (index >= Columns.Count - 1)
+                    if (index >= Columns.Count)
                     {
                         cell.IsMerged = true;
                         Cells[Rows.Count - 1][0].ColumnSpan++;
@@ -636,6 +636,13 @@ public class DataTable
         if (index < 0 || index >= Columns.Count)
         {
             return false;
+        }
+
+        if (index == 0)
+        {
+            // Row 0, column 1 will take over the header anchor (see the ColumnSpan branch below),
+            // so it gets the base style here.
+            Cells[0][1].Style = Styles[BASE_STYLE_NAME];
         }
 
         DataTableColumn removingColumn = Columns[index];

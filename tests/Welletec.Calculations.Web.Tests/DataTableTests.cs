@@ -47,6 +47,20 @@ public class DataTableTests
 	}
 
 	[Fact]
+	public void BinaryWrite_ThenRead_KeepsARowWithNoCells_AndTheRowsAfterIt()
+	{
+		var dto = new DataTable().ToDto();
+		dto.Cells[1] = [];
+		var table = new DataTable( dto );
+
+		var read = DataTableReaderWriter.Read( (byte[])DataTableReaderWriter.Write( table, SerializationFormat.Binary ) );
+
+		Assert.Equal( Snapshot( table ), Snapshot( read ) );
+		Assert.Equal( 4, read.Rows.Count );
+		Assert.Equal( "Комментарий", read[3, 0].Value );
+	}
+
+	[Fact]
 	public void Read_RejectsDataOfNoKnownFormat()
 	{
 		Assert.Throws<FormatException>( () => DataTableReaderWriter.Read( "table" ) );
@@ -91,6 +105,21 @@ public class DataTableTests
 	}
 
 	[Fact]
+	public void ColumnInsertedBeforeTheLastColumn_WidensTheCommentOnce_AndRemovingItRestoresTheTable()
+	{
+		var table = new DataTable();
+		var before = Snapshot( table );
+
+		table.Columns.Insert( 2 );
+
+		Assert.Equal( table.Columns.Count, table[3, 0].ColumnSpan );
+		Assert.True( table[3, 2].IsMerged && table[3, 3].IsMerged );
+		Assert.True( table.Columns.CanRemove( 2 ) );
+		table.Columns.Remove( 2 );
+		Assert.Equal( before, Snapshot( table ) );
+	}
+
+	[Fact]
 	public void ColumnAppended_JoinsTheCommentAndGetsADataCell()
 	{
 		var table = new DataTable();
@@ -128,5 +157,19 @@ public class DataTableTests
 
 		Assert.Throws<JsonException>( () => JsonSerializer.Deserialize<ValueSourceDto>( "{\"type\":99}", options ) );
 		Assert.Throws<JsonException>( () => JsonSerializer.Deserialize<ValueSourceDto>( "{\"expression\":\"a\"}", options ) );
+	}
+
+	[Fact]
+	public void ParameterValueSourceConverter_ReadsAFormulaSourceBack_AndTellsItFromACalculation()
+	{
+		var options = new JsonSerializerOptions { Converters = { new ParameterValueSourceDtoJsonConverter() } };
+		// A formula parameter as older databases store it: the server selects these by type 4.
+		const string stored = "{\"formula\":\"a+b\",\"type\":4}";
+
+		Assert.Equal( "a+b", Assert.IsType<CalculableValueSourceDto>( JsonSerializer.Deserialize<ValueSourceDto>( stored, options ) ).Formula );
+		var json = JsonSerializer.Serialize<ValueSourceDto>( new CalculableValueSourceDto { Formula = "a*b", MeasurementsUnitId = "V1" }, options );
+		Assert.Equal( "a*b", Assert.IsType<CalculableValueSourceDto>( JsonSerializer.Deserialize<ValueSourceDto>( json, options ) ).Formula );
+		var calculation = JsonSerializer.Serialize<ValueSourceDto>( new CalculationValueSourceDto { CalculationId = Guid.NewGuid() }, options );
+		Assert.Throws<JsonException>( () => JsonSerializer.Deserialize<ValueSourceDto>( calculation, options ) );
 	}
 }

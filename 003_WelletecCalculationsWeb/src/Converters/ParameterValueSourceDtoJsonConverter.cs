@@ -37,7 +37,7 @@ public class ParameterValueSourceDtoJsonConverter : JsonConverter<ValueSourceDto
                 ValueSourceType.Guide => JsonSerializer.Deserialize<FromGuideValueSourceDto>(json, options),
                 ValueSourceType.User => JsonSerializer.Deserialize<UserValueSourceDto>(json, options),
                 ValueSourceType.Table => JsonSerializer.Deserialize<FromTableValueSourceDto>(json, options),
-                ValueSourceType.Calculation => JsonSerializer.Deserialize<CalculableValueSourceDto>(json, options),
+                ValueSourceType.Expression => JsonSerializer.Deserialize<CalculableValueSourceDto>(json, options),
                 _ => throw new JsonException("Тип источника значения параметра не поддерживается."),
             };
         }
