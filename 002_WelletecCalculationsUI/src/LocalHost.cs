@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 
 using Microsoft.AspNetCore.Builder;
@@ -23,7 +24,7 @@ namespace Welletec.Calculations.UI
         /// <summary>
         /// Внутренний список обработчиков зарегистрированных запросов к "localhost" серверу.
         /// </summary>
-        private readonly Dictionary<string, Func<HttpContext, Task>> _Endpoints = [];
+        private readonly ConcurrentDictionary<string, Func<HttpContext, Task>> _Endpoints = new();
 
         /// <summary>
         /// Возвращает "True", если "localhost" север запущен, в противном случае "False".
@@ -59,9 +60,9 @@ namespace Welletec.Calculations.UI
             // can call these endpoints.
             webApp.UseCors(builder => builder.AllowAnyOrigin().AllowAnyHeader().AllowAnyMethod());
             webApp.Use(RequestHandlerMiddleware);
-            // Not awaited: the server runs in the background and Start returns at once, so a bind
-            // failure does not surface here.
-            webApp.RunAsync();
+            // The wait covers only the start: a bind failure surfaces here, then the server runs in
+            // the background until Stop.
+            webApp.StartAsync().GetAwaiter().GetResult();
 
             _WebApp = webApp;
         }
@@ -100,7 +101,7 @@ namespace Welletec.Calculations.UI
         /// <param name="path">Путь запроса.</param>
         public void RemoveEndpoint(string path)
         {
-            _Endpoints.Remove(path);
+            _Endpoints.TryRemove(path, out _);
         }
 
         /// <summary>
