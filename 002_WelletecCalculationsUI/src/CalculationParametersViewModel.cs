@@ -651,7 +651,8 @@ namespace Welletec.Calculations.UI
                 catch (Exception ex)
                 {
                     _Logger.Error(ex, "Не удалось переместить параметр {Name}", SelectedParameter.Name);
-                    await MessageDialog.ShowException(Application.Current.GetActiveWindow(), Resources.CalculationsDirectory, ex);
+                    Dispatcher.UIThread.Post(async () => await MessageDialog.ShowException(Application.Current.GetActiveWindow(), Resources.CalculationsDirectory, ex));
+                    throw;
                 }
             })
             .ContinueWith(task =>

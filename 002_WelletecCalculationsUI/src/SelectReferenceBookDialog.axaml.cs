@@ -60,11 +60,17 @@ internal partial class SelectReferenceBookDialog : CustomDialog
       if(_ReferenceBookListViewModel?.SelectedItem == null) return false;
       ReferenceBook = _ReferenceBookListViewModel.SelectedItem;
       // The continuation runs on the UI context so Close and the property write happen on the UI
-      // thread. On a fault or a null location the dialog stays open, but ReferenceBook is already
-      // set.
+      // thread. On a fault (logged and shown) or a null location the dialog stays open, but
+      // ReferenceBook is already set.
       _ = Task.Run(async () => await _ReferenceBookListViewModel.GetSelectedItemLocationAsync()).ContinueWith(task =>
       {
-         if(task.IsFaulted || task.Result == null) return;
+         if(task.IsFaulted)
+         {
+            _Logger.Error(task.Exception, "Не удалось получить расположение справочника.");
+            _ = MessageDialog.ShowException(Application.Current.GetActiveWindow(), UI.Resources.CalculationsEditor, task.Exception!.GetBaseException());
+            return;
+         }
+         if(task.Result == null) return;
          ReferenceBookLocation = task.Result;
          Close(true);
       }, TaskScheduler.FromCurrentSynchronizationContext());

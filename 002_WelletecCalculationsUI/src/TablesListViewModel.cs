@@ -225,7 +225,7 @@ internal class TablesListViewModel : StatefulViewModelBase
                     catch (Exception ex)
                     {
                         _Logger.Error(ex, "Не удалось удалить таблицу {TableName}", SelectedItem.Name);
-                        await MessageDialog.ShowException(Application.Current.GetActiveWindow(), Resources.CalculationsDirectory, ex);
+                        Dispatcher.UIThread.Post(async () => await MessageDialog.ShowException(Application.Current.GetActiveWindow(), Resources.CalculationsDirectory, ex));
                         throw;
                     }
                 }
