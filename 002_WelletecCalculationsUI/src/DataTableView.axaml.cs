@@ -754,6 +754,7 @@ namespace Welletec.Calculations.UI
           };
           newColumnSplitter.Classes.Add("ColumnSplitter");
           newColumnSplitter.SetValue(Grid.ColumnProperty, index * 2+1);
+          newColumnSplitter.DoubleTapped += OnSplitterDoubleTapped;
           resizerGrid.Children.Insert(index * 2 + 1, newColumnSplitter);
           newGridSpliter.SizeChanged += OnColumnSizeChanged;
         }
@@ -773,6 +774,7 @@ namespace Welletec.Calculations.UI
       if (_SelectedCellView != null)
       {
         _SelectedCellView.IsSelected = false;
+        _SelectedCellView = null;
       }
       if (_ContentElement.Content is Grid content)
       {
@@ -841,7 +843,7 @@ namespace Welletec.Calculations.UI
             }
             else
             {
-              resizerColumnDef.Width = new GridLength(DataTable.Columns[i].Width - 8, GridUnitType.Star);
+              resizerColumnDef.Width = new GridLength(DataTable.Columns[i].Width - 7, GridUnitType.Star);
             }
             columnsResizerGrid.ColumnDefinitions.Add(resizerColumnDef);
             columnsResizerGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(7, GridUnitType.Star) });
