@@ -55,8 +55,8 @@ namespace Welletec.Calculations.UI
 
         private void OnDataViewModelPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            // Only "Item" changes from the child are passed on, as a change of RestrictionsData.
-            if (e.PropertyName == "Item") OnPropertyChanged(nameof(Data));
+            // Only "Item" and "Value" changes from the child are passed on, as a change of RestrictionsData.
+            if (e.PropertyName == "Item" || e.PropertyName == "Value") OnPropertyChanged(nameof(Data));
         }
     }
 }

@@ -49,7 +49,7 @@ namespace Welletec.Calculations.UI
 
         private void OnDataViewModelPropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == "Min" || e.PropertyName == "Max" || e.PropertyName == "Item")
+            if (e.PropertyName == "Min" || e.PropertyName == "Max" || e.PropertyName == "Item" || e.PropertyName == "Value")
                 OnPropertyChanged(nameof(Data));
         }
     }

@@ -56,7 +56,7 @@ where T : IEquatable<T>
                 return;
             }
 
-            ClearValidationErrors(nameof(value));
+            ClearValidationErrors(nameof(Value));
 
             // The old value is removed by this item's index and the new one is inserted at the
             // same index, so the restriction stays aligned with Items.

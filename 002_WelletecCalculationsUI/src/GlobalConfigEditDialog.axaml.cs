@@ -109,13 +109,14 @@ public partial class GlobalConfigEditDialog : CustomDialog
     {
         try
         {
-            var http = new AuthenticatedHttpClient(executionContext.AuthenticationManager)
+            using var http = new AuthenticatedHttpClient(executionContext.AuthenticationManager)
             {
                 BaseAddress = executionContext.AuthenticationManager.CommonServerAddress
             };
 
             // The POST carries no body; the reply is expected to hold a "databases" array.
-            var result = JsonNode.Parse(await (await http.PostAsync($"api/products/{Globals.PolynomId}/get-components", null)).Content.ReadAsStringAsync());
+            using var response = await http.PostAsync($"api/products/{Globals.PolynomId}/get-components", null);
+            var result = JsonNode.Parse(await response.Content.ReadAsStringAsync());
             if (result == null)
                 return [];
 

@@ -74,7 +74,7 @@ internal class PolynomConfigViewModel : StatefulViewModelBase
                 };
 
                 // Получим справочник по строке расположения.
-                var result = await client.PostAsync("/api/v1/reference/get-by-location", new StringContent(location, System.Text.Encoding.UTF8, "application/xml"), CancellationToken.None);
+                var result = await client.PostAsync("/api/v1/reference/get-by-location", new StringContent(location, System.Text.Encoding.UTF8, "application/xml"), cancellationToken);
 
                 // A non-success reply only logs a warning and yields an empty name; it does not
                 // put the view into Error.

@@ -67,8 +67,8 @@ internal class StringValueRestrictionsViewModel : ValueRestrictionsViewModel<Str
 
     private void OnDataViewModelPropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
     {
-        // Only changes to Item are forwarded, as a change to the whole RestrictionsData.
-        if(e.PropertyName == "Item")
+        // Only changes to Item and Value are forwarded, as a change to the whole RestrictionsData.
+        if(e.PropertyName == "Item" || e.PropertyName == "Value")
         {
             OnPropertyChanged(nameof(Data));
         }

@@ -28,6 +28,8 @@ namespace Welletec.Calculations.UI
         {
             if (sender is not Control editor)
                 return;
+            // Unsubscribe first so the editor subscribes only once even if Loaded fires again.
+            editor.Loaded -= OnEditorLoaded;
             // Editors stay hidden until their item enters editing, so focus and selection wait for
             // IsVisible changes rather than load.
             _ = editor.GetObservable(IsVisibleProperty).Subscribe(_ => OnEditorVisibilityChanged(editor));
