@@ -411,13 +411,14 @@ namespace Welletec.Calculations.UI
                 try
                 {
                     // The continuation only checks IsFaulted. An exception caught inside this
-                    // block ends the task normally.
+                    // block is shown and rethrown, so the parameter stays in the list.
                     await _Context.Directory.Parameters.DeleteAsync(SelectedParameter.ToParameter().Id);
                 }
                 catch (Exception ex)
                 {
                     _Logger.Error(ex, "Не удалось удалить параметр {Name}", SelectedParameter.Name);
                     await MessageDialog.ShowException(Application.Current.GetActiveWindow(), Resources.CalculationsDirectory, ex);
+                    throw;
                 }
             })
             .ContinueWith(task =>
@@ -819,7 +820,7 @@ namespace Welletec.Calculations.UI
                 .ContinueWith(task =>
                 {
                     // If saving fails, nothing is added to the list.
-                    if (task.IsFaulted)
+                    if (task.IsFaulted || !task.Result)
                     {
                         return;
                     }
@@ -830,11 +831,17 @@ namespace Welletec.Calculations.UI
                     Dispatcher.UIThread.Post(() => { Parameters.Add(parameterVM); });
                     Dispatcher.UIThread.Post(() => { SelectedParameter = parameterVM; });
                 }, TaskScheduler.FromCurrentSynchronizationContext());
+
+                // A copy that was not created leaves the source where it is.
+                if (newParam.Id == Guid.Empty)
+                {
+                    return;
+                }
             }
 
-            // A move is a create followed by deleting the source. This step runs after the create
-            // path above, whatever that path's outcome, and even when the user cancelled the
-            // dialog path, unless that cancel returned early.
+            // A move is a create followed by deleting the source. This step runs only after the
+            // create path above has made the copy; a cancelled dialog or a failed save returns
+            // early.
             if (ClipboardManager.PasteMode == ClipboardPasteMode.Move)
             {
                 await Task.Run(async () =>
@@ -847,6 +854,7 @@ namespace Welletec.Calculations.UI
                     {
                         _Logger.Error(ex, "Не удалось удалить параметр {Name}", pastingParam.Name);
                         await MessageDialog.ShowException(Application.Current.GetActiveWindow(), Resources.CalculationsDirectory, ex);
+                        throw;
                     }
                 })
                 .ContinueWith(task =>

@@ -240,11 +240,11 @@ namespace Welletec.Calculations.UI
             {
                _Logger.Error(ex, "Не удалось удалить {CalculationType} {CalculationName}", SelectedItem.IsFinal ? "расчёт" : "группу расчётов", SelectedItem.Name);
                await MessageDialog.ShowException(Application.Current.GetActiveWindow(), Resources.CalculationsDirectory, ex);
+               throw;
             }
          }).ContinueWith(task =>
          {
-            // Errors are caught inside the task, so this continuation still runs after a failed
-            // delete.
+            // A failed delete is shown and rethrown inside the task, so the item stays in the tree.
             if(task.IsFaulted)
                return;
 

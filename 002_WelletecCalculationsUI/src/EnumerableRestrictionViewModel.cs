@@ -296,12 +296,12 @@ where T : IEquatable<T>
             return;
         }
 
-        // With no target, the item goes to the end. Restriction.Remove takes out the first equal
-        // value, which may not be this item's entry when duplicates exist.
+        // With no target, the item goes to the end. Its restriction entry is taken out by the item's
+        // index, which is read before _Items.Remove, so an equal value elsewhere stays in place.
         if (targetItem is null)
         {
+            Restriction.RemoveAt(_Items.IndexOf(movingItem));
             _Items.Remove(movingItem);
-            Restriction.Remove(movingItem.Value);
 
             _Items.Add(movingItem);
             Restriction.Add(movingItem.Value);

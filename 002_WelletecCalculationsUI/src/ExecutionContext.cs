@@ -113,7 +113,7 @@ namespace Welletec.Calculations.UI
             // resolved after authentication.
             var serverUri = Globals.GetServerUri(authenticationManager);
             var localHost = new LocalHost();
-            localHost.Start(config.Integration.LocalHostPort);
+            localHost.Start(config.Integration.LocalHostPort, serverUri);
             // The units directory must be loaded before any editor uses measurements; a failure
             // here aborts startup with the local host already listening.
             await InitializeMeasurementsAsync(authenticationManager, cancellationToken);

@@ -117,7 +117,7 @@ namespace Welletec.Calculations.UI
 
             if (result is null)
             {
-                await MessageDialog.ShowAsync(Application.Current.GetActiveWindow(), Resources.CalculationsEditor, Resources.FailedToReadIntegrationResult, string.Empty, MessageDialogButton.OK, MessageDialogResult.OK, MessageDialogIcon.Warning);
+                await Dispatcher.UIThread.InvokeAsync(() => MessageDialog.ShowAsync(Application.Current.GetActiveWindow(), Resources.CalculationsEditor, Resources.FailedToReadIntegrationResult, string.Empty, MessageDialogButton.OK, MessageDialogResult.OK, MessageDialogIcon.Warning));
                 return;
             }
 
@@ -126,14 +126,18 @@ namespace Welletec.Calculations.UI
                 if (!string.IsNullOrEmpty(result.Result))
                 {
                     var idObject = JsonSerializer.Deserialize<PolynomIdentifiableObjectDto>(result.Result);
-                    Property = idObject?.Name ?? string.Empty;
-                    Reference = idObject?.ObjectId.ToString() ?? string.Empty;
+                    // The request runs on a web server thread, so the bound properties change on the UI thread.
+                    await Dispatcher.UIThread.InvokeAsync(() =>
+                    {
+                        Property = idObject?.Name ?? string.Empty;
+                        Reference = idObject?.ObjectId.ToString() ?? string.Empty;
+                    });
                 }
             }
             else
             {
                 if (!string.IsNullOrEmpty(result.Result))
-                    await MessageDialog.ShowAsync(Application.Current.GetActiveWindow(), Resources.CalculationsEditor, result.Result, string.Empty, MessageDialogButton.OK, MessageDialogResult.OK, MessageDialogIcon.Warning);
+                    await Dispatcher.UIThread.InvokeAsync(() => MessageDialog.ShowAsync(Application.Current.GetActiveWindow(), Resources.CalculationsEditor, result.Result, string.Empty, MessageDialogButton.OK, MessageDialogResult.OK, MessageDialogIcon.Warning));
             }
         }
     }

@@ -34,7 +34,8 @@ namespace Welletec.Calculations.UI
         /// Запускает "localhost" сервер на указанном порту.
         /// </summary>
         /// <param name="port">Номер порта.</param>
-        public void Start(int port)
+        /// <param name="origin">Адрес сервера расчётов, со страницы интегратора которого идут запросы.</param>
+        public void Start(int port, Uri origin)
         {
             var webAppBuilder = WebApplication.CreateBuilder(new WebApplicationOptions()
             {
@@ -55,9 +56,9 @@ namespace Welletec.Calculations.UI
             webAppBuilder.Logging.AddSerilog();
 
             var webApp = webAppBuilder.Build();
-            // Any origin, header and method is allowed, so pages from any site in a local browser
-            // can call these endpoints.
-            webApp.UseCors(builder => builder.AllowAnyOrigin().AllowAnyHeader().AllowAnyMethod());
+            // Only the integrator page, served from the calculations server, may read these
+            // endpoints from a browser; pages of other sites get no cross-origin access.
+            webApp.UseCors(builder => builder.WithOrigins(origin.GetLeftPart(UriPartial.Authority)).AllowAnyHeader().AllowAnyMethod());
             webApp.Use(RequestHandlerMiddleware);
             // Not awaited: the server runs in the background and Start returns at once, so a bind
             // failure does not surface here.

@@ -199,13 +199,14 @@ internal class RequirementViewModel : StatefulViewModelBase
         // on user input.
         await httpContext.Response.CompleteAsync();
 
-        // Brings the app back in front of the browser before showing the result.
-        Application.Current.GetActiveWindow().Activate();
+        // Brings the app back in front of the browser before showing the result. The request runs
+        // on a web server thread, so the window, the dialogs and Name are reached on the UI thread.
+        await global::Avalonia.Threading.Dispatcher.UIThread.InvokeAsync(() => Application.Current.GetActiveWindow().Activate());
 
         if(data == null) 
         {
-            await MessageDialog.ShowAsync(Application.Current.GetActiveWindow(), Resources.CalculationsEditor, Resources.FailedToReadIntegrationResult,
-                string.Empty, MessageDialogButton.OK, MessageDialogResult.OK, MessageDialogIcon.Error);
+            await global::Avalonia.Threading.Dispatcher.UIThread.InvokeAsync(() => MessageDialog.ShowAsync(Application.Current.GetActiveWindow(), Resources.CalculationsEditor, Resources.FailedToReadIntegrationResult,
+                string.Empty, MessageDialogButton.OK, MessageDialogResult.OK, MessageDialogIcon.Error));
             return;
         }
 
@@ -217,7 +218,7 @@ internal class RequirementViewModel : StatefulViewModelBase
 
                 // Going through the Name setter runs validation, so an empty or missing name shows
                 // a required-value error.
-                Name = propertyDefinition?.Name ?? string.Empty;
+                await global::Avalonia.Threading.Dispatcher.UIThread.InvokeAsync(() => Name = propertyDefinition?.Name ?? string.Empty);
             }
         }
         else
@@ -226,8 +227,8 @@ internal class RequirementViewModel : StatefulViewModelBase
             // silently ignored.
             if(!String.IsNullOrEmpty(data.Result))
             {
-                await MessageDialog.ShowAsync(Application.Current.GetActiveWindow(), Resources.CalculationsEditor, data.Result, string.Empty,
-                    MessageDialogButton.OK, MessageDialogResult.OK, MessageDialogIcon.Error);
+                await global::Avalonia.Threading.Dispatcher.UIThread.InvokeAsync(() => MessageDialog.ShowAsync(Application.Current.GetActiveWindow(), Resources.CalculationsEditor, data.Result, string.Empty,
+                    MessageDialogButton.OK, MessageDialogResult.OK, MessageDialogIcon.Error));
             }
         }
     }

@@ -6,6 +6,7 @@ using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.Interactivity;
 using Avalonia.LogicalTree;
+using Avalonia.Threading;
 using Avalonia.VisualTree;
 using Welletec.Avalonia;
 using Welletec.Avalonia.Extensions;
@@ -138,6 +139,78 @@ public class CalculationsSectionTests(EditorFixture fixture)
 	}
 
 	[AvaloniaFact]
+	public async Task ChangesTheServerRefusesLeaveTheTreeAndTheParameters()
+	{
+		var (parameters, calculation) = await OpenCalculationAsync();
+		var directory = Application.Current.GetExecutionContext().Directory;
+		await directory.Parameters.CreateAsync(new ParameterDto { CalculationId = calculation.Id, Designation = "L", Name = "Длина", OrderStep = 1 });
+		var group = new CalculationDto { Name = "Группа " + Guid.NewGuid().ToString("N")[..8], ParentId = Web.Server.Repositories.RepositoryManager.RootCalculationId };
+		await directory.Calculations.CreateAsync(group);
+		await (await TreeAsync()).InitializeAsync(CancellationToken.None);
+		(parameters, _) = await SelectAsync(calculation);
+		var tree = await TreeAsync();
+		var item = tree.SelectedItem;
+		parameters.SelectedParameter = parameters.Parameters.Single();
+
+		await AsNonAdministratorAsync(async () =>
+		{
+			// A refused copy leaves nothing new in the group.
+			tree.CopyCalculationCommand.Execute(null);
+			tree.SelectedItem = tree.Items.Single(candidate => candidate.Id == group.Id);
+			tree.PasteCalculationCommand.Execute(null);
+			await AnswerAsync();
+			tree.SelectedItem = item;
+			// A refused delete keeps the calculation in the tree and the parameter in the list.
+			tree.RemoveCalculationCommand.Execute(null);
+			await AnswerAsync();
+			await AnswerAsync();
+			parameters.RemoveParameterCommand.Execute(null);
+			var question = await DialogAsync<MessageDialog>();
+			question.GetVisualDescendants().OfType<Button>().Single(button => button.IsEffectivelyVisible && button.Content as string == "OK").RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+			await AnswerAsync();
+		});
+
+		Assert.Contains(item, tree.Items);
+		Assert.Single(parameters.Parameters);
+		Assert.Empty(await directory.Calculations.GetMultipleAsync(new CalculationsRequestDto { ParentId = group.Id }));
+	}
+
+	[AvaloniaFact]
+	public async Task CutParameterStaysWhenItsCopyIsRefused()
+	{
+		var (source, from) = await OpenCalculationAsync();
+		var directory = Application.Current.GetExecutionContext().Directory;
+		await directory.Parameters.CreateAsync(new ParameterDto { CalculationId = from.Id, Designation = "L", Name = "Длина", OrderStep = 1 });
+		var (target, to) = await OpenCalculationAsync();
+		(source, _) = await SelectAsync(from);
+		source.SelectedParameter = source.Parameters.Single();
+		source.CutParameterCommand.Execute(null);
+		(target, _) = await SelectAsync(to);
+
+		// The target calculation is removed meanwhile in another session, so the server refuses the copy.
+		await directory.Calculations.DeleteAsync(to.Id);
+		target.PasteParameterCommand.Execute(null);
+		await AnswerAsync();
+		await Task.Delay(300);
+		await WaitAsync(() => true, "the UI thread's jobs");
+
+		Assert.Empty(target.Parameters);
+		Assert.Single(await directory.Parameters.FindAsync(new FindParametersRequestDto { CalculationId = from.Id }));
+	}
+
+	[AvaloniaFact]
+	public void ListItemMovedToTheEndKeepsItsValueInPlace()
+	{
+		var restriction = new ParameterEnumerableRestriction<double>([1, 2, 1, 3], new DoubleValueRestrictions());
+		var list = new EnumerableRestrictionViewModel<double>(restriction);
+
+		list.Move(list.Items.ElementAt(2), null);
+
+		Assert.Equal([1d, 2, 3, 1], list.Items.Select(item => (double)item.Value!));
+		Assert.Equal([1d, 2, 3, 1], restriction);
+	}
+
+	[AvaloniaFact]
 	public async Task GuideSourceIsCompletedThroughTheLocalHost()
 	{
 		var (parameters, calculation) = await OpenCalculationAsync();
@@ -164,9 +237,20 @@ public class CalculationsSectionTests(EditorFixture fixture)
 			using var http = new HttpClient { BaseAddress = new Uri($"http://127.0.0.1:{query["port"]}/api/{query["id"]}/") };
 			var integration = await http.GetFromJsonAsync<IntegrationContextDto>("context");
 			Assert.Equal(("select-property-definition", context.AuthenticationManager.AccessToken), (integration!.Action, integration.AccessToken));
+			// A browser lets only the server's own page, the integrator, read the local host.
+			foreach (var origin in new[] { fixture.ServerAddress.GetLeftPart(UriPartial.Authority), "http://example.com" })
+			{
+				using var request = new HttpRequestMessage(HttpMethod.Get, "context") { Headers = { { "Origin", origin } } };
+				var response = await http.SendAsync(request);
+				Assert.Equal(origin == "http://example.com" ? null : origin, response.Headers.TryGetValues("Access-Control-Allow-Origin", out var allowed) ? allowed.Single() : null);
+			}
+
+			var offThread = false;
+			guide.PropertyChanged += (_, _) => offThread |= !Dispatcher.UIThread.CheckAccess();
 			var property = new PolynomIdentifiableObjectDto { Name = "Плотность материала", ObjectId = 7, TypeId = 48 };
 			(await http.PostAsJsonAsync("complete", new IntegrationCompleteDto { IsSuccess = true, Result = JsonSerializer.Serialize(property) })).EnsureSuccessStatusCode();
 			await WaitAsync(() => guide.Property == property.Name, "the completed selection");
+			Assert.False(offThread, "the selection changed off the UI thread");
 			await CloseAsync(dialog, "PART_OkButton");
 
 			var saved = (await context.Directory.Parameters.FindAsync(new FindParametersRequestDto { CalculationId = calculation.Id })).Single();
@@ -232,7 +316,4 @@ public class CalculationsSectionTests(EditorFixture fixture)
 		fill((TViewModel)dialog.DataContext!);
 		await CloseAsync(dialog, "PART_OkButton");
 	}
-
-	/// <summary>Answers the message dialog with its default button.</summary>
-	static async Task AnswerAsync() => await CloseAsync(await DialogAsync<MessageDialog>(), null);
 }

@@ -178,6 +178,30 @@ public sealed class EditorFixture : IAsyncLifetime
 		await WaitAsync(() => !dialog.IsVisible, dialog.GetType().Name + " to close");
 	}
 
+	/// <summary>Answers the message dialog with its default button.</summary>
+	public static async Task AnswerAsync() => await CloseAsync(await DialogAsync<Welletec.Avalonia.Dialogs.MessageDialog>(), null);
+
+	/// <summary>
+	/// Runs the steps with the editor signed in as the user who is no administrator, so the server refuses every change;
+	/// then signs the administrator in again.
+	/// </summary>
+	public static async Task AsNonAdministratorAsync(Func<Task> steps)
+	{
+		var manager = Application.Current.GetExecutionContext().AuthenticationManager;
+		Assert.True(await manager.SignInAsync("user", "user"));
+		try
+		{
+			await steps();
+			// The refused command ends after its message is answered.
+			await Task.Delay(300);
+			await WaitAsync(() => true, "the UI thread's jobs");
+		}
+		finally
+		{
+			Assert.True(await manager.SignInAsync("admin", "admin"));
+		}
+	}
+
 	/// <summary>Waits, at most 30 s, until the server reports the state (0 initialization, 1 normal, 2 maintenance).</summary>
 	public async Task WaitForServerStateAsync(int state)
 	{
