@@ -412,7 +412,7 @@ internal class TableContentEditorViewModel : StatefulViewModelBase
                     _DataTable.Columns.Remove(oldSelectedCell.Column.Index);
                     break;
                 case TableChangeType.RemoveCurrentRow:
-                    newSelectedCell = oldSelectedCell.Column.Index == _DataTable.Rows.Count - 2 ?
+                    newSelectedCell = oldSelectedCell.Row.Index == _DataTable.Rows.Count - 2 ?
                         _DataTable[oldSelectedCell.Row.Index + 1, 0] :
                         _DataTable[oldSelectedCell.Row.Index + 1, oldSelectedCell.Column.Index];
                     _DataTable.Rows.Remove(oldSelectedCell.Row.Index);

@@ -300,7 +300,7 @@ internal class TablesListViewModel : StatefulViewModelBase
                 task =>
                 {
                     // If saving failed, no list item is added.
-                    if (task.IsFaulted)
+                    if (task.IsFaulted || !task.Result)
                         return;
 
                     var item = new TableListItemViewModel(newTable, _Context);

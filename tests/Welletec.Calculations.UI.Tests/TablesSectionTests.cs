@@ -58,6 +58,47 @@ public class TablesSectionTests(EditorFixture fixture)
 	}
 
 	[AvaloniaFact]
+	public async Task RemovingTheLastDataRowSelectsTheComment()
+	{
+		await fixture.SignInAsync();
+		var created = await CreateTableAsync(null, "1");
+		var (list, section) = await SectionAsync();
+		list.SelectedItem = list.Items.Single(item => item.Id == created.Id);
+		(await ContentAsync(section, created.Id)).EditTableContentCommand.Execute(null);
+		var editorDialog = await DialogAsync<EditTableContentDialog>();
+		var editor = (TableContentEditorViewModel)editorDialog.DataContext!;
+		await WaitAsync(() => editor.State == ViewModelState.Normal && editor.DataTable != null, "the content editor");
+		var table = editor.DataTable!;
+		await ClickCellAsync(editorDialog, table[2, 2]);
+		editor.InsertDownRowCommand.Execute(null);
+
+		// The row above the comment goes, and the comment row, one cell across the table, is selected.
+		await ClickCellAsync(editorDialog, table[3, 2]);
+		editor.RemoveCurrentRowCommand.Execute(null);
+		Assert.Equal(4, table.Rows.Count);
+		Assert.Same(table[3, 0], editor.SelectedCell);
+		await CloseAsync(editorDialog, "PART_CancelButton");
+	}
+
+	[AvaloniaFact]
+	public async Task RefusedCopyAddsNoTable()
+	{
+		await fixture.SignInAsync();
+		var table = await CreateTableAsync(null, "1");
+		var (list, _) = await SectionAsync();
+		list.SelectedItem = list.Items.Single(item => item.Id == table.Id);
+		var count = list.Items.Count;
+
+		await AsNonAdministratorAsync(async () =>
+		{
+			list.CopyTableCommand.Execute(null);
+			await AnswerAsync();
+		});
+
+		Assert.Equal(count, list.Items.Count);
+	}
+
+	[AvaloniaFact]
 	public async Task UnitChangeConvertsTheValues()
 	{
 		var nature = UnitsDirectory.Instance.Natures.First(item => item.Units.Count(unit => !unit.IsBasic && unit.Offset == 0) > 0);
