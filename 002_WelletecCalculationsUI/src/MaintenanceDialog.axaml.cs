@@ -26,7 +26,7 @@ namespace Welletec.Calculations.UI
         /// <inheritdoc/>
         protected override void OnClosing(WindowClosingEventArgs e)
         {
-            // Closing is refused while any operation is in the Run state.
+            // Closing is refused while any operation is in the InProgress state.
             if (_ViewModel.Operations.Any(item => item.State == OperationState.InProgress))
             {
                 e.Cancel = true;
@@ -52,7 +52,18 @@ namespace Welletec.Calculations.UI
             if (this.TryFindResource(typeof(ExecutionContext), null, out var obj) &&
                 obj is ExecutionContext context)
             {
-                await _ViewModel.InitializeAsync(context);
+                try
+                {
+                    await _ViewModel.InitializeAsync(context);
+                }
+                catch (Exception ex)
+                {
+                    // An exception escaping the async void Loaded handler would end the program, so
+                    // it is shown here and the operations stay hidden.
+                    _Logger.Error(ex, "Не удалось получить список операций обслуживания.");
+                    _ViewModel.State = ViewModelState.Error;
+                    await MessageDialog.ShowException(this.GetActiveWindow(), UI.Resources.CalculationsEditor, ex);
+                }
             }
         }
 

@@ -60,6 +60,23 @@ public class DialogsTests(EditorFixture fixture)
 		await WaitAsync(() => !dialog.IsVisible, "the dialog to close");
 	}
 
+	[AvaloniaFact]
+	public async Task RefusedMaintenanceListIsShown()
+	{
+		await fixture.SignInAsync();
+		MaintenanceDialog dialog = null;
+		await AsNonAdministratorAsync(async () =>
+		{
+			TitleBarButton(1).RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+			dialog = await DialogAsync<MaintenanceDialog>();
+			await AnswerAsync();
+		});
+
+		Assert.Equal(ViewModelState.Error, ((MaintenanceViewModel)dialog.DataContext!).State);
+		dialog.Close();
+		await WaitAsync(() => !dialog.IsVisible, "the dialog to close");
+	}
+
 	/// <summary>The title bar's Configurations (0) or Maintenance (1) button, the last two of the main window's title.</summary>
 	static Button TitleBarButton(int index)
 	{
