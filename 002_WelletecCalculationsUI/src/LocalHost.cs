@@ -35,7 +35,8 @@ namespace Welletec.Calculations.UI
         /// Запускает "localhost" сервер на указанном порту.
         /// </summary>
         /// <param name="port">Номер порта.</param>
-        public void Start(int port)
+        /// <param name="origin">Адрес сервера расчётов, со страницы интегратора которого идут запросы.</param>
+        public void Start(int port, Uri origin)
         {
             var webAppBuilder = WebApplication.CreateBuilder(new WebApplicationOptions()
             {
@@ -56,9 +57,9 @@ namespace Welletec.Calculations.UI
             webAppBuilder.Logging.AddSerilog();
 
             var webApp = webAppBuilder.Build();
-            // Any origin, header and method is allowed, so pages from any site in a local browser
-            // can call these endpoints.
-            webApp.UseCors(builder => builder.AllowAnyOrigin().AllowAnyHeader().AllowAnyMethod());
+            // Only the integrator page, served from the calculations server, may read these
+            // endpoints from a browser; pages of other sites get no cross-origin access.
+            webApp.UseCors(builder => builder.WithOrigins(origin.GetLeftPart(UriPartial.Authority)).AllowAnyHeader().AllowAnyMethod());
             webApp.Use(RequestHandlerMiddleware);
             // The wait covers only the start: a bind failure surfaces here, then the server runs in
             // the background until Stop.
