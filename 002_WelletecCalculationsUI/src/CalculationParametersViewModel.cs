@@ -652,7 +652,7 @@ namespace Welletec.Calculations.UI
                 catch (Exception ex)
                 {
                     _Logger.Error(ex, "Не удалось переместить параметр {Name}", SelectedParameter.Name);
-                    Dispatcher.UIThread.Post(async () => await MessageDialog.ShowException(Application.Current.GetActiveWindow(), Resources.CalculationsDirectory, ex));
+                    await MessageDialog.ShowException(Application.Current.GetActiveWindow(), Resources.CalculationsDirectory, ex);
                     throw;
                 }
             })

@@ -225,7 +225,7 @@ internal class TablesListViewModel : StatefulViewModelBase
                     catch (Exception ex)
                     {
                         _Logger.Error(ex, "Не удалось удалить таблицу {TableName}", SelectedItem.Name);
-                        Dispatcher.UIThread.Post(async () => await MessageDialog.ShowException(Application.Current.GetActiveWindow(), Resources.CalculationsDirectory, ex));
+                        await MessageDialog.ShowException(Application.Current.GetActiveWindow(), Resources.CalculationsDirectory, ex);
                         throw;
                     }
                 }
