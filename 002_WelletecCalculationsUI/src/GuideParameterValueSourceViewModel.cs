@@ -117,7 +117,7 @@ namespace Welletec.Calculations.UI
 
             if (result is null)
             {
-                await Dispatcher.UIThread.InvokeAsync(() => MessageDialog.ShowAsync(Application.Current.GetActiveWindow(), Resources.CalculationsEditor, Resources.FailedToReadIntegrationResult, string.Empty, MessageDialogButton.OK, MessageDialogResult.OK, MessageDialogIcon.Warning));
+                await MessageDialog.ShowAsync(Application.Current.GetActiveWindow(), Resources.CalculationsEditor, Resources.FailedToReadIntegrationResult, string.Empty, MessageDialogButton.OK, MessageDialogResult.OK, MessageDialogIcon.Warning);
                 return;
             }
 
@@ -137,7 +137,7 @@ namespace Welletec.Calculations.UI
             else
             {
                 if (!string.IsNullOrEmpty(result.Result))
-                    await Dispatcher.UIThread.InvokeAsync(() => MessageDialog.ShowAsync(Application.Current.GetActiveWindow(), Resources.CalculationsEditor, result.Result, string.Empty, MessageDialogButton.OK, MessageDialogResult.OK, MessageDialogIcon.Warning));
+                    await MessageDialog.ShowAsync(Application.Current.GetActiveWindow(), Resources.CalculationsEditor, result.Result, string.Empty, MessageDialogButton.OK, MessageDialogResult.OK, MessageDialogIcon.Warning);
             }
         }
     }

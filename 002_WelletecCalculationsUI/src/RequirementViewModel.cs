@@ -200,13 +200,13 @@ internal class RequirementViewModel : StatefulViewModelBase
         await httpContext.Response.CompleteAsync();
 
         // Brings the app back in front of the browser before showing the result. The request runs
-        // on a web server thread, so the window, the dialogs and Name are reached on the UI thread.
+        // on a web server thread, so the window and Name are reached on the UI thread.
         await global::Avalonia.Threading.Dispatcher.UIThread.InvokeAsync(() => Application.Current.GetActiveWindow().Activate());
 
         if(data == null) 
         {
-            await global::Avalonia.Threading.Dispatcher.UIThread.InvokeAsync(() => MessageDialog.ShowAsync(Application.Current.GetActiveWindow(), Resources.CalculationsEditor, Resources.FailedToReadIntegrationResult,
-                string.Empty, MessageDialogButton.OK, MessageDialogResult.OK, MessageDialogIcon.Error));
+            await MessageDialog.ShowAsync(Application.Current.GetActiveWindow(), Resources.CalculationsEditor, Resources.FailedToReadIntegrationResult,
+                string.Empty, MessageDialogButton.OK, MessageDialogResult.OK, MessageDialogIcon.Error);
             return;
         }
 
@@ -227,8 +227,8 @@ internal class RequirementViewModel : StatefulViewModelBase
             // silently ignored.
             if(!String.IsNullOrEmpty(data.Result))
             {
-                await global::Avalonia.Threading.Dispatcher.UIThread.InvokeAsync(() => MessageDialog.ShowAsync(Application.Current.GetActiveWindow(), Resources.CalculationsEditor, data.Result, string.Empty,
-                    MessageDialogButton.OK, MessageDialogResult.OK, MessageDialogIcon.Error));
+                await MessageDialog.ShowAsync(Application.Current.GetActiveWindow(), Resources.CalculationsEditor, data.Result, string.Empty,
+                    MessageDialogButton.OK, MessageDialogResult.OK, MessageDialogIcon.Error);
             }
         }
     }
