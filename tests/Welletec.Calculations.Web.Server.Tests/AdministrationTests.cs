@@ -70,13 +70,7 @@ public class AdministrationTests(ServerFixture fixture)
 
 		// The library answers no request, so the operation runs until it is stopped.
 		var requested = new TaskCompletionSource();
-		var operation = new SynchronizeWithPolynomOperation();
-		operation.Start(new OperationExecutionContext
-		{
-			AccessToken = "", HttpClientFactory = new SilentHttpClientFactory(requested),
-			ProductsKit = new ProductsKit(new ProductsKitDto { Products = [new() { Id = Globals.PolynomId, WebServer = new() { RemoteAddress = "http://127.0.0.1:1" } }] }),
-			Repository = Repository.Create(new RepositoryLocation(fixture.Location)),
-		});
+		var operation = StartSynchronization(requested);
 		await requested.Task.WaitAsync(TimeSpan.FromSeconds(10));
 		operation.Stop();
 
@@ -92,18 +86,25 @@ public class AdministrationTests(ServerFixture fixture)
 		await using var transaction = await connection.BeginTransactionAsync();
 		await new NpgsqlCommand("LOCK TABLE parameters IN ACCESS EXCLUSIVE MODE", connection, transaction).ExecuteNonQueryAsync();
 
-		var operation = new SynchronizeWithPolynomOperation();
-		operation.Start(new OperationExecutionContext
-		{
-			AccessToken = "", HttpClientFactory = new SilentHttpClientFactory(new TaskCompletionSource()),
-			ProductsKit = new ProductsKit(new ProductsKitDto { Products = [new() { Id = Globals.PolynomId, WebServer = new() { RemoteAddress = "http://127.0.0.1:1" } }] }),
-			Repository = Repository.Create(new RepositoryLocation(fixture.Location)),
-		});
+		var operation = StartSynchronization(new TaskCompletionSource());
 		await PollAsync(async () => await new NpgsqlCommand("SELECT count(*) FROM pg_locks WHERE NOT granted AND relation = 'parameters'::regclass", connection, transaction).ExecuteScalarAsync(),
 			count => (long)count! > 0);
 		operation.Stop();
 
 		Assert.Equal(OperationState.Cancelled, await PollAsync(() => Task.FromResult(operation.State), state => state != OperationState.InProgress));
+	}
+
+	/// <summary>Starts the synchronization on the fixture's database, with a library that answers no request.</summary>
+	SynchronizeWithPolynomOperation StartSynchronization(TaskCompletionSource requested)
+	{
+		var operation = new SynchronizeWithPolynomOperation();
+		operation.Start(new OperationExecutionContext
+		{
+			AccessToken = "", HttpClientFactory = new SilentHttpClientFactory(requested),
+			ProductsKit = new ProductsKit(new ProductsKitDto { Products = [new() { Id = Globals.PolynomId, WebServer = new() { RemoteAddress = "http://127.0.0.1:1" } }] }),
+			Repository = Repository.Create(new RepositoryLocation(fixture.Location)),
+		});
+		return operation;
 	}
 
 	private sealed class SilentHttpClientFactory(TaskCompletionSource requested) : HttpMessageHandler, IHttpClientFactory

@@ -274,8 +274,9 @@ internal sealed class CalculationsController: ControllerBase
         }
 
         // The target parent must exist, so this endpoint cannot move an entry to the root level.
-        if (!await _Repository.Calculations.AnyAsync(item => item.Id == request.NewParentCalculationId,
-                cancellationToken))
+        var newParent = await _Repository.Calculations.FirstOrDefaultAsync(item => item.Id == request.NewParentCalculationId,
+                cancellationToken);
+        if (newParent == null)
         {
             return Problem(
                 statusCode: StatusCodes.Status404NotFound,
@@ -284,7 +285,6 @@ internal sealed class CalculationsController: ControllerBase
 
         // An entry moved under itself or under one of its descendants would close a loop of
         // parents and leave the root.
-        var newParent = await _Repository.Calculations.FirstAsync(item => item.Id == request.NewParentCalculationId, cancellationToken);
         if (newParent.Id == calculation.Id || (await _Repository.Calculations.GetPathAsync(newParent, cancellationToken)).Any(item => item.Id == calculation.Id))
         {
             return Problem(
