@@ -36,7 +36,7 @@ public static class Program
         {
             Log.Information("Приложение запущено");
             // Blocks until the application shuts down.
-            var app = BuildAvaloniaApp().StartWithClassicDesktopLifetime(args);
+            BuildAvaloniaApp().StartWithClassicDesktopLifetime(args);
             Log.Information("Приложение закрыто");
         }
         catch (Exception ex)
