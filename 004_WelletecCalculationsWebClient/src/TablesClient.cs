@@ -43,14 +43,14 @@ public class TablesClient
         // under the tables path.
         var url = _BaseUrl.Clone().AddPathSegment("get-all");
 
-        var requestMessage = await _HttpClient.PostAsJsonAsync(url, request, cancellationToken);
-        if (!requestMessage.IsSuccessStatusCode)
+        var response = await _HttpClient.PostAsJsonAsync(url, request, cancellationToken);
+        if (!response.IsSuccessStatusCode)
         {
-            throw await requestMessage.ToWebApiClientExceptionAsync(cancellationToken: cancellationToken);
+            throw await response.ToWebApiClientExceptionAsync(cancellationToken: cancellationToken);
         }
 
         // A JSON null body gives an empty list rather than null, so callers never receive null.
-        return await requestMessage.Content.ReadFromJsonAsync<List<TableDto>>(cancellationToken)
+        return await response.Content.ReadFromJsonAsync<List<TableDto>>(cancellationToken)
             ?? [];
     }
 
@@ -64,21 +64,21 @@ public class TablesClient
     {
         var url = _BaseUrl.Clone().AddPathSegment("get-by-id");
 
-        var requestMessage = await _HttpClient.PostAsJsonAsync(url, new IdentifiableEntityRequestDto { Id = tableId }, cancellationToken);
-        if (!requestMessage.IsSuccessStatusCode)
+        var response = await _HttpClient.PostAsJsonAsync(url, new IdentifiableEntityRequestDto { Id = tableId }, cancellationToken);
+        if (!response.IsSuccessStatusCode)
         {
             // Only 404 maps to null; every other failed status still throws, so a null result
             // means the table was not found.
-            if (requestMessage.StatusCode == System.Net.HttpStatusCode.NotFound)
+            if (response.StatusCode == System.Net.HttpStatusCode.NotFound)
             {
                 return null;
             }
 
-            throw await requestMessage.ToWebApiClientExceptionAsync(cancellationToken: cancellationToken);
+            throw await response.ToWebApiClientExceptionAsync(cancellationToken: cancellationToken);
         }
 
         // May still be null if the server answers success with a JSON null body.
-        return await requestMessage.Content.ReadFromJsonAsync<TableDto>(cancellationToken);
+        return await response.Content.ReadFromJsonAsync<TableDto>(cancellationToken);
     }
 
     /// <summary>
@@ -91,13 +91,13 @@ public class TablesClient
     {
         var url = _BaseUrl.Clone().AddPathSegment("find");
 
-        var requestMessage = await _HttpClient.PostAsJsonAsync(url, request, cancellationToken);
-        if (!requestMessage.IsSuccessStatusCode)
+        var response = await _HttpClient.PostAsJsonAsync(url, request, cancellationToken);
+        if (!response.IsSuccessStatusCode)
         {
-            throw await requestMessage.ToWebApiClientExceptionAsync(cancellationToken: cancellationToken);
+            throw await response.ToWebApiClientExceptionAsync(cancellationToken: cancellationToken);
         }
 
-        return await requestMessage.Content.ReadFromJsonAsync<List<TableDto>>(cancellationToken)
+        return await response.Content.ReadFromJsonAsync<List<TableDto>>(cancellationToken)
             ?? [];
     }
 
@@ -110,16 +110,16 @@ public class TablesClient
     {
         var url = _BaseUrl.Clone().AddPathSegment("create");
 
-        var requestMessage = await _HttpClient.PostAsJsonAsync(url, table, cancellationToken);
+        var response = await _HttpClient.PostAsJsonAsync(url, table, cancellationToken);
 
-        if (!requestMessage.IsSuccessStatusCode)
+        if (!response.IsSuccessStatusCode)
         {
-            throw await requestMessage.ToWebApiClientExceptionAsync(cancellationToken: cancellationToken);
+            throw await response.ToWebApiClientExceptionAsync(cancellationToken: cancellationToken);
         }
 
         // The body is expected to be a JSON string holding the new id, e.g. "\"3f2a...\"", not a
         // bare GUID.
-        var responseText = await requestMessage.Content.ReadAsStringAsync(cancellationToken);
+        var responseText = await response.Content.ReadAsStringAsync(cancellationToken);
 
         string? idString;
         try
@@ -158,10 +158,10 @@ public class TablesClient
     {
         var url = _BaseUrl.Clone().AddPathSegment("update");
 
-        var requestMessage = await _HttpClient.PostAsJsonAsync(url, table, cancellationToken);
-        if (!requestMessage.IsSuccessStatusCode)
+        var response = await _HttpClient.PostAsJsonAsync(url, table, cancellationToken);
+        if (!response.IsSuccessStatusCode)
         {
-            throw await requestMessage.ToWebApiClientExceptionAsync(cancellationToken: cancellationToken);
+            throw await response.ToWebApiClientExceptionAsync(cancellationToken: cancellationToken);
         }
     }
 
@@ -174,10 +174,10 @@ public class TablesClient
     {
         var url = _BaseUrl.Clone().AddPathSegment("delete");
 
-        var requestMessage = await _HttpClient.PostAsJsonAsync(url, new IdentifiableEntityRequestDto { Id = tableId }, cancellationToken);
-        if (!requestMessage.IsSuccessStatusCode)
+        var response = await _HttpClient.PostAsJsonAsync(url, new IdentifiableEntityRequestDto { Id = tableId }, cancellationToken);
+        if (!response.IsSuccessStatusCode)
         {
-            throw await requestMessage.ToWebApiClientExceptionAsync(cancellationToken: cancellationToken);
+            throw await response.ToWebApiClientExceptionAsync(cancellationToken: cancellationToken);
         }
     }
 }
