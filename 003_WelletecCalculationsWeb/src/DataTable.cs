@@ -297,11 +297,11 @@ public class DataTable
                 }
                 else
                 {
-                    DataTableCell isTopHeader = cells[0];
+                    DataTableCell headerCell = cells[0];
                     cell.Style = Styles[TOPHEADER_STYLE_NAME];
                     // New top-row cells that fall under the header's column span become merged
                     // placeholders of it.
-                    if (cell.Column.Index <= isTopHeader.ColumnSpan - 1)
+                    if (cell.Column.Index <= headerCell.ColumnSpan - 1)
                     {
                         cell.IsMerged = true;
                     }
@@ -309,19 +309,19 @@ public class DataTable
             }
             else
             {
-                DataTableCell isTopHeader = Cells[0][0];
+                DataTableCell headerCell = Cells[0][0];
                 // Style zones come from the top-left header. Rows it spans are top headers. To the
                 // right of the header and below it, columns before its last column are left
                 // headers. Its last column holds checks, and the rest is data.
-                if (index <= isTopHeader.RowSpan - 1)
+                if (index <= headerCell.RowSpan - 1)
                 {
                     cell.Style = Styles[TOPHEADER_STYLE_NAME];
                 }
-                else if (cell.Column.Index < isTopHeader.ColumnSpan - 1)
+                else if (cell.Column.Index < headerCell.ColumnSpan - 1)
                 {
                     cell.Style = Styles[LEFTHEADER_STYLE_NAME];
                 }
-                else if (cell.Column.Index == isTopHeader.ColumnSpan - 1)
+                else if (cell.Column.Index == headerCell.ColumnSpan - 1)
                 {
                     cell.Style = Styles[CHECK_STYLE_NAME];
                 }
@@ -537,12 +537,12 @@ public class DataTable
             }
             else
             {
-                DataTableCell rowHeader = Cells[0][0];
+                DataTableCell headerCell = Cells[0][0];
                 // A column inserted inside the header's column span becomes header or comment
                 // space, never data.
-                if (index <= rowHeader.ColumnSpan - 1)
+                if (index <= headerCell.ColumnSpan - 1)
                 {
-                    if (cell.Row.Index <= rowHeader.RowSpan - 1)
+                    if (cell.Row.Index <= headerCell.RowSpan - 1)
                     {
                         cell.Style = Styles[TOPHEADER_STYLE_NAME];
                     }
@@ -555,11 +555,11 @@ public class DataTable
                         cell.Style = Styles[LEFTHEADER_STYLE_NAME];
                     }
                 }
-                else if (cell.Row.Index < rowHeader.RowSpan - 1)
+                else if (cell.Row.Index < headerCell.RowSpan - 1)
                 {
                     cell.Style = Styles[TOPHEADER_STYLE_NAME];
                 }
-                else if (cell.Row.Index == rowHeader.RowSpan - 1)
+                else if (cell.Row.Index == headerCell.RowSpan - 1)
                 {
                     cell.Style = Styles[CHECK_STYLE_NAME];
                 }

@@ -232,9 +232,9 @@ namespace Welletec.Calculations.Web
 			// its column span reaches this column.
 			if( colNumber > 0 )
 			{
-				DataTableCell rcell = table.Cells[rowNumber][colNumber - 1].GetMergingCell();
-				if( rcell != null && ( rcell.Column.Index + rcell.ColumnSpan ) > colNumber )
-					return rcell;
+				DataTableCell leftMergingCell = table.Cells[rowNumber][colNumber - 1].GetMergingCell();
+				if( leftMergingCell != null && ( leftMergingCell.Column.Index + leftMergingCell.ColumnSpan ) > colNumber )
+					return leftMergingCell;
 			}
 
 			// A merged cell with no covering block found returns itself.
