@@ -83,25 +83,25 @@ internal class BinaryDataTableReaderWriter(Stream stream) : IDataTableReaderWrit
 		using BinaryReader br = new(ms);
 
 		long i = 0;
-		int strLen = br.ReadInt32();
-		// Each record is an Int32 length plus its bytes, so i advances by 4 + strLen; e.g. two
+		int recordLength = br.ReadInt32();
+		// Each record is an Int32 length plus its bytes, so i advances by 4 + recordLength; e.g. two
 		// 10-byte records end at i = 28.
-		while (strLen != 0)
+		while (recordLength != 0)
 		{
-			result.Add(ReadStyle(br.ReadBytes(strLen)));
+			result.Add(ReadStyle(br.ReadBytes(recordLength)));
 
 			i += 4;
-			i += strLen;
+			i += recordLength;
 
 			// Reading stops at a zero length or when fewer bytes than a full record remain, so no
 			// terminator is written.
 			if (i < data.Length)
 			{
-				strLen = br.ReadInt32();
+				recordLength = br.ReadInt32();
 			}
 			else
 			{
-				strLen = 0;//в качестве конца данных принимается не только длина = 0, но и в том числе нехватка информации
+				recordLength = 0;//в качестве конца данных принимается не только длина = 0, но и в том числе нехватка информации
 			}
 		}
 
@@ -135,21 +135,21 @@ internal class BinaryDataTableReaderWriter(Stream stream) : IDataTableReaderWrit
 		using BinaryReader br = new(ms);
 
 		long i = 0;
-		int strLen = br.ReadInt32();
-		while (strLen != 0)
+		int recordLength = br.ReadInt32();
+		while (recordLength != 0)
 		{
-			result.Add(ReadColumn(br.ReadBytes(strLen)));
+			result.Add(ReadColumn(br.ReadBytes(recordLength)));
 
 			i += 4;
-			i += strLen;
+			i += recordLength;
 
 			if (i < data.Length)
 			{
-				strLen = br.ReadInt32();
+				recordLength = br.ReadInt32();
 			}
 			else
 			{
-				strLen = 0;//в качестве конца данных принимается не только длина = 0, но и в том числе нехватка информации
+				recordLength = 0;//в качестве конца данных принимается не только длина = 0, но и в том числе нехватка информации
 			}
 		}
 
@@ -176,21 +176,21 @@ internal class BinaryDataTableReaderWriter(Stream stream) : IDataTableReaderWrit
 		using BinaryReader br = new(ms);
 
 		long i = 0;
-		int strLen = br.ReadInt32();
+		int recordLength = br.ReadInt32();
 		while (i < data.Length)
 		{
-			result.Add(ReadRow(br.ReadBytes(strLen)));
+			result.Add(ReadRow(br.ReadBytes(recordLength)));
 
 			i += 4;
-			i += strLen;
+			i += recordLength;
 
 			if (i < data.Length)
 			{
-				strLen = br.ReadInt32();
+				recordLength = br.ReadInt32();
 			}
 			else
 			{
-				strLen = 0;//конец данных - нехватка информации; длина = 0 - строка без ячеек
+				recordLength = 0;//конец данных - нехватка информации; длина = 0 - строка без ячеек
 			}
 		}
 
@@ -216,10 +216,10 @@ internal class BinaryDataTableReaderWriter(Stream stream) : IDataTableReaderWrit
 		using BinaryReader br = new(ms);
 
 		long i = 0;
-		int strLen = br.ReadInt32();
+		int recordLength = br.ReadInt32();
 		while (i < data.Length)
 		{
-			byte[] rowData = br.ReadBytes(strLen);
+			byte[] rowData = br.ReadBytes(recordLength);
 			using MemoryStream mss = new(rowData);
 			using BinaryReader brs = new(mss);
 			{
@@ -249,15 +249,15 @@ internal class BinaryDataTableReaderWriter(Stream stream) : IDataTableReaderWrit
 			}
 
 			i += 4;
-			i += strLen;
+			i += recordLength;
 
 			if (i < data.Length)
 			{
-				strLen = br.ReadInt32();
+				recordLength = br.ReadInt32();
 			}
 			else
 			{
-				strLen = 0;//конец данных - нехватка информации; длина = 0 - строка без ячеек
+				recordLength = 0;//конец данных - нехватка информации; длина = 0 - строка без ячеек
 			}
 		}
 

@@ -70,10 +70,10 @@ namespace Welletec.Calculations.Web
 			return style;
 		}
 		/// <summary>Проверка наличия заданного стиля в таблице по его имени.</summary>
-		/// <param name="data">Имя стиля для поиска.</param>
+		/// <param name="name">Имя стиля для поиска.</param>
 		/// <returns>Если стиль с заданным именем есть в таблице - <see langword="true"/>; иначе - <see langword="false"/>.</returns>
-		public bool Contains( string data ) =>
-			this.GetStyleByName( data ) is not null;
+		public bool Contains( string name ) =>
+			this.GetStyleByName( name ) is not null;
 		/// <summary>Получение позиции объекта <see cref="DataTableCellStyle"/> в коллекции.</summary>
 		/// <param name="name">Имя стиля, для элемента которого требуется получить позицию в коллекции.</param>
 		/// <returns>Позиция объекта <see cref="DataTableCellStyle"/> по его имени в коллекции, или "-1", если объекта с таким именем в коллекции нет.</returns>
@@ -133,8 +133,8 @@ namespace Welletec.Calculations.Web
 			// Cells are compared by reference to the style object, not by name.
 			var cells = this.Table.Cells
 				.SelectMany( row => row, ( row, cell ) => ( row, cell ) )
-				.Where( @params => @params.cell.Style == style )
-				.Select( @params => @params.cell );
+				.Where( entry => entry.cell.Style == style )
+				.Select( entry => entry.cell );
 			foreach( var cell in cells )
 				cell.Style = null;
 		}

@@ -17,13 +17,13 @@ namespace Welletec.Calculations.Web
 		/// <exception cref="System.FormatException">Строка содержит данные неверного формата.</exception>
 		public static DataTable Read( string data )
 		{
-			IDataTableReaderWriter crw;
+			IDataTableReaderWriter readerWriter;
 			// The format is picked from the first character after leading whitespace: '<' for XML,
 			// '{' for JSON.
 			if( data.TrimStart().StartsWith( '<' ) )
 			{
 				var doc = XDocument.Parse( data );
-				crw = new XmlDataTableReaderWriter( doc );
+				readerWriter = new XmlDataTableReaderWriter( doc );
 			}
 			else if( data.TrimStart().StartsWith( '{' ) )
 			{
@@ -32,12 +32,12 @@ namespace Welletec.Calculations.Web
 				var doc = JsonNode.Parse( data )?.AsObject();
 				if( doc == null ) throw new FormatException( Resources.Table_DataIsNotTableRepresentation );
 				//
-				crw = new JsonDataTableReaderWriter( doc );
+				readerWriter = new JsonDataTableReaderWriter( doc );
 			}
 			else
 				throw new FormatException( Resources.Table_DataIsNotTableRepresentation );
 
-			var tableData = crw.Read();
+			var tableData = readerWriter.Read();
 			return new DataTable( tableData );
 		}
 		/// <summary>Чтение таблицы из потока.</summary>
