@@ -101,7 +101,7 @@ namespace Welletec.Calculations.Web
             // The reference check short-circuits self comparison; the base call also compares
             // EqualityContract, so an object of another subclass with the same fields is never
             // equal.
-            return (object)this == other || (base.Equals((ValueSourceDto?)other) && EqualityComparer<Guid>.Default.Equals(calculationId, other.calculationId) && EqualityComparer<Guid>.Default.Equals(parameterId, other.parameterId) && EqualityComparer<string>.Default.Equals(measurementsUnitId, other.measurementsUnitId));
+            return (object)this == other || (base.Equals(other) && EqualityComparer<Guid>.Default.Equals(calculationId, other.calculationId) && EqualityComparer<Guid>.Default.Equals(parameterId, other.parameterId) && EqualityComparer<string>.Default.Equals(measurementsUnitId, other.measurementsUnitId));
         }
 
         /// <inheritdoc/>

@@ -85,7 +85,7 @@ namespace Welletec.Calculations.Web
         {
             // Compares exact strings, ordinal and case-sensitive, so formulas differing only in
             // spacing or letter case are not equal.
-            return (object)this == other || (base.Equals((ValueSourceDto?)other) && EqualityComparer<string>.Default.Equals(expression, other.expression) && EqualityComparer<string>.Default.Equals(measurementsUnitId, other.measurementsUnitId));
+            return (object)this == other || (base.Equals(other) && EqualityComparer<string>.Default.Equals(expression, other.expression) && EqualityComparer<string>.Default.Equals(measurementsUnitId, other.measurementsUnitId));
         }
 
         /// <inheritdoc/>

@@ -83,7 +83,7 @@ namespace Welletec.Calculations.Web
         {
             // Equal only when the base parts, the reference book and the attribute name all match
             // exactly.
-            return (object)this == other || (base.Equals((ValueSourceDto?)other) && EqualityComparer<string>.Default.Equals(reference, other.reference) && EqualityComparer<string>.Default.Equals(name, other.name));
+            return (object)this == other || (base.Equals(other) && EqualityComparer<string>.Default.Equals(reference, other.reference) && EqualityComparer<string>.Default.Equals(name, other.name));
         }
 
         /// <inheritdoc/>
