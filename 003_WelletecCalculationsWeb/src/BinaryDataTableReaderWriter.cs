@@ -203,9 +203,7 @@ internal class BinaryDataTableReaderWriter(Stream stream) : IDataTableReaderWrit
 	/// </summary>
 	private DataTableRowDto ReadRow(byte[] data)
 	{
-		DataTableRowDto result = new();
-
-		return result;
+		return new();
 	}
 
 	private List<List<DataTableCellDto>> ReadCells(byte[] data)

@@ -137,9 +137,7 @@ internal class JsonDataTableReaderWriter(JsonObject document) : IDataTableReader
 
 	private DataTableRowDto ReadRow(JsonObject data)
 	{
-		DataTableRowDto result = new();
-
-		return result;
+		return new();
 	}
 
 	private List<List<DataTableCellDto>> ReadCellsCollection(JsonArray data)

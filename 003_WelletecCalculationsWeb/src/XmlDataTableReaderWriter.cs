@@ -100,7 +100,7 @@ namespace Welletec.Calculations.Web
         /// Прочитать коллекцию стилей ячеек
         /// </summary>
         private List<DataTableCellStyleDto> ReadStylesCollection(XElement data) =>
-            data.Elements("style").ToList().Select(ReadStyle).ToList();
+            data.Elements("style").Select(ReadStyle).ToList();
 
         /// <summary>
         /// Прочитать стиль ячейки
@@ -137,7 +137,7 @@ namespace Welletec.Calculations.Web
         /// Прочитать коллекцию столбцов
         /// </summary>
         private List<DataTableColumnDto> ReadColumnsCollection(XElement data) =>
-            data.Elements("column").ToList().Select(ReadColumn).ToList();
+            data.Elements("column").Select(ReadColumn).ToList();
 
         /// <summary>
         /// Прочитать столбец
@@ -159,18 +159,16 @@ namespace Welletec.Calculations.Web
         /// Прочитать коллекцию строк
         /// </summary>
         private List<DataTableRowDto> ReadRowsCollection(XElement data) =>
-            data.Elements("row").ToList().Select(ReadRow).ToList();
+            data.Elements("row").Select(ReadRow).ToList();
 
         /// <summary>
         /// Прочитать строку
         /// </summary>
         private DataTableRowDto ReadRow(XElement data)
         {
-            var row = new DataTableRowDto();
-
             // Row elements carry no attributes, so each row is read as a fresh default object;
             // WriteRow likewise writes an empty "row" element.
-            return row;
+            return new DataTableRowDto();
         }
 
         /// <summary>
@@ -197,8 +195,7 @@ namespace Welletec.Calculations.Web
         private List<List<DataTableCellDto>> ReadCells(List<XElement> data)
         {
             var cells = new List<List<DataTableCellDto>>();
-            IEnumerable<XElement> rows = data;
-            foreach (XElement row in rows)
+            foreach (XElement row in data)
             {
                 var cols = new List<DataTableCellDto>();
                 IEnumerable<XElement> columns = row.Elements("cell");

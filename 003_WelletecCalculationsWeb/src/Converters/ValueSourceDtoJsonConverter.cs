@@ -33,7 +33,6 @@ namespace Welletec.Calculations.Web.Converters
                 // GetInt32 throws if "type" is not a JSON number that fits in an int.
                 type = typeElement.GetInt32();
 
-                root = doc.RootElement;
                 text = root.GetRawText();
             }
 
