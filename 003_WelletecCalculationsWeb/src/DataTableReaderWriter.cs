@@ -75,7 +75,7 @@ namespace Welletec.Calculations.Web
 				case SerializationFormat.Xml:
 				case SerializationFormat.XmlCompact:
 					// XML output is written under a root element named "table"; XmlCompact without indentation.
-					var doc = new XDocument( new XElement( "table" ) );
+					var doc = new XDocument( new XElement( XmlDataTableNames.STORAGE_ROOT ) );
 					var xrw = new XmlDataTableReaderWriter( doc );
 					xrw.Write( data );
 					return doc.ToString( format == SerializationFormat.Xml ? SaveOptions.None : SaveOptions.DisableFormatting );

@@ -19,25 +19,25 @@ internal class JsonDataTableReaderWriter(JsonObject document) : IDataTableReader
 		DataTableDto result = new();
 
 		// A missing or null section leaves the DTO's default collection in place.
-		var node = _Document["styles"]?.AsArray();
+		var node = _Document[JsonDataTableNames.CellStyleCollection.STORAGE_ROOT]?.AsArray();
 		if (node is not null)
 		{
 			result.Styles = ReadStylesCollection(node);
 		}
 
-		node = _Document["columns"]?.AsArray();
+		node = _Document[JsonDataTableNames.ColumnCollection.STORAGE_ROOT]?.AsArray();
 		if (node is not null)
 		{
 			result.Columns = ReadColumnsCollection(node);
 		}
 
-		node = _Document["rows"]?.AsArray();
+		node = _Document[JsonDataTableNames.RowCollection.STORAGE_ROOT]?.AsArray();
 		if (node is not null)
 		{
 			result.Rows = ReadRowsCollection(node);
 		}
 
-		node = _Document["cells"]?.AsArray();
+		node = _Document[JsonDataTableNames.CellCollection.STORAGE_ROOT]?.AsArray();
 		if (node is not null)
 		{
 			result.Cells = ReadCellsCollection(node);
@@ -51,13 +51,13 @@ internal class JsonDataTableReaderWriter(JsonObject document) : IDataTableReader
 		// Write replaces the whole document, so keys not produced here are dropped.
 		_Document.Clear();
 
-		_Document.Add("styles", WriteStylesCollection(data.Styles));
+		_Document.Add(JsonDataTableNames.CellStyleCollection.STORAGE_ROOT, WriteStylesCollection(data.Styles));
 
-		_Document.Add("columns", WriteColumnsCollection(data.Columns));
+		_Document.Add(JsonDataTableNames.ColumnCollection.STORAGE_ROOT, WriteColumnsCollection(data.Columns));
 
-		_Document.Add("rows", WriteRowsCollection(data.Rows));
+		_Document.Add(JsonDataTableNames.RowCollection.STORAGE_ROOT, WriteRowsCollection(data.Rows));
 
-		_Document.Add("cells", WriteCellsCollection(data.Cells));
+		_Document.Add(JsonDataTableNames.CellCollection.STORAGE_ROOT, WriteCellsCollection(data.Cells));
 	}
 
 	#region --- Чтение ---
@@ -72,36 +72,36 @@ internal class JsonDataTableReaderWriter(JsonObject document) : IDataTableReader
 		DataTableCellStyleDto result = new();
 
 		// Each property is optional; an absent or null property keeps the DTO default.
-		var node = data["name"]?.AsValue();
+		var node = data[JsonDataTableNames.CellStyle.NAME]?.AsValue();
 		if (node is not null)
 		{
 			result.Name = node.GetValue<string>();
 		}
-		node = data["background"]?.AsValue();
+		node = data[JsonDataTableNames.CellStyle.BACKGROUND]?.AsValue();
 		if (node is not null)
 		{
 			result.Background = node.GetValue<string>();
 		}
 
-		node = data["foreground"]?.AsValue();
+		node = data[JsonDataTableNames.CellStyle.FOREGROUND]?.AsValue();
 		if (node is not null)
 		{
 			result.Foreground = node.GetValue<string>();
 		}
 
-		node = data["fontSize"]?.AsValue();
+		node = data[JsonDataTableNames.CellStyle.FONTSIZE]?.AsValue();
 		if (node is not null)
 		{
 			result.FontSize = node.GetValue<double>();
 		}
 
-		node = data["fontWeight"]?.AsValue();
+		node = data[JsonDataTableNames.CellStyle.FONTWEIGHT]?.AsValue();
 		if (node is not null)
 		{
 			result.FontWeight = node.GetValue<string>();
 		}
 
-		node = data["fontStyle"]?.AsValue();
+		node = data[JsonDataTableNames.CellStyle.FONTSTYLE]?.AsValue();
 		if (node is not null)
 		{
 			result.FontStyle = node.GetValue<string>();
@@ -121,7 +121,7 @@ internal class JsonDataTableReaderWriter(JsonObject document) : IDataTableReader
 
 		// Width is stored under the key "weight"; WriteColumn uses the same key, so both must
 		// change together.
-		var node = data["weight"]?.AsValue();
+		var node = data[JsonDataTableNames.Column.WEIGHT]?.AsValue();
 		if (node is not null)
 		{
 			result.Width = node.GetValue<int>();
@@ -164,37 +164,37 @@ internal class JsonDataTableReaderWriter(JsonObject document) : IDataTableReader
 	{
 		DataTableCellDto result = new();
 
-		var node = data["id"]?.AsValue();
+		var node = data[JsonDataTableNames.Cell.ID]?.AsValue();
 		if (node is not null)
 		{
 			result.Id = node.GetValue<string>();
 		}
 
-		node = data["style"]?.AsValue();
+		node = data[JsonDataTableNames.Cell.STYLE]?.AsValue();
 		if (node is not null)
 		{
 			result.Style = node.GetValue<string>();
 		}
 
-		node = data["rowSpan"]?.AsValue();
+		node = data[JsonDataTableNames.Cell.ROWSPAN]?.AsValue();
 		if (node is not null)
 		{
 			result.RowSpan = node.GetValue<int>();
 		}
 
-		node = data["columnSpan"]?.AsValue();
+		node = data[JsonDataTableNames.Cell.COLSPAN]?.AsValue();
 		if (node is not null)
 		{
 			result.ColumnSpan = node.GetValue<int>();
 		}
 
-		node = data["isMerged"]?.AsValue();
+		node = data[JsonDataTableNames.Cell.MERGED]?.AsValue();
 		if (node is not null)
 		{
 			result.IsMerged = node.GetValue<bool>();
 		}
 
-		node = data["value"]?.AsValue();
+		node = data[JsonDataTableNames.Cell.VALUE]?.AsValue();
 		if (node is not null)
 		{
 			result.Value = node.GetValue<string>();
@@ -223,12 +223,12 @@ internal class JsonDataTableReaderWriter(JsonObject document) : IDataTableReader
 	{
 		return new()
 		{
-			{ "name", data.Name },
-			{ "background", data.Background },
-			{ "foreground", data.Foreground },
-			{ "fontSize", data.FontSize },
-			{ "fontWeight", data.FontWeight },
-			{ "fontStyle", data.FontStyle },
+			{ JsonDataTableNames.CellStyle.NAME, data.Name },
+			{ JsonDataTableNames.CellStyle.BACKGROUND, data.Background },
+			{ JsonDataTableNames.CellStyle.FOREGROUND, data.Foreground },
+			{ JsonDataTableNames.CellStyle.FONTSIZE, data.FontSize },
+			{ JsonDataTableNames.CellStyle.FONTWEIGHT, data.FontWeight },
+			{ JsonDataTableNames.CellStyle.FONTSTYLE, data.FontStyle },
 		};
 	}
 
@@ -248,7 +248,7 @@ internal class JsonDataTableReaderWriter(JsonObject document) : IDataTableReader
 	{
 		return new()
 		{
-			{ "weight", data.Width },
+			{ JsonDataTableNames.Column.WEIGHT, data.Width },
 		};
 	}
 
@@ -299,12 +299,12 @@ internal class JsonDataTableReaderWriter(JsonObject document) : IDataTableReader
 	{
 		return new()
 		{
-			{ "id", data.Id },
-			{ "style", data.Style },
-			{ "columnSpan", data.ColumnSpan },
-			{ "rowSpan", data.RowSpan },
-			{ "isMerged", data.IsMerged },
-			{ "value", data.Value },
+			{ JsonDataTableNames.Cell.ID, data.Id },
+			{ JsonDataTableNames.Cell.STYLE, data.Style },
+			{ JsonDataTableNames.Cell.COLSPAN, data.ColumnSpan },
+			{ JsonDataTableNames.Cell.ROWSPAN, data.RowSpan },
+			{ JsonDataTableNames.Cell.MERGED, data.IsMerged },
+			{ JsonDataTableNames.Cell.VALUE, data.Value },
 		};
 	}
 

@@ -39,24 +39,24 @@ namespace Welletec.Calculations.Web
 
             // Read accepts only a root named "table", the name Write sets, so a document written
             // by this class can be read back.
-            if (root.Name != "table")
+            if (root.Name != XmlDataTableNames.STORAGE_ROOT)
                 throw new FormatException(Resources.Table_DataIsNotTableRepresentation);
 
             var data = new DataTableDto();
 
             // Every section is optional on read; a missing one leaves the corresponding
             // DataTableDto collection as created by its constructor.
-            var element = root.Element("styles");
+            var element = root.Element(XmlDataTableNames.CellStyleCollection.STORAGE_ROOT);
             if (element != null)
                 data.Styles = ReadStylesCollection(element);
-            element = root.Element("columns");
+            element = root.Element(XmlDataTableNames.ColumnCollection.STORAGE_ROOT);
             if (element != null)
                 data.Columns = ReadColumnsCollection(element);
             else
-                foreach (XElement elem in root.Elements("column"))
+                foreach (XElement elem in root.Elements(XmlDataTableNames.Column.STORAGE_ROOT))
                     data.Columns.Add(ReadColumn(elem));
 
-            element = root.Element("rows");
+            element = root.Element(XmlDataTableNames.RowCollection.STORAGE_ROOT);
             if (element != null)
             {
                 data.Rows = ReadRowsCollection(element);
@@ -68,7 +68,7 @@ namespace Welletec.Calculations.Web
             {
                 // The list is materialised once because it is walked twice, first for the row
                 // objects and then for their cells.
-                var rows = root.Elements("row").ToList();
+                var rows = root.Elements(XmlDataTableNames.Row.STORAGE_ROOT).ToList();
                 foreach (XElement row in rows)
                 {
                     data.Rows.Add(ReadRow(row));
@@ -89,7 +89,7 @@ namespace Welletec.Calculations.Web
             // Clearing the root first makes Write replace any earlier content, so writing twice
             // into one document never duplicates styles, columns or rows.
             root.RemoveAll();
-            root.Name = "table";
+            root.Name = XmlDataTableNames.STORAGE_ROOT;
 
             root.Add(WriteStylesCollection(data.Styles));
             root.Add(WriteColumnsCollection(data.Columns));
@@ -100,7 +100,7 @@ namespace Welletec.Calculations.Web
         /// Прочитать коллекцию стилей ячеек
         /// </summary>
         private List<DataTableCellStyleDto> ReadStylesCollection(XElement data) =>
-            data.Elements("style").Select(ReadStyle).ToList();
+            data.Elements(XmlDataTableNames.CellStyle.STORAGE_ROOT).Select(ReadStyle).ToList();
 
         /// <summary>
         /// Прочитать стиль ячейки
@@ -109,24 +109,24 @@ namespace Welletec.Calculations.Web
         {
             var style = new DataTableCellStyleDto();
 
-            var attribute = data.Attribute("name");
+            var attribute = data.Attribute(XmlDataTableNames.CellStyle.NAME);
             if (attribute != null)
                 style.Name = attribute.Value;
 
-            var element = data.Element("background");
+            var element = data.Element(XmlDataTableNames.CellStyle.BACKGROUND);
             if (element != null)
                 style.Background = element.Value;
-            element = data.Element("foreground");
+            element = data.Element(XmlDataTableNames.CellStyle.FOREGROUND);
             if (element != null)
                 style.Foreground = element.Value;
 
-            element = data.Element("fontsize");
+            element = data.Element(XmlDataTableNames.CellStyle.FONTSIZE);
             if (element != null)
                 style.FontSize = double.Parse(element.Value, NumberFormatInfo.InvariantInfo);
-            element = data.Element("fontweight");
+            element = data.Element(XmlDataTableNames.CellStyle.FONTWEIGHT);
             if (element != null)
                 style.FontWeight = element.Value;
-            element = data.Element("fontstyle");
+            element = data.Element(XmlDataTableNames.CellStyle.FONTSTYLE);
             if (element != null)
                 style.FontStyle = element.Value;
 
@@ -137,7 +137,7 @@ namespace Welletec.Calculations.Web
         /// Прочитать коллекцию столбцов
         /// </summary>
         private List<DataTableColumnDto> ReadColumnsCollection(XElement data) =>
-            data.Elements("column").Select(ReadColumn).ToList();
+            data.Elements(XmlDataTableNames.Column.STORAGE_ROOT).Select(ReadColumn).ToList();
 
         /// <summary>
         /// Прочитать столбец
@@ -146,7 +146,7 @@ namespace Welletec.Calculations.Web
         {
             var column = new DataTableColumnDto();
 
-            var attribute = data.Attribute("width");
+            var attribute = data.Attribute(XmlDataTableNames.Column.WIDTH);
             // Parsed with the current culture, while WriteColumn formats with the invariant
             // culture; a non-numeric width throws FormatException.
             if (attribute != null)
@@ -159,7 +159,7 @@ namespace Welletec.Calculations.Web
         /// Прочитать коллекцию строк
         /// </summary>
         private List<DataTableRowDto> ReadRowsCollection(XElement data) =>
-            data.Elements("row").Select(ReadRow).ToList();
+            data.Elements(XmlDataTableNames.Row.STORAGE_ROOT).Select(ReadRow).ToList();
 
         /// <summary>
         /// Прочитать строку
@@ -177,11 +177,11 @@ namespace Welletec.Calculations.Web
         private List<List<DataTableCellDto>> ReadCells(XElement data)
         {
             var cells = new List<List<DataTableCellDto>>();
-            IEnumerable<XElement> rows = data.Elements("row");
+            IEnumerable<XElement> rows = data.Elements(XmlDataTableNames.Row.STORAGE_ROOT);
             foreach (XElement row in rows)
             {
                 var cols = new List<DataTableCellDto>();
-                IEnumerable<XElement> columns = row.Elements("cell");
+                IEnumerable<XElement> columns = row.Elements(XmlDataTableNames.Cell.STORAGE_ROOT);
                 foreach (XElement col in columns)
                 {
                     cols.Add(ReadCell(col));
@@ -198,7 +198,7 @@ namespace Welletec.Calculations.Web
             foreach (XElement row in data)
             {
                 var cols = new List<DataTableCellDto>();
-                IEnumerable<XElement> columns = row.Elements("cell");
+                IEnumerable<XElement> columns = row.Elements(XmlDataTableNames.Cell.STORAGE_ROOT);
                 foreach (XElement col in columns)
                 {
                     cols.Add(ReadCell(col));
@@ -216,23 +216,23 @@ namespace Welletec.Calculations.Web
         {
             var cell = new DataTableCellDto();
 
-            var attribute = data.Attribute("id");
+            var attribute = data.Attribute(XmlDataTableNames.Cell.ID);
             if (attribute != null)
                 cell.Id = attribute.Value;
 
-            attribute = data.Attribute("style");
+            attribute = data.Attribute(XmlDataTableNames.Cell.STYLE);
             if (attribute != null)
                 cell.Style = attribute.Value;
 
-            attribute = data.Attribute("rowspan");
+            attribute = data.Attribute(XmlDataTableNames.Cell.ROWSPAN);
             if (attribute != null)
                 cell.RowSpan = int.Parse(attribute.Value);
 
-            attribute = data.Attribute("colspan");
+            attribute = data.Attribute(XmlDataTableNames.Cell.COLSPAN);
             if (attribute != null)
                 cell.ColumnSpan = int.Parse(attribute.Value);
 
-            attribute = data.Attribute("merged");
+            attribute = data.Attribute(XmlDataTableNames.Cell.MERGED);
             if (attribute != null)
                 cell.IsMerged = bool.Parse(attribute.Value);
 
@@ -246,7 +246,7 @@ namespace Welletec.Calculations.Web
         /// </summary>
         private XElement WriteStylesCollection(List<DataTableCellStyleDto> data)
         {
-            var elem = new XElement("styles");
+            var elem = new XElement(XmlDataTableNames.CellStyleCollection.STORAGE_ROOT);
 
             foreach (DataTableCellStyleDto style in data)
             {
@@ -261,17 +261,17 @@ namespace Welletec.Calculations.Web
         /// </summary>
         private XElement WriteStyle(DataTableCellStyleDto data)
         {
-            XElement elem = new XElement("style");
+            XElement elem = new XElement(XmlDataTableNames.CellStyle.STORAGE_ROOT);
 
             // Style elements are always written, even when the value is null; XElement then writes
             // an empty element, which reads back as an empty string.
-            elem.Add(new XAttribute("name", data.Name));
+            elem.Add(new XAttribute(XmlDataTableNames.CellStyle.NAME, data.Name));
 
-            elem.Add(new XElement("background", data.Background));
-            elem.Add(new XElement("foreground", data.Foreground));
-            elem.Add(new XElement("fontsize", data.FontSize.ToString(NumberFormatInfo.InvariantInfo)));
-            elem.Add(new XElement("fontweight", data.FontWeight));
-            elem.Add(new XElement("fontstyle", data.FontStyle));
+            elem.Add(new XElement(XmlDataTableNames.CellStyle.BACKGROUND, data.Background));
+            elem.Add(new XElement(XmlDataTableNames.CellStyle.FOREGROUND, data.Foreground));
+            elem.Add(new XElement(XmlDataTableNames.CellStyle.FONTSIZE, data.FontSize.ToString(NumberFormatInfo.InvariantInfo)));
+            elem.Add(new XElement(XmlDataTableNames.CellStyle.FONTWEIGHT, data.FontWeight));
+            elem.Add(new XElement(XmlDataTableNames.CellStyle.FONTSTYLE, data.FontStyle));
 
             return elem;
         }
@@ -281,7 +281,7 @@ namespace Welletec.Calculations.Web
         /// </summary>
         private XElement WriteColumnsCollection(List<DataTableColumnDto> data)
         {
-            var elem = new XElement("columns");
+            var elem = new XElement(XmlDataTableNames.ColumnCollection.STORAGE_ROOT);
 
             foreach (DataTableColumnDto column in data)
             {
@@ -296,10 +296,10 @@ namespace Welletec.Calculations.Web
         /// </summary>
         private XElement WriteColumn(DataTableColumnDto data)
         {
-            XElement elem = new XElement("column");
+            XElement elem = new XElement(XmlDataTableNames.Column.STORAGE_ROOT);
 
             elem.Add(
-                new XAttribute("width",
+                new XAttribute(XmlDataTableNames.Column.WIDTH,
                 data.Width.ToString(NumberFormatInfo.InvariantInfo)));
 
             return elem;
@@ -310,7 +310,7 @@ namespace Welletec.Calculations.Web
         /// </summary>
         private XElement WriteRowsCollection(List<DataTableRowDto> data, List<List<DataTableCellDto>> cells)
         {
-            var elem = new XElement("rows");
+            var elem = new XElement(XmlDataTableNames.RowCollection.STORAGE_ROOT);
 
             int count = 0;
             foreach (DataTableRowDto row in data)
@@ -336,33 +336,33 @@ namespace Welletec.Calculations.Web
         /// Записать строку
         /// </summary>
         private XElement WriteRow(DataTableRowDto data) =>
-            new XElement("row");
+            new XElement(XmlDataTableNames.Row.STORAGE_ROOT);
 
         /// <summary>
         /// Записать ячейку
         /// </summary>
         private XElement WriteCell(DataTableCellDto data)
         {
-            XElement elem = new XElement("cell");
+            XElement elem = new XElement(XmlDataTableNames.Cell.STORAGE_ROOT);
 
             if (!String.IsNullOrEmpty(data.Id))
-                elem.Add(new XAttribute("id", data.Id));
+                elem.Add(new XAttribute(XmlDataTableNames.Cell.ID, data.Id));
 
             if (!String.IsNullOrEmpty(data.Style))
-                elem.Add(new XAttribute("style", data.Style));
+                elem.Add(new XAttribute(XmlDataTableNames.Cell.STYLE, data.Style));
 
             // Spans of 0 or 1 are omitted, so a span of 0 read back from a written file becomes
             // whatever DataTableCellDto defaults to.
             if (data.ColumnSpan > 1)
-                elem.Add(new XAttribute("colspan", data.ColumnSpan));
+                elem.Add(new XAttribute(XmlDataTableNames.Cell.COLSPAN, data.ColumnSpan));
 
             if (data.RowSpan > 1)
-                elem.Add(new XAttribute("rowspan", data.RowSpan));
+                elem.Add(new XAttribute(XmlDataTableNames.Cell.ROWSPAN, data.RowSpan));
 
             // Only true is written; a missing "merged" attribute leaves IsMerged at its default
             // when read.
             if (data.IsMerged)
-                elem.Add(new XAttribute("merged", "true"));
+                elem.Add(new XAttribute(XmlDataTableNames.Cell.MERGED, "true"));
 
             // The cell value is stored as element text, and ReadCell takes the text of the whole
             // element, so values round-trip as strings.
