@@ -36,9 +36,9 @@ public class GuidFromQueryModelBinder : IModelBinder
 		{
 			bindingContext.Result = ModelBindingResult.Success(value);
 		}
-		else if (!string.IsNullOrEmpty(request.Query[bindingContext.FieldName]) && Guid.TryParse(request.Query[bindingContext.FieldName], out var value2))
+		else if (!string.IsNullOrEmpty(request.Query[bindingContext.FieldName]) && Guid.TryParse(request.Query[bindingContext.FieldName], out var fieldValue))
 		{
-			bindingContext.Result = ModelBindingResult.Success(value2);
+			bindingContext.Result = ModelBindingResult.Success(fieldValue);
 		}
 		else
 		{

@@ -36,10 +36,10 @@ namespace Welletec
 			AppDomain.CurrentDomain.SetData(PROBINGPATHS_DATA_NAME, defaultPaths);
 
 			// Среди путей по умолчанию ищем путь до библиотек и прописываем его в переменную окружения для поиска нативных библиотек.
-			string str = defaultPaths.Find(item => item.Contains($"{directorySeparatorChar}common") || item.Contains($"{directorySeparatorChar}Common"));
+			string commonsPath = defaultPaths.Find(item => item.Contains($"{directorySeparatorChar}common") || item.Contains($"{directorySeparatorChar}Common"));
 			string path = GetEnvironmentVariable(SYSTEM_PATH) ?? string.Empty;
-			if (!string.IsNullOrEmpty(str) && !path.Contains(str))
-				SetEnvironmentVariable(SYSTEM_PATH, path + Path.PathSeparator + str, EnvironmentVariableTarget.Process);
+			if (!string.IsNullOrEmpty(commonsPath) && !path.Contains(commonsPath))
+				SetEnvironmentVariable(SYSTEM_PATH, path + Path.PathSeparator + commonsPath, EnvironmentVariableTarget.Process);
 		}
 
 		/// <summary> Активировать ассамблера </summary>

@@ -17,13 +17,13 @@ static class RepositoryLocationExtensions
             return false;
 
         // Parsing happens only after the cheap equality and provider checks fail to decide.
-        var builder1 = DbConnectionStringBuilder.Parse(current);
-        var builder2 = DbConnectionStringBuilder.Parse(other);
+        var currentBuilder = DbConnectionStringBuilder.Parse(current);
+        var otherBuilder = DbConnectionStringBuilder.Parse(other);
 
-        if (!builder1.DataSource.Equals(builder2.DataSource, StringComparison.OrdinalIgnoreCase))
+        if (!currentBuilder.DataSource.Equals(otherBuilder.DataSource, StringComparison.OrdinalIgnoreCase))
             return false;
 
-        if (!builder1.InitialCatalog.Equals(builder2.InitialCatalog, StringComparison.OrdinalIgnoreCase))
+        if (!currentBuilder.InitialCatalog.Equals(otherBuilder.InitialCatalog, StringComparison.OrdinalIgnoreCase))
             return false;
 
         return true;

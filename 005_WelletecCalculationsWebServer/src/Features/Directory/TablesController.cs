@@ -98,11 +98,11 @@ internal sealed class TablesController : ControllerBase
             while (parentCalculations.Count > 0)
             {
                 Guid calculationId = parentCalculations[^1].Id;
-                List<string> sources2 = await _Repository.Parameters.Where(item => item.CalculationId == calculationId &&
+                List<string> parentSources = await _Repository.Parameters.Where(item => item.CalculationId == calculationId &&
                 item.ValueSourceType == ValueSourceType.Table && item.ValueSource != null).Select(item => item.ValueSource!).ToListAsync(cancellationToken);
                 // Sources from every level go into one list; duplicates are removed later by the
                 // id set.
-                sources.AddRange(sources2);
+                sources.AddRange(parentSources);
 
                 parentCalculations = parentCalculations.Take(parentCalculations.Count - 1).ToList();
             }

@@ -86,9 +86,9 @@ namespace Welletec.Calculations.Web.Server.Repositories.MsSQL.Migrations
 			// Only "GO" followed by a bare "\n" splits batches, so a script saved with CRLF line
 			// endings or with a final GO lacking a newline is sent as one batch containing GO.
 			var queries = sql.Split(new string[] { "GO\n" }, StringSplitOptions.RemoveEmptyEntries);
-			foreach (var q in queries)
+			foreach (var batch in queries)
 			{
-				using (command = new SqlCommand(q, connection))
+				using (command = new SqlCommand(batch, connection))
 					await command.ExecuteNonQueryAsync(cancellationToken);
 			}
 		}
