@@ -43,8 +43,8 @@ internal class RootController : ControllerBase
 			try
 			{
 				var location = new RepositoryLocation(_ServerConfig.Repository.Location);
-				var repository = Repositories.RepositoryManagerFactory.Create(location);
-				description.RepositoryVersion = (repository.GetVersion()).ToString();
+				var repositoryManager = Repositories.RepositoryManagerFactory.Create(location);
+				description.RepositoryVersion = repositoryManager.GetVersion().ToString();
 			}
 			catch (Exception ex)
 			{

@@ -97,11 +97,11 @@ internal class RepositoryController : ControllerBase
 			return Problem(Welletec.Resources.DatabaseConnectionParametersAreNotSet, statusCode: StatusCodes.Status400BadRequest);
 		}
 
-		var serverLocationInfo = _ServerConfig.Repository.Location;
+		var serverLocation = _ServerConfig.Repository.Location;
 
-		if (!string.IsNullOrEmpty(serverLocationInfo))
+		if (!string.IsNullOrEmpty(serverLocation))
 		{
-			var serverRepositoryLocation = new RepositoryLocation(serverLocationInfo);
+			var serverRepositoryLocation = new RepositoryLocation(serverLocation);
 
 			// The target and the server's own database are compared with IsSameDatabase rather
 			// than as raw strings. When the server has no configured location, this check is
@@ -147,11 +147,11 @@ internal class RepositoryController : ControllerBase
 			return Problem(Welletec.Resources.DatabaseConnectionParametersAreNotSet, statusCode: StatusCodes.Status400BadRequest);
 		}
 
-		var serverLocationInfo = _ServerConfig.Repository.Location;
+		var serverLocation = _ServerConfig.Repository.Location;
 
-		if (!string.IsNullOrEmpty(serverLocationInfo))
+		if (!string.IsNullOrEmpty(serverLocation))
 		{
-			var serverRepositoryLocation = new RepositoryLocation(serverLocationInfo);
+			var serverRepositoryLocation = new RepositoryLocation(serverLocation);
 
 			if (serverRepositoryLocation.IsSameDatabase(locationInfo) && _ServerManager.ServerState != ServerState.Maintenance)
 			{
@@ -254,11 +254,11 @@ internal class RepositoryController : ControllerBase
 			return Problem(Welletec.Resources.DatabaseConnectionParametersAreNotSet, statusCode: StatusCodes.Status400BadRequest);
 		}
 
-		var serverLocationInfo = _ServerConfig.Repository.Location;
+		var serverLocation = _ServerConfig.Repository.Location;
 
-		if (!string.IsNullOrEmpty(serverLocationInfo))
+		if (!string.IsNullOrEmpty(serverLocation))
 		{
-			var serverRepositoryLocation = new RepositoryLocation(serverLocationInfo);
+			var serverRepositoryLocation = new RepositoryLocation(serverLocation);
 
 			if (serverRepositoryLocation.IsSameDatabase(locationInfo) && _ServerManager.ServerState != ServerState.Maintenance)
 			{

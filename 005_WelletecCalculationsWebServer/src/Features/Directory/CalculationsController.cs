@@ -94,12 +94,12 @@ internal sealed class CalculationsController: ControllerBase
         [FromBody] CalculationsRequestDto request,
         CancellationToken cancellationToken)
     {
-        List<Calculation> query;
+        List<Calculation> calculations;
 
         // A null ParentId lists root-level entries.
         if (request.ParentId is null)
         {
-            query = await _Repository.Calculations
+            calculations = await _Repository.Calculations
                 .Where(item => item.ParentId == null)
                 .ToListAsync(cancellationToken);
         }
@@ -114,7 +114,7 @@ internal sealed class CalculationsController: ControllerBase
                     detail: Resources.CalculationNotFoundInDirectory);
             }
             
-            query = await _Repository.Calculations
+            calculations = await _Repository.Calculations
                 .Where(item => item.ParentId == request.ParentId)
                 .ToListAsync(cancellationToken);
         }
@@ -123,7 +123,7 @@ internal sealed class CalculationsController: ControllerBase
         {
             var calculationsToRemove = new List<Calculation>();
             
-            foreach (var item in query.ToList())
+            foreach (var item in calculations.ToList())
             {
                 var requirements =
                     await _Repository.Requirements.Where(requirement => requirement.CalculationId == item.Id).ToListAsync(
@@ -156,11 +156,11 @@ internal sealed class CalculationsController: ControllerBase
             // while it is enumerated.
             foreach (var calculation in calculationsToRemove)
             {
-                query.Remove(calculation);
+                calculations.Remove(calculation);
             }
         }
         
-        var result = query.ToDtoList();
+        var result = calculations.ToDtoList();
         
         // Without a path request the DTOs are returned as they are, which avoids one path query
         // per entry.
@@ -169,7 +169,7 @@ internal sealed class CalculationsController: ControllerBase
             return Ok(result);
         }
         
-        foreach (var item in query)
+        foreach (var item in calculations)
         {
             var dto = result.Find(calculation => calculation.Id == item.Id);
 

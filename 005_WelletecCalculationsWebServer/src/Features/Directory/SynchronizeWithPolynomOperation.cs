@@ -59,16 +59,16 @@ namespace Welletec.Calculations.Web.Server.Features.Directory
             var state = GetTaskState();
             if (state == Data.Manipulation.OperationState.Ready)
             {
-                var steps = Steps.Select(step => step.State).ToList();
-                if (steps.Any(state => state == Data.Manipulation.OperationState.Fail))
+                var stepStates = Steps.Select(step => step.State).ToList();
+                if (stepStates.Any(stepState => stepState == Data.Manipulation.OperationState.Fail))
                 {
                     state = Data.Manipulation.OperationState.Fail;
                 }
-                else if (steps.Any(state => state == Data.Manipulation.OperationState.Cancelled))
+                else if (stepStates.Any(stepState => stepState == Data.Manipulation.OperationState.Cancelled))
                 {
                     state = Data.Manipulation.OperationState.Cancelled;
                 }
-                else if (steps.All(state => state == Data.Manipulation.OperationState.Completed))
+                else if (stepStates.All(stepState => stepState == Data.Manipulation.OperationState.Completed))
                 {
                     state = Data.Manipulation.OperationState.Completed;
                 }

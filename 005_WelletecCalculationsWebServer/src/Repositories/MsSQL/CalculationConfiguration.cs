@@ -12,7 +12,7 @@ namespace Welletec.Calculations.Web.Server.Repositories.MsSQL
 			// The DELETE_Calculation trigger is declared so EF Core does not use an OUTPUT clause
 			// on this table, which SQL Server rejects when a trigger exists.
 			_ = builder.ToTable("Calculations", table => table.HasTrigger("DELETE_Calculation"))
-				.HasKey(param => param.Id);
+				.HasKey(calc => calc.Id);
 
 			// Sequential GUIDs are generated client-side, keeping clustered index inserts near the
 			// end of the index.

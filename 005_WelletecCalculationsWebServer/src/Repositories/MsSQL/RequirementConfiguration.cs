@@ -28,7 +28,7 @@ namespace Welletec.Calculations.Web.Server.Repositories.MsSQL
                 .HasMaxLength(100);
 
             // Value is optional, unlike Name, and is capped at 255 characters.
-            _ = builder.Property(param => param.Value)
+            _ = builder.Property(req => req.Value)
                 .IsUnicode()
                 .HasMaxLength(255);
 

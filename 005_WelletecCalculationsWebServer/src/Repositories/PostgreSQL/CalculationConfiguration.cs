@@ -19,7 +19,7 @@ internal class CalculationConfiguration : IEntityTypeConfiguration<Calculation>
     {
         builder
             .ToTable("calculations")
-            .HasKey(param => param.Id);
+            .HasKey(calc => calc.Id);
         // Ids are generated client-side by EF Core as sequential GUIDs, so they exist before
         // insert and new rows keep the index roughly in order.
         builder
