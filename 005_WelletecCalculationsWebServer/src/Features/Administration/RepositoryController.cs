@@ -39,7 +39,7 @@ internal class RepositoryController : ControllerBase
 	[HttpPost("get-archives")]
 	[Produces(MediaTypeNames.Application.Json)]
 	[ProducesResponseType(StatusCodes.Status200OK)]
-	public ActionResult<List<string>> GetEArchives()
+	public ActionResult<List<string>> GetArchives()
 	{
 		return Ok(_MaintenanceService.GetArchives());
 	}
