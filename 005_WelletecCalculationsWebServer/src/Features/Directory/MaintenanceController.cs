@@ -50,7 +50,7 @@ sealed class MaintenanceController : ControllerBase
         // check.
         if (operation is null)
         {
-            return Problem(Resources.OperationNotFound, statusCode: 404);
+            return Problem(Resources.OperationNotFound, statusCode: StatusCodes.Status404NotFound);
         }
 
         return Ok(operation.ToDto());
@@ -69,7 +69,7 @@ sealed class MaintenanceController : ControllerBase
         var operation = _OperationsManager.GetOperation(request.Id);
         if (operation is null)
         {
-            return Problem(Resources.OperationNotFound, statusCode: 404);
+            return Problem(Resources.OperationNotFound, statusCode: StatusCodes.Status404NotFound);
         }
 
         // The request's cancellation token is passed only to context creation; Start itself
@@ -90,7 +90,7 @@ sealed class MaintenanceController : ControllerBase
         var operation = _OperationsManager.GetOperation(request.Id);
         if (operation is null)
         {
-            return Problem(Resources.OperationNotFound, statusCode: 404);
+            return Problem(Resources.OperationNotFound, statusCode: StatusCodes.Status404NotFound);
         }
 
         // Stop is called on any known operation; its state is not checked here.

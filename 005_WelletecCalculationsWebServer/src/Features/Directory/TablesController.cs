@@ -147,7 +147,7 @@ internal sealed class TablesController : ControllerBase
         Table? table = await _Repository.Tables.FirstOrDefaultAsync(item => item.Id == request.Id, cancellationToken);
         if (table == null)
         {
-            return Problem(Resources.TableNotFoundInDirectory, statusCode: 404);
+            return Problem(Resources.TableNotFoundInDirectory, statusCode: StatusCodes.Status404NotFound);
         }
 
         return Ok(table.ToDto());
@@ -173,7 +173,7 @@ internal sealed class TablesController : ControllerBase
         // A null body returns 404 with the table-not-found message rather than a validation error.
         if (table == null)
         {
-            return Problem(Resources.TableNotFoundInDirectory, statusCode: 404);
+            return Problem(Resources.TableNotFoundInDirectory, statusCode: StatusCodes.Status404NotFound);
         }
 
         // Any id sent by the client is overwritten, so creation never reuses or collides with an
@@ -216,7 +216,7 @@ internal sealed class TablesController : ControllerBase
         Table? currentTable = await _Repository.Tables.FirstOrDefaultAsync(item => item.Id == table.Id, cancellationToken);
         if (currentTable == null)
         {
-            return Problem(Resources.TableNotFoundInDirectory, statusCode: 404);
+            return Problem(Resources.TableNotFoundInDirectory, statusCode: StatusCodes.Status404NotFound);
         }
 
         // Integrity validation runs against the stored table before anything is changed; on

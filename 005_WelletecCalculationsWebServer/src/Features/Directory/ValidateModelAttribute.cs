@@ -45,7 +45,7 @@ public class ValidateModelAttribute : ActionFilterAttribute
         }
 
         ProblemDetailsFactory factory = context.HttpContext.RequestServices.GetRequiredService<ProblemDetailsFactory>();
-        var validationDetails = factory.CreateValidationProblemDetails(context.HttpContext, context.ModelState, 422, Resources.DataDoesNotMeetTheRequirements);
+        var validationDetails = factory.CreateValidationProblemDetails(context.HttpContext, context.ModelState, StatusCodes.Status422UnprocessableEntity, Resources.DataDoesNotMeetTheRequirements);
         // Setting Result short-circuits the action, so it never runs with invalid data.
         context.Result = new UnprocessableEntityObjectResult(validationDetails);
     }
