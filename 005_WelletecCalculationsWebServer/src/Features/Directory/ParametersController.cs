@@ -109,7 +109,7 @@ internal sealed class ParametersController(ILogger<ParametersController> logger,
             // Starting at Calculation means a leading Calculation run also starts at 0 without a
             // reset.
             ValueSourceType? lastValueType = ValueSourceType.Calculation;
-            foreach (var parameter in result!)
+            foreach (var parameter in result)
             {
                 if (lastValueType != parameter.ValueSource.Type)
                 {
