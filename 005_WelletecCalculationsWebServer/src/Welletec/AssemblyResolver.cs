@@ -18,7 +18,7 @@ namespace Welletec
 		/// <summary> Имя свойства источника данных для пути к сборкам </summary>
 		private const string PROBINGPATHS_DATA_NAME = "WelletecAssemblyResolverPaths";
 
-		/// <summary> Путь для поиска библиотек, добавляемый в переменную окружения РАТН для нативных библиотек </summary>
+		/// <summary> Путь для поиска библиотек, добавляемый в переменную окружения PATH для нативных библиотек </summary>
 		private const string SYSTEM_PATH = "PATH";
 
 		private static bool _IsActive;
