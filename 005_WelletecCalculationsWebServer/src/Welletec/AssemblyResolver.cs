@@ -18,7 +18,7 @@ namespace Welletec
 		/// <summary> Имя свойства источника данных для пути к сборкам </summary>
 		private const string PROBINGPATHS_DATA_NAME = "WelletecAssemblyResolverPaths";
 
-		/// <summary> Путь для поиска библиотек, добавляемый в переменную окружения РАТН для нативных библиотек </summary>
+		/// <summary> Путь для поиска библиотек, добавляемый в переменную окружения PATH для нативных библиотек </summary>
 		private const string SYSTEM_PATH = "PATH";
 
 		private static bool _IsActive;
@@ -36,10 +36,10 @@ namespace Welletec
 			AppDomain.CurrentDomain.SetData(PROBINGPATHS_DATA_NAME, defaultPaths);
 
 			// Среди путей по умолчанию ищем путь до библиотек и прописываем его в переменную окружения для поиска нативных библиотек.
-			string str = defaultPaths.Find(item => item.Contains($"{directorySeparatorChar}common") || item.Contains($"{directorySeparatorChar}Common"));
+			string commonsPath = defaultPaths.Find(item => item.Contains($"{directorySeparatorChar}common") || item.Contains($"{directorySeparatorChar}Common"));
 			string path = GetEnvironmentVariable(SYSTEM_PATH) ?? string.Empty;
-			if (!string.IsNullOrEmpty(str) && !path.Contains(str))
-				SetEnvironmentVariable(SYSTEM_PATH, path + Path.PathSeparator + str, EnvironmentVariableTarget.Process);
+			if (!string.IsNullOrEmpty(commonsPath) && !path.Contains(commonsPath))
+				SetEnvironmentVariable(SYSTEM_PATH, path + Path.PathSeparator + commonsPath, EnvironmentVariableTarget.Process);
 		}
 
 		/// <summary> Активировать ассамблера </summary>
