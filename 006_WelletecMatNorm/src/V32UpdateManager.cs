@@ -305,56 +305,56 @@ internal class V32UpdateManager : UpdateManagerBase
         switch (valueType)
         {
             case V3ParameterValueType.Number:
-                DoubleParameterValueDto doubleV = new DoubleParameterValueDto();
-                if (double.TryParse(currentValue, NumberStyles.Float, CultureInfo.InvariantCulture.NumberFormat, out double doubleD) == true)
-                    doubleV.Value = doubleD;
+                DoubleParameterValueDto numberValue = new DoubleParameterValueDto();
+                if (double.TryParse(currentValue, NumberStyles.Float, CultureInfo.InvariantCulture.NumberFormat, out double parsedNumber) == true)
+                    numberValue.Value = parsedNumber;
                 if (string.IsNullOrEmpty(measurementsUnitId) == false)
-                    doubleV.MeasurementsUnitId = measurementsUnitId;
-                parameter.Value = doubleV;
+                    numberValue.MeasurementsUnitId = measurementsUnitId;
+                parameter.Value = numberValue;
 
                 parameter.ValueSource = valueSource ?? string.Empty;
                 break;
 
             case V3ParameterValueType.NumbersRange:
-                DoubleParameterValueDto doubleR = new DoubleParameterValueDto();
-                if (double.TryParse(currentValue, NumberStyles.Float, CultureInfo.InvariantCulture.NumberFormat, out double doubleR1) == true)
-                    doubleR.Value = doubleR1;
+                DoubleParameterValueDto rangeValue = new DoubleParameterValueDto();
+                if (double.TryParse(currentValue, NumberStyles.Float, CultureInfo.InvariantCulture.NumberFormat, out double parsedRangeNumber) == true)
+                    rangeValue.Value = parsedRangeNumber;
                 if (string.IsNullOrEmpty(measurementsUnitId) == false)
-                    doubleR.MeasurementsUnitId = measurementsUnitId;
+                    rangeValue.MeasurementsUnitId = measurementsUnitId;
                 
-                doubleR.Restrictions = new DoubleParameterValueRestrictionsDto()
+                rangeValue.Restrictions = new DoubleParameterValueRestrictionsDto()
                     { Type = DoubleParameterValueRestrictionsType.Range };
                 
                 if (string.IsNullOrEmpty(valueSource) == false)
                 {
                     string[] values = valueSource.Split(';', StringSplitOptions.RemoveEmptyEntries);
                     if (values.Length > 1 && 
-                        double.TryParse(values[0], NumberStyles.Float, CultureInfo.InvariantCulture.NumberFormat, out double value1) == true &&
-                        double.TryParse(values[1], NumberStyles.Float, CultureInfo.InvariantCulture.NumberFormat, out double value2) == true)
+                        double.TryParse(values[0], NumberStyles.Float, CultureInfo.InvariantCulture.NumberFormat, out double minimum) == true &&
+                        double.TryParse(values[1], NumberStyles.Float, CultureInfo.InvariantCulture.NumberFormat, out double maximum) == true)
                     {
-                        doubleR.Restrictions.AllowableValues = [value1, value2];
+                        rangeValue.Restrictions.AllowableValues = [minimum, maximum];
                     }
                     else
                     {
-                        doubleR.Restrictions.AllowableValues = [double.NegativeInfinity, double.PositiveInfinity];
+                        rangeValue.Restrictions.AllowableValues = [double.NegativeInfinity, double.PositiveInfinity];
                     }
                 }
                 else
                 {
-                    doubleR.Restrictions.AllowableValues = [double.NegativeInfinity, double.PositiveInfinity];
+                    rangeValue.Restrictions.AllowableValues = [double.NegativeInfinity, double.PositiveInfinity];
                 }
 
-                parameter.Value = doubleR;
+                parameter.Value = rangeValue;
                 break;
 
             case V3ParameterValueType.NumbersEnum:
-                DoubleParameterValueDto doubleE = new DoubleParameterValueDto();
-                if (double.TryParse(currentValue, NumberStyles.Float, CultureInfo.InvariantCulture.NumberFormat, out double doubleE1) == true)
-                    doubleE.Value = doubleE1;
+                DoubleParameterValueDto listValue = new DoubleParameterValueDto();
+                if (double.TryParse(currentValue, NumberStyles.Float, CultureInfo.InvariantCulture.NumberFormat, out double parsedListNumber) == true)
+                    listValue.Value = parsedListNumber;
                 if (string.IsNullOrEmpty(measurementsUnitId) == false)
-                    doubleE.MeasurementsUnitId = measurementsUnitId;
+                    listValue.MeasurementsUnitId = measurementsUnitId;
 
-                doubleE.Restrictions = new DoubleParameterValueRestrictionsDto()
+                listValue.Restrictions = new DoubleParameterValueRestrictionsDto()
                     { Type = DoubleParameterValueRestrictionsType.List };
 
                 if (string.IsNullOrEmpty(valueSource) == false)
@@ -363,43 +363,43 @@ internal class V32UpdateManager : UpdateManagerBase
                     foreach (string valueString in values)
                     {
                         if (double.TryParse(valueString, NumberStyles.Float, CultureInfo.InvariantCulture.NumberFormat, out double value) == true)
-                            doubleE.Restrictions.AllowableValues.Add(value);
+                            listValue.Restrictions.AllowableValues.Add(value);
                     }
                 }
                 
-                parameter.Value = doubleE;
+                parameter.Value = listValue;
                 break;
 
             case V3ParameterValueType.String:
-                StringParameterValueDto stringV = new StringParameterValueDto
+                StringParameterValueDto stringValue = new StringParameterValueDto
                 {
                     Value = currentValue
                 };
-                parameter.Value = stringV;
+                parameter.Value = stringValue;
                 break;
 
             case V3ParameterValueType.StringsEnum:
-                StringParameterValueDto stringE = new StringParameterValueDto();
-                stringE.Value = currentValue;
-                stringE.Restrictions = new StringParameterValueRestrictionsDto();
+                StringParameterValueDto stringListValue = new StringParameterValueDto();
+                stringListValue.Value = currentValue;
+                stringListValue.Restrictions = new StringParameterValueRestrictionsDto();
                 if (string.IsNullOrEmpty(valueSource) == false)
-                    stringE.Restrictions.AllowableValues.AddRange(valueSource.Split(';', StringSplitOptions.RemoveEmptyEntries));
+                    stringListValue.Restrictions.AllowableValues.AddRange(valueSource.Split(';', StringSplitOptions.RemoveEmptyEntries));
                 
-                parameter.Value = stringE;
+                parameter.Value = stringListValue;
                 break;
 
             case V3ParameterValueType.Boolean:
-                BooleanParameterValueDto boolean = new BooleanParameterValueDto();
-                if (bool.TryParse(currentValue, out bool booleanB) == true)
-                    boolean.Value = booleanB;
+                BooleanParameterValueDto booleanValue = new BooleanParameterValueDto();
+                if (bool.TryParse(currentValue, out bool parsedBoolean) == true)
+                    booleanValue.Value = parsedBoolean;
                 if (string.IsNullOrEmpty(valueSource) == false)
                 {
-                    boolean.Restrictions = new BooleanParameterValueRestrictionsDto();
-                    boolean.Restrictions.AllowableValues
+                    booleanValue.Restrictions = new BooleanParameterValueRestrictionsDto();
+                    booleanValue.Restrictions.AllowableValues
                         .AddRange(valueSource.Split(';', StringSplitOptions.RemoveEmptyEntries).Take(2));
                 }
                 
-                parameter.Value = boolean;
+                parameter.Value = booleanValue;
                 break;
 
             case V3ParameterValueType.Unknown:
