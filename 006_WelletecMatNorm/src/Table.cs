@@ -70,7 +70,7 @@ namespace Welletec.MatNorm
             // the row check formulas, and the last header row holds the column check formulas.
             var rowDepth = first.RowSpan - 1;
             var columnDepth = first.ColumnSpan - 1;
-            var isFirstRow = new Dictionary<int, bool>();
+            var columnCheckResults = new Dictionary<int, bool>();
             foreach (var row in Rows)
             {
                 var firstCell = this[row.Index, columnDepth];
@@ -110,10 +110,10 @@ namespace Welletec.MatNorm
                             if (firstRowCell.Style != null && firstRowCell.Style.Name.Equals("check", StringComparison.InvariantCultureIgnoreCase))
                             {
                                 // A column check is evaluated only the first time the column is
-                                // met. isFirstRow caches the results by column index.
-                                if (!isFirstRow.TryGetValue(column.Index, out bool firstRow))
+                                // met. columnCheckResults caches the results by column index.
+                                if (!columnCheckResults.TryGetValue(column.Index, out bool columnCheckPassed))
                                 {
-                                    firstRow = true;
+                                    columnCheckPassed = true;
                                     formula = firstRowCell.Value;
                                     foreach (var item in GetCellCheckIndexes(firstRowCell).OrderByDescending(item => item))
                                     {
@@ -126,16 +126,16 @@ namespace Welletec.MatNorm
                                     {
                                         try
                                         {
-                                            firstRow = Convert.ToBoolean(new Calculator.Calculator().Evaluate(formula));
+                                            columnCheckPassed = Convert.ToBoolean(new Calculator.Calculator().Evaluate(formula));
                                         }
                                         catch (Exception e)
                                         {
                                             Logger.Current.Error($"Не удалось вычислить формулу: {formula}.", e.GetMessage());
                                         }
                                     }
-                                    isFirstRow.Add(column.Index, firstRow);
+                                    columnCheckResults.Add(column.Index, columnCheckPassed);
                                 }
-                                if (firstRow)
+                                if (columnCheckPassed)
                                     return this[row.Index, column.Index].Value;
                             }
                         }
