@@ -202,7 +202,7 @@ public sealed class Calculation : DocumentElement
                         string value;
                         if (!string.IsNullOrEmpty(valueSources[1]))
                         {
-                            var stringValue = new List<string>();
+                            var keyValues = new List<string>();
                             var paramCodeArr = valueSources[1].Split(',');
                             for (int i = 0; i < paramCodeArr.Length; i++)
                             {
@@ -213,14 +213,14 @@ public sealed class Calculation : DocumentElement
                                     // Missing or blank codes become "0", so the lookup key always
                                     // has one entry per code, e.g. codes "A,,B" with A=2, B=5 give
                                     // key "2,0,5".
-                                    stringValue.Add(param != null ? param.Value.DisplayValue : "0");
+                                    keyValues.Add(param != null ? param.Value.DisplayValue : "0");
                                 }
                                 else
                                 {
-                                    stringValue.Add("0");
+                                    keyValues.Add("0");
                                 }
                             }
-                            value = table.GetCellValue(string.Join(",", stringValue.ToArray()));
+                            value = table.GetCellValue(string.Join(",", keyValues.ToArray()));
                         }
                         else
                         {
