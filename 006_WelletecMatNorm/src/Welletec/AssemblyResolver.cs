@@ -33,14 +33,14 @@ internal static class AssemblyResolver
         // The first probing path whose text contains "common" or "Common" after a separator is
         // appended to the process PATH, so native libraries in that folder can be found by the OS
         // loader.
-        var mgmapiPath = paths.Find(item => item.Contains($@"{Path.DirectorySeparatorChar}common")
+        var commonLibrariesPath = paths.Find(item => item.Contains($@"{Path.DirectorySeparatorChar}common")
                                             || item.Contains($@"{Path.DirectorySeparatorChar}Common"));
         var path = Environment.GetEnvironmentVariable(SYSTEM_PATH) ?? string.Empty;
         // Skipped when the folder is already part of PATH, so repeated initialisation does not
         // grow PATH. The separator is the platform's own (";" on Windows, ":" elsewhere).
-        if (!string.IsNullOrEmpty(mgmapiPath) && !path.Contains(mgmapiPath))
+        if (!string.IsNullOrEmpty(commonLibrariesPath) && !path.Contains(commonLibrariesPath))
         {
-            Environment.SetEnvironmentVariable(SYSTEM_PATH, path + Path.PathSeparator + mgmapiPath, EnvironmentVariableTarget.Process);
+            Environment.SetEnvironmentVariable(SYSTEM_PATH, path + Path.PathSeparator + commonLibrariesPath, EnvironmentVariableTarget.Process);
         }
     }
 
@@ -176,22 +176,22 @@ internal static class AssemblyResolver
 
         if (string.IsNullOrEmpty(welletecPath))
         {
-            // Searching for "Commons" directory in parents of the current working directory
-            var workingDir = Directory.GetParent(AppContext.BaseDirectory);
+            // Searching for "Commons" directory in the application base directory and its parents
+            var searchDirectory = Directory.GetParent(AppContext.BaseDirectory);
             // Walks up from the application base directory; the install root is the first ancestor
             // containing a "Commons" folder ("commons" outside Windows).
-            while (workingDir != null)
+            while (searchDirectory != null)
             {
-                var converage = RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ?
-                                    Path.Combine(workingDir.FullName, "Commons") :
-                                    Path.Combine(workingDir.FullName, "commons");
-                if (Directory.Exists(converage))
+                var commonsPath = RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ?
+                                    Path.Combine(searchDirectory.FullName, "Commons") :
+                                    Path.Combine(searchDirectory.FullName, "commons");
+                if (Directory.Exists(commonsPath))
                 {
-                    welletecPath = workingDir.FullName;
+                    welletecPath = searchDirectory.FullName;
                     break;
                 }
 
-                workingDir = Directory.GetParent(workingDir.FullName);
+                searchDirectory = Directory.GetParent(searchDirectory.FullName);
             }
 
             if (string.IsNullOrEmpty(welletecPath))
