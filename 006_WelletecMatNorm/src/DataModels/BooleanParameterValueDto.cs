@@ -42,7 +42,7 @@ public class BooleanParameterValueDto : ParameterValueDto
     {
         BooleanParameterValueDto clone = this.Clone<BooleanParameterValueDto>();
         clone.Value = Value;
-        clone.Restrictions = (BooleanParameterValueRestrictionsDto?)Restrictions?.Clone();
+        clone.Restrictions = Restrictions?.Clone();
         return clone;
     }
 }

@@ -63,7 +63,7 @@ public class ParameterDto : DocumentElementDto
         clone.OrderStep = OrderStep;
         clone.IsVisible = IsVisible;
         clone.ValueSource = ValueSource;
-        clone.Value = (ParameterValueDto)Value.Clone();
+        clone.Value = Value.Clone();
         return clone;
     }
 }

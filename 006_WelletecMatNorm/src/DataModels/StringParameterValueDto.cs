@@ -42,7 +42,7 @@ public class StringParameterValueDto : ParameterValueDto
     {
         StringParameterValueDto clone = this.Clone<StringParameterValueDto>();
         clone.Value = Value;
-        clone.Restrictions = (StringParameterValueRestrictionsDto?)Restrictions?.Clone();
+        clone.Restrictions = Restrictions?.Clone();
         return clone;
     }
 }
