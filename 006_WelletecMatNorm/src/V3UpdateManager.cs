@@ -83,11 +83,10 @@ internal class V3UpdateManager : UpdateManagerBase
         XDocument sourceDoc = XDocument.Parse(content);
         if (sourceDoc.Root == null)
         {
-            string xml = assembly.GetTextResource("Templates\\BaseTable32.xml")
+            return assembly.GetTextResource("Templates\\BaseTable32.xml")
                 .Replace("{DataCellGuid}", Guid.NewGuid().ToString("N"))
                 .Replace("{Header}", MatNorm.Resources.Header)
                 .Replace("{Comment}", Welletec.Resources.Comment);
-            return xml;
         }
 
         if (sourceDoc.Root.Element("columns") != null)
