@@ -27,7 +27,7 @@ class CreateDatabaseCommand : Command
 		_Logger = Log.ForContext<CreateDatabaseCommand>();
 
 		// Empty defaults let the action tell "not given" apart with IsNullOrEmpty.
-		_ConfigOption = new Option<string>("--config", new string[] { "-c" })
+		_ConfigOption = new Option<string>("--config", "-c")
 		{
 			Description = Resources.FullPathToServerConfigFile,
 			Hidden = false,
@@ -35,14 +35,14 @@ class CreateDatabaseCommand : Command
 			DefaultValueFactory = _ => string.Empty
 		};
 
-		_LocationOption = new Option<string>("--location", new string[] { "-l" })
+		_LocationOption = new Option<string>("--location", "-l")
 		{
 			Description = Resources.DatabaseLocation,
 			Arity = ArgumentArity.ZeroOrOne,
 			DefaultValueFactory = _ => string.Empty
 		};
 
-		_ArcheveOption = new Option<string>("--archive", new string[] { "-a" })
+		_ArcheveOption = new Option<string>("--archive", "-a")
 		{
 			Description = Resources.FullPathToDatabaseArchiveFile,
 			Arity = ArgumentArity.ZeroOrOne,

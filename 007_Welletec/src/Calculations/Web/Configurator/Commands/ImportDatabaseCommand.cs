@@ -28,14 +28,14 @@ class ImportDatabaseCommand : Command
 		_Logger = Log.ForContext<ImportDatabaseCommand>();
 		_ProgressLogger = new ProgressLogger(_Logger);
 
-		_ConfigOption = new Option<string>("--config", new string[] { "-c" })
+		_ConfigOption = new Option<string>("--config", "-c")
 		{
 			Description = Resources.FullPathToServerConfigFile,
 			Hidden = false,
 			Arity = ArgumentArity.ZeroOrOne,
 			DefaultValueFactory = _ => string.Empty
 		};
-		_LocationOption = new Option<string>("--location", new string[] { "-l" })
+		_LocationOption = new Option<string>("--location", "-l")
 		{
 			Description = Resources.DatabaseLocation,
 			Arity = ArgumentArity.ZeroOrOne,
@@ -43,7 +43,7 @@ class ImportDatabaseCommand : Command
 		};
 		// ExactlyOne means the option needs a value when it appears; the empty default still
 		// covers its absence.
-		_FilePathOption = new Option<string>("--file", new string[] { "-f" })
+		_FilePathOption = new Option<string>("--file", "-f")
 		{
 			Description = Welletec.Resources.PathToFile,
 			Arity = ArgumentArity.ExactlyOne,

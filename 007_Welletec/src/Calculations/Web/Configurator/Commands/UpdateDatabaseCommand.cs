@@ -26,7 +26,7 @@ class UpdateDatabaseCommand : Command
 	{
 		_Logger = Log.ForContext<UpdateDatabaseCommand>();
 
-		_ConfigOption = new Option<string>("--config", new string[] { "-c" })
+		_ConfigOption = new Option<string>("--config", "-c")
 		{
 			Description = Resources.FullPathToServerConfigFile,
 			Hidden = false,
@@ -34,7 +34,7 @@ class UpdateDatabaseCommand : Command
 			DefaultValueFactory = _ => string.Empty
 		};
 
-		_LocationOption = new Option<string>("--location", new string[] { "-l" })
+		_LocationOption = new Option<string>("--location", "-l")
 		{
 			Description = Resources.DatabaseLocation,
 			Arity = ArgumentArity.ZeroOrOne,
