@@ -24,7 +24,7 @@ namespace Welletec.Common.Web.Configurator.Commands
         {
             _Logger = Log.ForContext<UpdateDatabaseCommand>();
 
-            _ConfigOption = new System.CommandLine.Option<string>("--config", "-c")
+            _ConfigOption = new Option<string>("--config", "-c")
             {
                 Description = Resources.FullPathToServerConfigFile,
                 Hidden = false,
