@@ -885,7 +885,7 @@ namespace Welletec.Calculations.UI
           }
         }
       }
-      catch (Exception ex) //表格构建过程中可能出现多种异常，需要捕获。
+      catch (Exception ex)
       {
         // On failure the grid shows only the exception message, while the partly built header grid
         // is still installed below.
