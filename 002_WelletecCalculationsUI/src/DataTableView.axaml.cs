@@ -889,7 +889,7 @@ namespace Welletec.Calculations.UI
       {
         // On failure the grid shows only the exception message, while the partly built header grid
         // is still installed below.
-        _Logger.Error(ex, $"Не удалось отобразить таблицу данных. Тип исключения: {{ExceptionType}}, Сообщение: {{Message}}", ex.GetType().FullName, ex.Message);
+        _Logger.Error(ex, "Не удалось отобразить таблицу данных. Тип исключения: {ExceptionType}, Сообщение: {Message}", ex.GetType().FullName, ex.Message);
         contentElementGrid.Children.Clear();
         contentElementGrid.Children.Add(new TextBlock
         {
