@@ -297,8 +297,8 @@ namespace Welletec.Calculations.UI
     /// <param name="e">The event arguments.</param>
     private void OnRowsCollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
     {
-      var newSender = sender as DataTableRowCollection;
-      var table = newSender?.Table;
+      var rows = sender as DataTableRowCollection;
+      var table = rows?.Table;
       if (table == null || DataTable == null)
       {
         return;
@@ -399,8 +399,8 @@ namespace Welletec.Calculations.UI
     /// <param name="e">The event arguments.</param>
     private void OnColumnsCollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
     {
-      var newSender = sender as DataTableColumnCollection;
-      var table = newSender?.Table;
+      var columns = sender as DataTableColumnCollection;
+      var table = columns?.Table;
       if (table == null || DataTable == null)
       {
         return;
@@ -447,9 +447,9 @@ namespace Welletec.Calculations.UI
                 control.SetValue(Grid.ColumnProperty, curIndx + 2);
               }
             }
-            var newGridSpliter = new Grid();
-            newGridSpliter.SetValue(Grid.ColumnProperty, colIndex * 2);
-            resizerGrid.Children.Insert(colIndex * 2, newGridSpliter);
+            var newGridResizer = new Grid();
+            newGridResizer.SetValue(Grid.ColumnProperty, colIndex * 2);
+            resizerGrid.Children.Insert(colIndex * 2, newGridResizer);
             var newColumnSplitter = new GridSplitter()
             {
               Padding = new Thickness(0),
@@ -461,7 +461,7 @@ namespace Welletec.Calculations.UI
             newColumnSplitter.SetValue(Grid.ColumnProperty, colIndex * 2 + 1);
             newColumnSplitter.DoubleTapped += OnSplitterDoubleTapped;
             resizerGrid.Children.Insert(colIndex * 2, newColumnSplitter);
-            newGridSpliter.SizeChanged += OnColumnSizeChanged;
+            newGridResizer.SizeChanged += OnColumnSizeChanged;
 
             newColumnDefinition = new ColumnDefinition()
             {
@@ -742,9 +742,9 @@ namespace Welletec.Calculations.UI
           resizerColumnDef.Width = new GridLength(DataTable.Columns[index].Width - 7, GridUnitType.Star);
           splitterColumnDef.MaxWidth = 7.0;
           splitterColumnDef.Width = new GridLength(7.0, GridUnitType.Star);
-          var newGridSpliter = new Grid();
-          newGridSpliter.SetValue(Grid.ColumnProperty, index * 2);
-          resizerGrid.Children.Insert(index * 2, newGridSpliter);
+          var newGridResizer = new Grid();
+          newGridResizer.SetValue(Grid.ColumnProperty, index * 2);
+          resizerGrid.Children.Insert(index * 2, newGridResizer);
           var newColumnSplitter = new GridSplitter()
           {
             Padding = new Thickness(0),
@@ -756,7 +756,7 @@ namespace Welletec.Calculations.UI
           newColumnSplitter.SetValue(Grid.ColumnProperty, index * 2+1);
           newColumnSplitter.DoubleTapped += OnSplitterDoubleTapped;
           resizerGrid.Children.Insert(index * 2 + 1, newColumnSplitter);
-          newGridSpliter.SizeChanged += OnColumnSizeChanged;
+          newGridResizer.SizeChanged += OnColumnSizeChanged;
         }
       }
     }
@@ -880,8 +880,8 @@ namespace Welletec.Calculations.UI
         {
           for (int j = 0; j < DataTable.Columns.Count; j++)
           {
-            var view = DataTable[i, j];
-            contentElementGrid.Children.Add(CreateCellView(view, i, j));
+            var cell = DataTable[i, j];
+            contentElementGrid.Children.Add(CreateCellView(cell, i, j));
           }
         }
       }
