@@ -178,8 +178,8 @@ where T : IEquatable<T>
 
     private void EditElement()
     {
-        var selectedValue = Items.FirstOrDefault(item => item.IsSelected);
-        if (selectedValue is null)
+        var selectedItem = Items.FirstOrDefault(item => item.IsSelected);
+        if (selectedItem is null)
         {
             return;
         }
@@ -189,7 +189,7 @@ where T : IEquatable<T>
             item.IsEditing = false;
         }
 
-        selectedValue.IsEditing = true;
+        selectedItem.IsEditing = true;
     }
 
     private bool CanRemoveElement()
