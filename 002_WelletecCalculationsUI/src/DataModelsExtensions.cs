@@ -44,7 +44,7 @@ namespace Welletec.Calculations.UI
         /// <returns>Cloned parameter.</returns>
         public static ParameterDto Clone(this ParameterDto parameter)
         {
-            var result = new ParameterDto
+            return new ParameterDto
             {
                 Id = parameter.Id,
                 CalculationId = parameter.CalculationId,
@@ -57,8 +57,6 @@ namespace Welletec.Calculations.UI
                 OrderStep = parameter.OrderStep,
                 Path = parameter.Path,
             };
-
-            return result;
         }
 
         /// <summary>
@@ -68,15 +66,13 @@ namespace Welletec.Calculations.UI
         /// <returns>Cloned requirement.</returns>
         public static RequirementDto Clone(this RequirementDto requirement)
         {
-            var result = new RequirementDto
+            return new RequirementDto
             {
                 Id = requirement.Id,
                 CalculationId = requirement.CalculationId,
                 Name = requirement.Name,
                 Value = requirement.Value,
             };
-
-            return result;
         }
 
         /// <summary>
@@ -86,15 +82,13 @@ namespace Welletec.Calculations.UI
         /// <returns>Cloned table.</returns>
         public static TableDto Clone(this TableDto table)
         {
-            var result = new TableDto
+            return new TableDto
             {
                 Id = table.Id,
                 Name = table.Name,
                 Content = table.Content,
                 MeasurementsUnitId = table.MeasurementsUnitId
             };
-
-            return result;
         }
     }
 }

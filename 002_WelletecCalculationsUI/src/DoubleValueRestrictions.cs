@@ -176,9 +176,7 @@ internal class DoubleValueRestrictions : ParameterValueRestrictions
                     }
                 }
 
-                var enumeratedRestrictionData = new ParameterEnumerableRestriction<double>(restrictionData, this);
-
-                Data = enumeratedRestrictionData;
+                Data = new ParameterEnumerableRestriction<double>(restrictionData, this);
                 break;
             default:
                 Data = null;
