@@ -41,7 +41,7 @@ namespace Welletec.Calculations.UI
             var key = viewModel.IsFinal ? "calc" : "group";
 
             if (Templates.TryGetValue(key, out var template))
-                return ((global::Avalonia.Markup.Xaml.Templates.TreeDataTemplate)template).ItemsSelector(item);
+                return template.ItemsSelector(item);
 
             return null;
         }
