@@ -29,7 +29,7 @@ namespace Welletec.Calculations.UI
         protected override object CreateDataViewModel()
         {
             // Unhooks the previous child view model first so a replaced one no longer raises
-            // RestrictionsData changes for this instance.
+            // Data changes for this instance.
             if (_LastDataViewModel != null) _LastDataViewModel.PropertyChanged -= OnDataViewModelPropertyChanged;
             switch (Type)
             {
@@ -42,7 +42,7 @@ namespace Welletec.Calculations.UI
                     _LastDataViewModel.PropertyChanged += OnDataViewModelPropertyChanged;
                     return _LastDataViewModel;
             }
-            // AnyValue has no child view model, so nothing is hooked and the last one stays
+            // Empty has no child view model, so nothing is hooked and the last one stays
             // unhooked.
             return null;
         }
@@ -55,7 +55,7 @@ namespace Welletec.Calculations.UI
 
         private void OnDataViewModelPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            // Only "Item" and "Value" changes from the child are passed on, as a change of RestrictionsData.
+            // Only "Item" and "Value" changes from the child are passed on, as a change of Data.
             if (e.PropertyName == "Item" || e.PropertyName == "Value") OnPropertyChanged(nameof(Data));
         }
     }
