@@ -270,9 +270,9 @@ namespace Welletec.Calculations.UI
                     WithPaths = true
                 }, cancellationToken);
 
-                foreach (var o in parameters)
+                foreach (var parameterDto in parameters)
                 {
-                    Parameters.Add(new CalculationParameterViewModel(o, _DataSource, _Context));
+                    Parameters.Add(new CalculationParameterViewModel(parameterDto, _DataSource, _Context));
                 }
 
                 if (Parameters.Count > 0)
@@ -305,7 +305,7 @@ namespace Welletec.Calculations.UI
                 return;
             }
 
-            var parametersData = Parameters.Select(o => o.ToParameter()).ToList();
+            var parametersData = Parameters.Select(item => item.ToParameter()).ToList();
             var newParameter = new ParameterDto
             {
                 CalculationId = _DataSource.Id,
