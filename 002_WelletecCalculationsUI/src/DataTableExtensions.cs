@@ -43,7 +43,7 @@ namespace Welletec.Calculations.UI
 
                     // Only cells styled "data" with a number in invariant culture are converted;
                     // headers and text cells keep their value.
-                    if (cell.Style is not null && cell.Style.Name == "data" && double.TryParse(cell.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out var value))
+                    if (cell.Style is not null && cell.Style.Name == DataTableCellStyle.DATA_NAME && double.TryParse(cell.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out var value))
 					{
 						// The result is written back in invariant culture so that a later parse
 						// reads the same number.

@@ -175,7 +175,7 @@ namespace Welletec.Calculations.UI
         return contentGrid.Children.OfType<DataTableCellView>()
           .Where(cell =>
           {
-            if (cell.DataContext is Web.DataTableCell dataContext && dataContext.Style?.Name == "check")
+            if (cell.DataContext is Web.DataTableCell dataContext && dataContext.Style?.Name == DataTableCellStyle.CHECK_NAME)
             {
               return cell.GetValue(Grid.ColumnProperty) == cellColumnIndex || cell.GetValue(Grid.RowProperty) == cellRowIndex;
             }
@@ -981,7 +981,7 @@ namespace Welletec.Calculations.UI
       }
       // ReadOnly and SelectValue have already returned; other modes begin editing only on cells
       // styled as data.
-      if (Mode == DataTableViewMode.Edit || SelectedCell.Style?.Name == "data")
+      if (Mode == DataTableViewMode.Edit || SelectedCell.Style?.Name == DataTableCellStyle.DATA_NAME)
       {
         _SelectedCellView.BeginEdit();
       }
