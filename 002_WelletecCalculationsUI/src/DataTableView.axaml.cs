@@ -175,7 +175,7 @@ namespace Welletec.Calculations.UI
         return contentGrid.Children.OfType<DataTableCellView>()
           .Where(cell =>
           {
-            if (cell.DataContext is Web.DataTableCell dataContext && dataContext.Style?.Name == "check")
+            if (cell.DataContext is Web.DataTableCell dataContext && dataContext.Style?.Name == DataTableCellStyle.CHECK_NAME)
             {
               return cell.GetValue(Grid.ColumnProperty) == cellColumnIndex || cell.GetValue(Grid.RowProperty) == cellRowIndex;
             }
@@ -297,8 +297,8 @@ namespace Welletec.Calculations.UI
     /// <param name="e">The event arguments.</param>
     private void OnRowsCollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
     {
-      var newSender = sender as DataTableRowCollection;
-      var table = newSender?.Table;
+      var rows = sender as DataTableRowCollection;
+      var table = rows?.Table;
       if (table == null || DataTable == null)
       {
         return;
@@ -399,8 +399,8 @@ namespace Welletec.Calculations.UI
     /// <param name="e">The event arguments.</param>
     private void OnColumnsCollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
     {
-      var newSender = sender as DataTableColumnCollection;
-      var table = newSender?.Table;
+      var columns = sender as DataTableColumnCollection;
+      var table = columns?.Table;
       if (table == null || DataTable == null)
       {
         return;
@@ -447,9 +447,9 @@ namespace Welletec.Calculations.UI
                 control.SetValue(Grid.ColumnProperty, curIndx + 2);
               }
             }
-            var newGridSpliter = new Grid();
-            newGridSpliter.SetValue(Grid.ColumnProperty, colIndex * 2);
-            resizerGrid.Children.Insert(colIndex * 2, newGridSpliter);
+            var newGridResizer = new Grid();
+            newGridResizer.SetValue(Grid.ColumnProperty, colIndex * 2);
+            resizerGrid.Children.Insert(colIndex * 2, newGridResizer);
             var newColumnSplitter = new GridSplitter()
             {
               Padding = new Thickness(0),
@@ -461,7 +461,7 @@ namespace Welletec.Calculations.UI
             newColumnSplitter.SetValue(Grid.ColumnProperty, colIndex * 2 + 1);
             newColumnSplitter.DoubleTapped += OnSplitterDoubleTapped;
             resizerGrid.Children.Insert(colIndex * 2, newColumnSplitter);
-            newGridSpliter.SizeChanged += OnColumnSizeChanged;
+            newGridResizer.SizeChanged += OnColumnSizeChanged;
 
             newColumnDefinition = new ColumnDefinition()
             {
@@ -742,9 +742,9 @@ namespace Welletec.Calculations.UI
           resizerColumnDef.Width = new GridLength(DataTable.Columns[index].Width - 7, GridUnitType.Star);
           splitterColumnDef.MaxWidth = 7.0;
           splitterColumnDef.Width = new GridLength(7.0, GridUnitType.Star);
-          var newGridSpliter = new Grid();
-          newGridSpliter.SetValue(Grid.ColumnProperty, index * 2);
-          resizerGrid.Children.Insert(index * 2, newGridSpliter);
+          var newGridResizer = new Grid();
+          newGridResizer.SetValue(Grid.ColumnProperty, index * 2);
+          resizerGrid.Children.Insert(index * 2, newGridResizer);
           var newColumnSplitter = new GridSplitter()
           {
             Padding = new Thickness(0),
@@ -756,7 +756,7 @@ namespace Welletec.Calculations.UI
           newColumnSplitter.SetValue(Grid.ColumnProperty, index * 2+1);
           newColumnSplitter.DoubleTapped += OnSplitterDoubleTapped;
           resizerGrid.Children.Insert(index * 2 + 1, newColumnSplitter);
-          newGridSpliter.SizeChanged += OnColumnSizeChanged;
+          newGridResizer.SizeChanged += OnColumnSizeChanged;
         }
       }
     }
@@ -880,16 +880,16 @@ namespace Welletec.Calculations.UI
         {
           for (int j = 0; j < DataTable.Columns.Count; j++)
           {
-            var view = DataTable[i, j];
-            contentElementGrid.Children.Add(CreateCellView(view, i, j));
+            var cell = DataTable[i, j];
+            contentElementGrid.Children.Add(CreateCellView(cell, i, j));
           }
         }
       }
-      catch (Exception ex) //表格构建过程中可能出现多种异常，需要捕获。
+      catch (Exception ex)
       {
         // On failure the grid shows only the exception message, while the partly built header grid
         // is still installed below.
-        _Logger.Error(ex, $"Не удалось отобразить таблицу данных. Тип исключения: {{ExceptionType}}, Сообщение: {{Message}}", ex.GetType().FullName, ex.Message);
+        _Logger.Error(ex, "Не удалось отобразить таблицу данных. Тип исключения: {ExceptionType}, Сообщение: {Message}", ex.GetType().FullName, ex.Message);
         contentElementGrid.Children.Clear();
         contentElementGrid.Children.Add(new TextBlock
         {
@@ -981,7 +981,7 @@ namespace Welletec.Calculations.UI
       }
       // ReadOnly and SelectValue have already returned; other modes begin editing only on cells
       // styled as data.
-      if (Mode == DataTableViewMode.Edit || SelectedCell.Style?.Name == "data")
+      if (Mode == DataTableViewMode.Edit || SelectedCell.Style?.Name == DataTableCellStyle.DATA_NAME)
       {
         _SelectedCellView.BeginEdit();
       }
