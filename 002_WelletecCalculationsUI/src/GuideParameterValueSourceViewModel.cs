@@ -75,8 +75,8 @@ namespace Welletec.Calculations.UI
         {
             ExecutionContext.LocalHost.AddEndpoint($"/api/{_IntegratorContextId:N}/context", OnIntegrationContextRequest);
             ExecutionContext.LocalHost.AddEndpoint($"/api/{_IntegratorContextId:N}/complete", OnIntegrationCompleteRequest);
-            string? kitAddress = ExecutionContext.AuthenticationManager.UserSession?.ProductsKit?.Products.FirstOrDefault(item => item.Id == Globals.PolynomId)?.WebServer?.RemoteAddress;
-            if (string.IsNullOrEmpty(kitAddress))
+            string? polynomAddress = ExecutionContext.AuthenticationManager.UserSession?.ProductsKit?.Products.FirstOrDefault(item => item.Id == Globals.PolynomId)?.WebServer?.RemoteAddress;
+            if (string.IsNullOrEmpty(polynomAddress))
             {
                 await MessageDialog.ShowAsync(Application.Current.GetActiveWindow(), Resources.CalculationsEditor, string.Format(Resources.DescriptionOf_NotFoundInProductsKit, Resources.Polynom), string.Empty, MessageDialogButton.OK, MessageDialogResult.OK, MessageDialogIcon.Warning);
                 return;

@@ -49,8 +49,8 @@ namespace Welletec.Calculations.UI
         {
             // If no ExecutionContext resource is found, or it has another type, the view model is
             // never initialized.
-            if (this.TryFindResource(typeof(ExecutionContext), null, out var obj) &&
-                obj is ExecutionContext context)
+            if (this.TryFindResource(typeof(ExecutionContext), null, out var resource) &&
+                resource is ExecutionContext context)
             {
                 try
                 {

@@ -45,11 +45,11 @@ internal class MaintenanceViewModel : StatefulViewModelBase
         authenticatedClient.BaseAddress = Globals.GetServerUri(executionContext.AuthenticationManager);
         _MaintenanceClient = new MaintenanceClient(authenticatedClient);
 
-        var dto = await _MaintenanceClient.GetAllOperationsAsync();
+        var operations = await _MaintenanceClient.GetAllOperationsAsync();
 
         // Each operation view model shares this client, so the client must be set before this
         // line.
-        Operations.AddRange(dto.Select(item => new OperationViewModel(item, _MaintenanceClient)));
+        Operations.AddRange(operations.Select(item => new OperationViewModel(item, _MaintenanceClient)));
 
         // Selecting the first operation leaves the selection null when the server returns none.
         SelectedOperation = Operations.FirstOrDefault();

@@ -211,19 +211,19 @@ internal class ParameterViewModel : StatefulViewModelBase
         {
             // Allowed values of a user source are copied from whichever restriction editor is
             // active; with no restrictions the stored list is emptied.
-            if (ValueSource is UserParameterValueSourceViewModel userVS)
+            if (ValueSource is UserParameterValueSourceViewModel userValueSource)
             {
-                if (userVS.Restrictions is DoubleValueRestrictionsViewModel doubleRestrictions
+                if (userValueSource.Restrictions is DoubleValueRestrictionsViewModel doubleRestrictions
                     && doubleRestrictions.Restrictions != null)
                 {
                     (DataSource.ValueSource as UserValueSourceDto)!.AllowableValues = doubleRestrictions.Restrictions.ToDataModel().Data;
                 }
-                else if (userVS.Restrictions is StringValueRestrictionsViewModel stringRestrictions
+                else if (userValueSource.Restrictions is StringValueRestrictionsViewModel stringRestrictions
                          && stringRestrictions.Restrictions != null)
                 {
                     (DataSource.ValueSource as UserValueSourceDto)!.AllowableValues = stringRestrictions.Restrictions.ToDataModel().Data;
                 }
-                else if (userVS.Restrictions is BooleanValueRestrictionsViewModel booleanRestrictions
+                else if (userValueSource.Restrictions is BooleanValueRestrictionsViewModel booleanRestrictions
                          && booleanRestrictions.Restrictions != null)
                 {
                     (DataSource.ValueSource as UserValueSourceDto)!.AllowableValues = booleanRestrictions.Restrictions.ToDataModel().Data;

@@ -142,7 +142,7 @@ internal class TablesListViewModel : StatefulViewModelBase
     {
         // The names of existing tables are passed to the dialog, probably so a new name can be
         // checked against them.
-        var tableNames = Items.Select(o => o.Name).ToList() ?? [];
+        var tableNames = Items.Select(item => item.Name).ToList() ?? [];
         TableEditDialog dlg = new(tableNames)
         {
             Title = Resources.CreateTableTitle,

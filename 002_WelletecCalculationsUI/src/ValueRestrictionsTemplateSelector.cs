@@ -21,41 +21,41 @@ namespace Welletec.Calculations.UI
 
             var key = string.Empty;
 
-            if (viewModel is DoubleValueRestrictionsViewModel double_restr)
+            if (viewModel is DoubleValueRestrictionsViewModel doubleRestrictions)
             {
-                if (double_restr.Type == Welletec.Calculations.Web.AllowableValuesType.Single)
+                if (doubleRestrictions.Type == Welletec.Calculations.Web.AllowableValuesType.Single)
                 {
                     key = "doublesingle";
                 }
-                else if (double_restr.Type == Welletec.Calculations.Web.AllowableValuesType.Range)
+                else if (doubleRestrictions.Type == Welletec.Calculations.Web.AllowableValuesType.Range)
                 {
                     key = "doublerange";
                 }
-                else if (double_restr.Type == Welletec.Calculations.Web.AllowableValuesType.List)
+                else if (doubleRestrictions.Type == Welletec.Calculations.Web.AllowableValuesType.List)
                 {
                     // Numeric and text lists share the "list" key, while yes/no lists use
                     // "boollist".
                     key = "list";
                 }
             }
-            else if (viewModel is StringValueRestrictionsViewModel string_restr)
+            else if (viewModel is StringValueRestrictionsViewModel stringRestrictions)
             {
-                if (string_restr.Type == Welletec.Calculations.Web.AllowableValuesType.Single)
+                if (stringRestrictions.Type == Welletec.Calculations.Web.AllowableValuesType.Single)
                 {
                     key = "stringsingle";
                 }
-                else if (string_restr.Type == Welletec.Calculations.Web.AllowableValuesType.List)
+                else if (stringRestrictions.Type == Welletec.Calculations.Web.AllowableValuesType.List)
                 {
                     key = "list";
                 }
             }
-            else if (viewModel is BooleanValueRestrictionsViewModel bool_res)
+            else if (viewModel is BooleanValueRestrictionsViewModel booleanRestrictions)
             {
-                if (bool_res.Type == Welletec.Calculations.Web.AllowableValuesType.Single)
+                if (booleanRestrictions.Type == Welletec.Calculations.Web.AllowableValuesType.Single)
                 {
                     key = "boolsingle";
                 }
-                else if (bool_res.Type == Welletec.Calculations.Web.AllowableValuesType.List)
+                else if (booleanRestrictions.Type == Welletec.Calculations.Web.AllowableValuesType.List)
                 {
                     key = "boollist";
                 }
