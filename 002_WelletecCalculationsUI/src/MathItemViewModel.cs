@@ -38,7 +38,7 @@ namespace Welletec.Calculations.UI
             switch (type)
             {
                 case ItemType.Function:
-                    var functionTextBlock = new TextBlock()
+                    TypeView = new TextBlock()
                     {
                         Text = "f(x)",
                         Background = Brushes.Transparent,
@@ -47,11 +47,9 @@ namespace Welletec.Calculations.UI
                         Width = kTypeViewWidth,
                         FontSize = kTypeViewFontSize
                     };
-
-                    TypeView = functionTextBlock;
                     break;
                 case ItemType.Constant:
-                    var constantTextBlock = new TextBlock()
+                    TypeView = new TextBlock()
                     {
                         Text = "const",
                         Background = Brushes.Transparent,
@@ -60,21 +58,17 @@ namespace Welletec.Calculations.UI
                         Width = kTypeViewWidth,
                         FontSize = kTypeViewFontSize
                     };
-
-                    TypeView = constantTextBlock;
                     break;
                 // An unknown type still gets an empty label of the same width, keeping layout
                 // aligned.
                 default:
-                    var textBlock = new TextBlock()
+                    TypeView = new TextBlock()
                     {
                         Background = Brushes.Transparent,
                         VerticalAlignment = VerticalAlignment.Center,
                         Width = kTypeViewWidth,
                         FontSize = kTypeViewFontSize
                     };
-
-                    TypeView = textBlock;
                     break;
             }
             Text = text;

@@ -6,7 +6,6 @@ using Welletec.Calculations.Web;
 using Welletec.Calculations.Web.DataModels;
 using Welletec.Collections;
 using Serilog;
-using StringValueRestrictionsViewModel = Welletec.Calculations.UI.StringValueRestrictionsViewModel;
 
 namespace Welletec.Calculations.UI;
 

@@ -129,8 +129,7 @@ internal class TableParameterValueSourceViewModel : ParameterValueSourceViewMode
             foreach (var table in tables)
                 Tables.Add(new TableListItemViewModel(table, ExecutionContext));
 
-            var dataSource = DataSource;
-            if (dataSource is TableValueSourceDto tableValueSource && tableValueSource.TableId != Guid.Empty && Tables.Count > 0)
+            if (DataSource is TableValueSourceDto tableValueSource && tableValueSource.TableId != Guid.Empty && Tables.Count > 0)
             {
                 // Sets the backing field directly, so the setter does not clear the cell id or the
                 // default value stored in the DTO.

@@ -149,10 +149,9 @@ internal class TablesListViewModel : StatefulViewModelBase
         };
 
         HtmlHelpProvider.SetTopic(dlg, "ce_add_tabl");
-        var data = new DataTable();
         dlg.Table = new TableDto
         {
-            Content = (string)DataTableReaderWriter.Write(data)
+            Content = (string)DataTableReaderWriter.Write(new DataTable())
         };
 
         if (!await dlg.ShowDialog<bool>(Application.Current.GetActiveWindow()))

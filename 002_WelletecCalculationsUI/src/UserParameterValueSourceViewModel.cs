@@ -211,7 +211,7 @@ class UserParameterValueSourceViewModel : ParameterValueSourceViewModel
         // Empty means there is no restriction editor. The same holds for DTOs of any other
         // type.
         if (AllowableValuesType == AllowableValuesType.Empty
-            || (DataSource as UserValueSourceDto) is not { } dataSource) return null;
+            || DataSource is not UserValueSourceDto dataSource) return null;
 
         if (Owner.ValueType == ParameterValueType.Double)
         {
