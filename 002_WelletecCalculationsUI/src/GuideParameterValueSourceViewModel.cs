@@ -102,14 +102,14 @@ namespace Welletec.Calculations.UI
                 AccessToken = ExecutionContext.AuthenticationManager.AccessToken ?? string.Empty
             };
             context.ActionParameters = new SelectPropertyDefinitionDto();
-            httpContext.Response.StatusCode = 200;
+            httpContext.Response.StatusCode = StatusCodes.Status200OK;
             await httpContext.Response.WriteAsJsonAsync(context);
         }
 
         private async Task OnIntegrationCompleteRequest(HttpContext httpContext)
         {
             var result = await httpContext.Request.ReadFromJsonAsync<IntegrationCompleteDto>();
-            httpContext.Response.StatusCode = 200;
+            httpContext.Response.StatusCode = StatusCodes.Status200OK;
             await httpContext.Response.CompleteAsync();
             await Dispatcher.UIThread.InvokeAsync(() => Application.Current.GetActiveWindow().Activate());
             ExecutionContext.LocalHost.RemoveEndpoint($"/api/{_IntegratorContextId:N}/context");
