@@ -140,7 +140,7 @@ internal class TablesListViewModel : StatefulViewModelBase
 
     private async Task AddTable()
     {
-        // The names of existing tables are passed to the dialog, probably so a new name can be
+        // The names of existing tables are passed to the dialog, so a new name can be
         // checked against them.
         var tableNames = Items.Select(item => item.Name).ToList() ?? [];
         TableEditDialog dlg = new(tableNames)
