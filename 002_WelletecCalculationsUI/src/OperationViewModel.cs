@@ -18,7 +18,7 @@ internal class OperationViewModel : ViewModelBase
     private readonly MaintenanceClient _MaintenanceClient;
     private readonly ILogger _Logger = Log.ForContext<OperationViewModel>();
 
-    private CancellationTokenSource _RefreshCancellationToken;
+    private CancellationTokenSource _RefreshCancellationTokenSource;
     private OperationDto _DataSource;
 
     public OperationViewModel(OperationDto dataSource, MaintenanceClient maintenanceClient)
@@ -89,8 +89,8 @@ internal class OperationViewModel : ViewModelBase
     /// </summary>
     private void StartRefreshLoop()
     {
-        _RefreshCancellationToken = new CancellationTokenSource();
-        var cancellationToken = _RefreshCancellationToken.Token;
+        _RefreshCancellationTokenSource = new CancellationTokenSource();
+        var cancellationToken = _RefreshCancellationTokenSource.Token;
         _ = Task.Run(async () =>
         {
             using var timer = new PeriodicTimer(_RefreshInterval);
@@ -124,8 +124,8 @@ internal class OperationViewModel : ViewModelBase
                 }
             }
 
-            _RefreshCancellationToken.Dispose();
-            _RefreshCancellationToken = null;
+            _RefreshCancellationTokenSource.Dispose();
+            _RefreshCancellationTokenSource = null;
             global::Avalonia.Threading.Dispatcher.UIThread.Post(UpdateCommands);
         }, cancellationToken);
     }
