@@ -140,19 +140,18 @@ internal class TablesListViewModel : StatefulViewModelBase
 
     private async Task AddTable()
     {
-        // The names of existing tables are passed to the dialog, probably so a new name can be
+        // The names of existing tables are passed to the dialog, so a new name can be
         // checked against them.
-        var tableNames = Items.Select(o => o.Name).ToList() ?? [];
+        var tableNames = Items.Select(item => item.Name).ToList() ?? [];
         TableEditDialog dlg = new(tableNames)
         {
             Title = Resources.CreateTableTitle,
         };
 
         HtmlHelpProvider.SetTopic(dlg, "ce_add_tabl");
-        var data = new DataTable();
         dlg.Table = new TableDto
         {
-            Content = (string)DataTableReaderWriter.Write(data)
+            Content = (string)DataTableReaderWriter.Write(new DataTable())
         };
 
         if (!await dlg.ShowDialog<bool>(Application.Current.GetActiveWindow()))
