@@ -22,7 +22,7 @@ using static Welletec.Calculations.UI.Tests.EditorFixture;
 namespace Welletec.Calculations.UI.Tests;
 
 /// <summary>
-/// The calculations section of the main window (issue 9): the tree, the parameters of the selected calculation and the
+/// The calculations section of the main window: the tree, the parameters of the selected calculation and the
 /// parameter dialog, driven through their view models and dialogs as the running editor joins them.
 /// </summary>
 [Collection(EditorCollection.Name)]

@@ -12,7 +12,7 @@ using static Welletec.Calculations.UI.Tests.EditorFixture;
 namespace Welletec.Calculations.UI.Tests;
 
 /// <summary>
-/// The Configurations and Maintenance dialogs of the title bar (issue 11), against the server and the stand-ins.
+/// The Configurations and Maintenance dialogs of the title bar, against the server and the stand-ins.
 /// </summary>
 [Collection(EditorCollection.Name)]
 public class DialogsTests(EditorFixture fixture)

@@ -17,7 +17,7 @@ using static Welletec.Calculations.UI.Tests.EditorFixture;
 namespace Welletec.Calculations.UI.Tests;
 
 /// <summary>
-/// The tables section of the main window (issue 10): the list, the table dialogs and the content editor, driven through
+/// The tables section of the main window: the list, the table dialogs and the content editor, driven through
 /// their view models and dialogs as the running editor joins them.
 /// </summary>
 [Collection(EditorCollection.Name)]
