@@ -188,10 +188,6 @@ internal class BinaryDataTableReaderWriter(Stream stream) : IDataTableReaderWrit
 			{
 				recordLength = br.ReadInt32();
 			}
-			else
-			{
-				recordLength = 0;//конец данных - нехватка информации; длина = 0 - строка без ячеек
-			}
 		}
 
 		return result;
@@ -252,10 +248,6 @@ internal class BinaryDataTableReaderWriter(Stream stream) : IDataTableReaderWrit
 			if (i < data.Length)
 			{
 				recordLength = br.ReadInt32();
-			}
-			else
-			{
-				recordLength = 0;//конец данных - нехватка информации; длина = 0 - строка без ячеек
 			}
 		}
 
